@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class AvailableQuestData
+{
+    public string Id;
+    public bool Locked;
+}

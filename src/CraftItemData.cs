@@ -1,0 +1,18 @@
+using UnityEngine;
+using System.Collections.Generic;
+using StateMachine;
+using StateMachineEvents;
+
+/// <summary>
+/// Recipe entry. RequiredItems fills the popup's material slots, so it holds at most four entries.
+/// </summary>
+[System.Serializable]
+public class CraftItemData
+{
+	public GameData.CraftItemType Id;
+	public int Count;
+	public List<QuestItemData>	RequiredItems = new List<QuestItemData>();
+	
+	public int Slot;
+	public bool AtStart;
+}
