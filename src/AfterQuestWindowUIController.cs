@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 using UnityEngine.UI;
 
 public class AfterQuestWindowUIController : BaseUIController

@@ -386,7 +386,7 @@ public class ArtefactSet : MonoBehaviour
 
 	private void CreateEffect()
 	{
-		GameObject particle = (GameObject)UnityEngine.Instantiate(Resources.Load("Prefabs/UI/artefacts_window/ArtefactCompleteEffect"));
+		GameObject particle = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/artefacts_window/ArtefactCompleteEffect"));
 
 		particle.transform.parent = Slots[_slotNumber].transform;
 		particle.transform.localPosition = new Vector3(0,0, -0.1f);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameData;
 
 /// <summary>
 /// Map marker for the blacksmith; swaps between the normal icon and a commendation image and shows

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using StateMachine;
-using StateMachineEvents;
 using UnityEngine.UI;
 using System;
 

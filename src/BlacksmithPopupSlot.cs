@@ -1,6 +1,4 @@
 using UnityEngine;
-using StateMachine;
-using StateMachineEvents;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 

@@ -579,7 +579,7 @@ public class BlacksmithUIController : BaseUIController
 		MapScript mapscript;
 		mapscript = Camera.main.transform.GetComponent<MapScript>();
 		// Quest states on the map are refreshed because the crafted item may count toward a quest.
-		mapscript.SetMapValue(MapValueType.MVT_UpdateQuestStates);
+		mapscript.SetMapValue(MapValueType.MVT_UpdateQuestStates, 0, 0f, string.Empty, default(Vector2));
 
 		transform.Find("ButtonClose").GetComponent<Button>().enabled = true;
 		

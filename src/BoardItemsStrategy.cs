@@ -9,7 +9,7 @@ public class BoardItemsStrategy : IBoardStrategy
     public const float MINIMUM_HEIGHT_TO_FLY_ITEM = 140.0f;
 
     private List<ItemPlacingBatchData> _placingJobs = null;
-    private Match3.MatchBoard _board = null;
+    private MatchBoard _board = null;
     private GameData.ItemType _instaForThisLevel;
     private bool _levelAlreadyPlayed = false;
     private List<GameData.ItemType> _itemToChangeArtefactInGTC = new List<GameData.ItemType>();
@@ -191,7 +191,7 @@ public class BoardItemsStrategy : IBoardStrategy
     /// later random placement skips their cells, then chests, rocks, ground tiles and crates are
     /// filled in that order, sharing one needed-items counter.
     /// </summary>
-    public void OnInit(Match3.MatchBoard board)
+    public void OnInit(MatchBoard board)
     {
         _board = board;
 
@@ -614,7 +614,7 @@ public class BoardItemsStrategy : IBoardStrategy
         return (itemName == "journal");
     }
 
-    private bool IsGroundCellForItem(Match3.MatchBoard board, Cell cell)
+    private bool IsGroundCellForItem(MatchBoard board, Cell cell)
     {
         bool result = (cell != null && (cell.TileType == TileType.TT_Ground || cell.TileType == TileType.TT_Grass || cell.TileType == TileType.TT_Sand || cell.TileType == TileType.TT_Dirt || cell.TileType == TileType.TT_TopDirt));
         if (result)
@@ -682,15 +682,15 @@ public class BoardItemsStrategy : IBoardStrategy
         }
     }
 
-    public void OnMatch(Match3.MatchBoard board, RefreshType type, BoardPos lastCell, List<Cell> aDellCell)
+    public void OnMatch(MatchBoard board, RefreshType type, BoardPos lastCell, List<Cell> aDellCell)
     {
     }
 
-    public void Update(Match3.MatchBoard board, float dt)
+    public void Update(MatchBoard board, float dt)
     {
     }
 
-    public void OnSetValue(Match3.MatchBoard board, BoardValueType type, int id, float value, BoardPos boardPos)
+    public void OnSetValue(MatchBoard board, BoardValueType type, int id, float value, BoardPos boardPos)
     {
         if (type == BoardValueType.BVT_TileGet || type == BoardValueType.BVT_CollectItem)
         {
@@ -733,7 +733,7 @@ public class BoardItemsStrategy : IBoardStrategy
         return null;
     }
 
-    private IEnumerator CollectItem(Match3.MatchBoard board, GameData.ItemType itemId, Match3.BoardPos boardPos)
+    private IEnumerator CollectItem(MatchBoard board, GameData.ItemType itemId, BoardPos boardPos)
     {
         Cell cell = board.GetCell(boardPos.x, boardPos.y);
 
@@ -985,7 +985,7 @@ public class BoardItemsStrategy : IBoardStrategy
         Singleton<GameManager>.Instance.EventManager.CallOnObstacleItemCollectedEvent(evt);
     }
 
-    public void OnLevelComplete(Match3.MatchBoard board)
+    public void OnLevelComplete(MatchBoard board)
     {
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameData;
 
 /// <summary>
 /// Starts endless tweens so the boat bobs and rocks and its wake pulses.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameData;
 
 /// <summary>
 /// Scatters clouds over the cells of the mask sprite whose alpha reaches OpacityLimit.

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using StateMachine;
-using StateMachineEvents;
 
 /// <summary>
 /// Recipe entry. RequiredItems fills the popup's material slots, so it holds at most four entries.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using StateMachineEvents;
 
 /// <summary>
 /// Serializable record of one day's reward; ToString lists all five fields for logging.

@@ -23,7 +23,7 @@ public class GetCellAction : ZAction
 			_endTime = 0.3f;
 	}
 	
-	public GetCellAction(MatchBoard board, List<Cell> aCell, bool showEffect)
+	public GetCellAction(MatchBoard board, List<Cell> aCell, bool showEffect = true)
 	{
 		Init();
 		_board = board;

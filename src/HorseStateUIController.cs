@@ -73,7 +73,7 @@ public class HorseStateUIController : BaseUIController
 		string statetext = string.Empty;
 
 		// Any state other than the first three shows the Dying texts.
-		if(hs == GameData.HorseState.Halthy)
+		if(hs == GameData.HorseState.Healthy)
 		{
 			text = String.Format(Localer.GetText("HorseNameIsHealthy"), Singleton<GameManager>.Instance.Player.HorseName);
 			// Only the healthy bonus gets an explicit "+" prefix.

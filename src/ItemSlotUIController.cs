@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using GameData;
+using static GameData;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -23,7 +23,7 @@ public class LeaderboardUIController : BaseUIController
         _data = Singleton<GameManager>.Instance.Player.MatchBoardData;
         // Index 2 is taken as the highest star threshold, so StarPointsNeeded must hold at least
         // three entries.
-        _leaderBoard.Init(currentLevelNumber, _data.Scores.StarPointsNeeded[2], needHighlight: true);
+        _leaderBoard.Init(currentLevelNumber, _data.Scores.StarPointsNeeded[2], true);
         _points = Singleton<GameManager>.Instance.Player.MatchBoardData.Scores.StarPoints;
         // Active is set after 0.5 s, so a second OpenForm inside that window is not rejected by
         // the Active check.
@@ -52,7 +52,7 @@ public class LeaderboardUIController : BaseUIController
         if (_points != Singleton<GameManager>.Instance.Player.MatchBoardData.Scores.StarPoints)
         {
             _points = Singleton<GameManager>.Instance.Player.MatchBoardData.Scores.StarPoints;
-            _leaderBoard.Refill(reInit: true);
+            _leaderBoard.Refill(true);
         }
     }
 

@@ -168,7 +168,7 @@ public class Lightning : PowerUpsBase
         _board.OnMatch(RefreshType.RT_None, BoardPos.Zero, _cells);
         _board.AddAction(new GetCellAction(_board, _cells));
 
-        _board.SetBoardValue(BoardValueType.BVT_EndBonus, 3);
+        _board.SetBoardValue(BoardValueType.BVT_EndBonus, 3, 0, BoardPos.Zero);
 
         _cells.Clear();
     }

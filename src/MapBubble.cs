@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using GameData;
 
 /// <summary>
 /// Base class for tappable map markers. It tracks Normal, Over and Down states, shown either by

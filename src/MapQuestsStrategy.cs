@@ -535,7 +535,7 @@ public class MapQuestsStrategy : IMapStrategy
 				case GameData.RewardType.RT_Upgrade:
 					if (rewardInfo == "Morningstar")
 					{
-						Singleton<GameManager>.Instance.Settings.User.PowerUpsUpgradeLevel[GameData.PowerUpType.Wind]++;
+						Singleton<GameManager>.Instance.Settings.User.PowerUpsUpgradeLevel[GameData.PowerUpType.Morningstar]++;
 					}
 					break;
 				case GameData.RewardType.RT_Extractor:

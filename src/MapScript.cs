@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using I2.Loc;
 using Prime31.TransitionKit;
-using TMPro;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 

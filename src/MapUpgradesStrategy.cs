@@ -109,7 +109,7 @@ public class MapUpgradesStrategy : IMapStrategy
 			string sPreLevelNumberKey = (obstacleLevel - 1).ToString();
 			MapPointData mapPoint = null;
 			Singleton<GameManager>.Instance.Settings.User.MapPointsData.TryGetValue(sPreLevelNumberKey, out mapPoint);
-			if (mapPoint != null && mapPoint.State == (int)MapPointState.MPS_Active &&
+			if (mapPoint != null && mapPoint.State == (int)MapPointState.MPS_ACTIVE &&
 				Singleton<GameManager>.Instance.Settings.GetUpgradeProgress(strupgradeId) < 0)
 			{
 				map.Caution.GetComponent<MapCaution>().Show(new Vector2(mapObstacleData.Value.X, mapObstacleData.Value.Y));

@@ -1,4 +1,3 @@
-using WelraRa.Misc;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -6,7 +5,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 
-using AssemblyUIConsts;
 
 /// <summary>
 /// Paged showcase with one CanvasGroup page per entry in MoreGamesLinks; only the current page is

@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Events;
 
-using UIMessage;
 using System;
 using System.Collections.Generic;
 

@@ -3,7 +3,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-using AssemblyUIConsts;
 
 /// <summary>
 /// Shown when the board has no moves left; offers restarting the level or leaving to the map.

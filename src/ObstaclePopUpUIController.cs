@@ -3,7 +3,6 @@ using UnityEngine.EventSystems;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-using AssemblyUIConsts;
 
 /// <summary>
 /// Popup asking to use an item on an obstacle. It is hidden by moving it to START_POSITION, not by

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TObject.Shared;
 using UnityEngine;
 using Random = UnityEngine.Random;
 using X_UniTMX;

@@ -81,7 +81,7 @@ public class PortalStrategy : IBoardStrategy
                     {
                         string pn = od.Flipped ? "PortalSlotsFlipped" : "PortalSlots";
                         GameObject slots = MatchAnimFabrik.InstantiateObjectWithName("Prefabs/Match3/Board/" + pn, portal.CenterCell.gameObject, true);
-                        slots.LeanTweenAlphaRecursive(0, 0.01f);
+                        MatchHelperTools.LeanTweenAlphaRecursive(slots, 0, 0.01f);
                         portal.Slots = slots;
                     }
 
@@ -214,12 +214,12 @@ public class PortalStrategy : IBoardStrategy
         {
             if (firstPortal.Slots != null)
             {
-                firstPortal.Slots.LeanTweenAlphaRecursive(1, 1);
+                MatchHelperTools.LeanTweenAlphaRecursive(firstPortal.Slots, 1, 1);
             }
 
             if (secondPortal.Slots != null)
             {
-                secondPortal.Slots.LeanTweenAlphaRecursive(1, 1);
+                MatchHelperTools.LeanTweenAlphaRecursive(secondPortal.Slots, 1, 1);
             }
 
             MusicManager.playSound("portal_activate");
@@ -563,7 +563,7 @@ public class PortalStrategy : IBoardStrategy
             PortalData portal = GetPortalDataFromObstacle(id);
             if (portal != null && portal.Slots != null)
             {
-                portal.Slots.LeanTweenAlphaRecursive(1, 0.5f);
+                MatchHelperTools.LeanTweenAlphaRecursive(portal.Slots, 1, 0.5f);
             }
         }
     }

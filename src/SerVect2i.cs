@@ -1,6 +1,4 @@
 using UnityEngine;
-using StateMachine;
-using StateMachineEvents;
 
 /// <summary>
 /// Serializable int pair; craft progress uses X as the state and Y as the new flag.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using UnityEngine.EventSystems;
-using StateMachineEvents;
 
 /// <summary>
 /// Each group spends Consts.ConvertResourcesRate of food, wood or stone for 1 gold.

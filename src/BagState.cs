@@ -1,0 +1,7 @@
+public enum BagState
+{
+    Closed,
+    Opening,
+    Opened,
+    Closing
+}

@@ -1,0 +1,5 @@
+public enum BlowLineType
+{
+    Horizontal,
+    Vertical
+}

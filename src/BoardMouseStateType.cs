@@ -1,0 +1,6 @@
+public enum BoardMouseStateType
+{
+    BMST_None,
+    BMST_Matching,
+    BMST_PowerUp
+}

@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// The program's start, standing for the host: makes each scene's root objects when it loads, as
+/// its scene file would (objects with set fields come from placeholder prefabs under "scenes/"),
+/// keeps a GameManager through the scenes, loads the first scene and runs the player loop over the
+/// commands of the file named on the command line, or of standard input.
+/// </summary>
+public static class GameStart
+{
+	private static bool _started;
+
+	public static void Main(string[] args)
+	{
+		Begin();
+		using (TextReader commands = args.Length > 0 ? File.OpenText(args[0]) : Console.In)
+		{
+			EngineLoop.Run(commands);
+		}
+	}
+
+	/// <summary>
+	/// Makes the GameManager (unless one lives on) and loads the first scene.
+	/// </summary>
+	public static void Begin()
+	{
+		// The save file goes to the user's documents folder, which a Windows host always has.
+		Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents"));
+		SceneManager.BuildScenes = UIConsts.SCENE_NAMES;
+		if (!_started)
+		{
+			SceneManager.sceneLoaded += OnSceneLoaded;
+			_started = true;
+		}
+		if (Singleton<GameManager>.Instance == null)
+		{
+			GameObject manager = new GameObject("GameManager");
+			UnityEngine.Object.DontDestroyOnLoad(manager);
+			manager.AddComponent<GameManager>();
+		}
+		SceneManager.LoadScene(UIConsts.SCENE_NAMES[(int)UIConsts.SCENE_ID.STARTSCENE]);
+		EngineLoop.Frame();
+	}
+
+	private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+	{
+		UIConsts.SCENE_ID id = (UIConsts.SCENE_ID)Array.IndexOf(UIConsts.SCENE_NAMES, scene.name);
+
+		Camera uiCamera = MakeCamera(new GameObject("UICamera"));
+		GameObject canvasObject = new GameObject("UICanvas");
+		canvasObject.AddComponent<RectTransform>();
+		Canvas canvas = canvasObject.AddComponent<Canvas>();
+		canvas.renderMode = RenderMode.ScreenSpaceCamera;
+		canvas.worldCamera = uiCamera;
+		canvas.pixelPerfect = true;
+		CanvasScaler scaler = canvasObject.AddComponent<CanvasScaler>();
+		scaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
+		scaler.referenceResolution = UIConsts.DESIGN_RESOLUTION;
+		new GameObject("EventSystem").AddComponent<EventSystem>();
+
+		GameObject mainCamera = SceneObject(scene, "Main Camera", null);
+		mainCamera.tag = "MainCamera";
+		Camera camera = MakeCamera(mainCamera);
+
+		switch (id)
+		{
+			case UIConsts.SCENE_ID.STARTSCENE:
+				SceneObject(scene, "LoadingScene", canvasObject.transform).AddComponent<LoadingScene>();
+				break;
+			case UIConsts.SCENE_ID.MAINMENU:
+				mainCamera.AddComponent<MatchCameraAutoSize>();
+				break;
+			case UIConsts.SCENE_ID.MAP:
+				MapScript map = mainCamera.AddComponent<MapScript>();
+				map.ACamera = camera;
+				map.UICamera = uiCamera;
+				break;
+			case UIConsts.SCENE_ID.MATCH3:
+			case UIConsts.SCENE_ID.MATCH3_CHALLANGE:
+				mainCamera.AddComponent<MatchCameraAutoSize>();
+				MatchManager matchManager = new GameObject("MatchManager").AddComponent<MatchManager>();
+				matchManager.Map = SceneObject(scene, "Map", null).AddComponent<MapLoader>();
+				matchManager.BoardGameObject = new GameObject("Board");
+				matchManager.Camera = camera;
+				break;
+			case UIConsts.SCENE_ID.DEBUG_LEVELLIST:
+				GameObject levelsList = new GameObject("LevelsList");
+				levelsList.AddComponent<RectTransform>();
+				levelsList.transform.SetParent(canvasObject.transform, false);
+				levelsList.AddComponent<LevelsListGUI>();
+				break;
+		}
+	}
+
+	private static Camera MakeCamera(GameObject cameraObject)
+	{
+		cameraObject.transform.position = new Vector3(0f, 0f, -10f);
+		Camera camera = cameraObject.AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = UIConsts.DESIGN_RESOLUTION.y / 2f / 100f;
+		return camera;
+	}
+
+	/// <summary>
+	/// A scene object whose fields the scene file sets: a placeholder that fills them.
+	/// </summary>
+	private static GameObject SceneObject(Scene scene, string name, Transform parent)
+	{
+		GameObject prefab = Resources.Load<GameObject>("scenes/" + scene.name + "/" + name);
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, parent);
+		go.name = name;
+		return go;
+	}
+}

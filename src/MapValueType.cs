@@ -1,0 +1,20 @@
+public enum MapValueType
+{
+    MVT_Save,
+    MVT_Scroll,
+    MVT_MapScrollStart,
+    MVT_MapScrollEnd,
+    MVT_MoveMapToPos,
+    MVT_UpgradeUnlocked,
+    MVT_UnlockUpgrade,
+    MVT_GateUnlocked,
+    MVT_DialogsStarted,
+    MVT_DialogsEnded,
+    MVT_NeedAddQuest,
+    MVT_TryAddNewQuest,
+    MVT_NewQuestBubbleClicked,
+    MVT_QuestCompleted,
+    MVT_UpdateQuestStates,
+    MVT_PauseForFirstQuest,
+    MVT_TutorClosed
+}

@@ -1,0 +1,6 @@
+public enum MouseState
+{
+    Normal,
+    Over,
+    Down
+}

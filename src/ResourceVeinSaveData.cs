@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class ResourceVeinSaveData
+{
+    public int Id;
+    public int Capacity;
+}

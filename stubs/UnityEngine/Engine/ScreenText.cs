@@ -1,0 +1,57 @@
+// Stand-in's own: the `screen` command's text, what a person would see of the active objects in place of the window.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    internal static class ScreenText
+    {
+        internal static string Describe(GameObject root, string name)
+        {
+            var sb = new StringBuilder();
+            if (root == null && name.Length > 0)
+                return "screen: nothing named " + name + "\n";
+            IEnumerable<GameObject> roots = root != null ? new[] { root } : EngineLoop.Roots();
+            foreach (GameObject go in roots)
+                Write(go, 0, sb);
+            return sb.ToString();
+        }
+
+        /// <summary>Writes the object if it or something under it shows; returns whether it did.</summary>
+        private static bool Write(GameObject go, int depth, StringBuilder sb)
+        {
+            if (!go.activeInHierarchy || Hidden(go))
+                return false;
+            var own = new StringBuilder();
+            foreach (Component c in go._components.ToArray())
+            {
+                if (c._destroyed)
+                    continue;
+                string d = c.Describe();
+                if (d != null)
+                    own.Append(' ').Append(d);
+            }
+            var below = new StringBuilder();
+            foreach (Transform child in go.transform._children.ToArray())
+                Write(child.gameObject, depth + 1, below);
+            if (own.Length == 0 && below.Length == 0)
+                return false;
+            sb.Append(' ', depth * 2).Append(go.name).Append(own).Append('\n').Append(below);
+            return true;
+        }
+
+        private static bool Hidden(GameObject go)
+        {
+            CanvasGroup g = go._components.OfType<CanvasGroup>().FirstOrDefault();
+            if (g != null && g.enabled && g.alpha <= 0.01f)
+                return true;
+            if (go.transform is RectTransform)
+            {
+                Vector3 p = go.transform.position - go.transform.root.position;
+                return Mathf.Abs(p.x) >= Screen.width || Mathf.Abs(p.y) >= Screen.height;
+            }
+            return false;
+        }
+    }
+}

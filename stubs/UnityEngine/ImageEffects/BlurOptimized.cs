@@ -1,0 +1,10 @@
+// Stand-in for the Standard Assets image effect BlurOptimized: the camera component's settings only; nothing is blurred.
+using UnityEngine;
+
+namespace UnityStandardAssets.ImageEffects
+{
+    public class BlurOptimized : MonoBehaviour
+    {
+        public float blurSize = 3.0f;
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Runs the program from its start, as a person does: a commands file, a fresh HOME (kept between
+    /// runs of one instance, so a second run finds the first one's saves), the output read back.
+    /// </summary>
+    public sealed class GameRun : IDisposable
+    {
+        public readonly string Home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+
+        public GameRun()
+        {
+            Directory.CreateDirectory(Home);
+        }
+
+        public string Play(params string[] commands)
+        {
+            string file = Path.Combine(Home, "commands.txt");
+            File.WriteAllLines(file, commands);
+            var start = new ProcessStartInfo("dotnet", "exec \"" + typeof(GameStart).Assembly.Location + "\" \"" + file + "\"")
+            {
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            start.Environment["HOME"] = Home;
+            using (Process p = Process.Start(start))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                string errors = p.StandardError.ReadToEnd();
+                p.WaitForExit();
+                return output + errors;
+            }
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Directory.Delete(Home, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
