@@ -439,7 +439,7 @@ namespace UnityEngine
             {
                 foreach (GameObject go in GameObject.Descendants(root))
                 {
-                    if (go.activeInHierarchy && (go.name == name || PathOf(go).EndsWith("/" + name)))
+                    if (go.activeInHierarchy && (go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name)))
                         found = go;
                 }
             }
