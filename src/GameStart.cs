@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -79,6 +80,7 @@ public static class GameStart
 				MapScript map = mainCamera.AddComponent<MapScript>();
 				map.ACamera = camera;
 				map.UICamera = uiCamera;
+				MakeMapScene(map);
 				break;
 			case UIConsts.SCENE_ID.MATCH3:
 			case UIConsts.SCENE_ID.MATCH3_CHALLANGE:
@@ -95,6 +97,61 @@ public static class GameStart
 				levelsList.AddComponent<LevelsListGUI>();
 				break;
 		}
+	}
+
+	/// <summary>
+	/// What the map scene file holds beside the map script: the world objects (out of the camera),
+	/// a level point at each map item, the upgrades' art by their items, the boat and the clouds of
+	/// the zones still closed.
+	/// </summary>
+	private static void MakeMapScene(MapScript map)
+	{
+		GameData data = Singleton<GameManager>.Instance.GameData;
+		foreach (Transform world in new[] { map.PointsBaseTransform, map.UpgradesBaseTransform, map.BoatUpgrade.transform, map.Caution.transform })
+		{
+			world.SetParent(null);
+		}
+		foreach (MapItemData item in data.XMLmapData.Items)
+		{
+			map.PointsBaseTransform.Find(item.Id).position = new Vector3(item.X, item.Y, 0f);
+		}
+		foreach (UpgradeItemData upgrade in data.XMLupgradeItemsData.Values)
+		{
+			Transform upgradeObject = map.UpgradesBaseTransform.Find(upgrade.Id);
+			upgradeObject.position = new Vector3(upgrade.DSprites[0].X, upgrade.DSprites[0].Y, 0f);
+			foreach (UpgradeElementData element in upgrade.DSprites.Concat(upgrade.USprites))
+			{
+				Art(upgradeObject.Find(element.Name)).position = new Vector3(element.X, element.Y, element.Layer);
+			}
+		}
+		Art(map.UpgradesBaseTransform.Find("Windmill/WindmillUpgrade/Blades"));
+		Art(map.UpgradesBaseTransform.Find("Windmill/WindmillUpgrade/Base")).parent.gameObject.AddComponent<WindmillUpgrade>();
+		foreach (Transform boat in new[] { map.BoatUpgrade.transform, map.UpgradesBaseTransform.Find("Ship/BoatUpgrade") })
+		{
+			Art(boat.Find("Boat"));
+			Art(boat.Find("Wake"));
+			boat.gameObject.AddComponent<BoatUpgrade>();
+		}
+		for (int i = 0; i < data.XMLmapData.Zones.Count; i++)
+		{
+			if (map.Zones[i] != null)
+			{
+				MapItemData first = data.XMLmapData.Items[data.XMLmapData.Zones[i].PointA - 1];
+				map.Zones[i].transform.SetParent(null);
+				Transform cloud = Art(map.Zones[i].transform.Find("Cloud"));
+				cloud.position = new Vector3(first.X, first.Y, -7f);
+				cloud.gameObject.AddComponent<Cloud>();
+			}
+		}
+	}
+
+	/// <summary>
+	/// A scene object's sprite, named after it.
+	/// </summary>
+	private static Transform Art(Transform sceneObject)
+	{
+		sceneObject.gameObject.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Map/" + sceneObject.name);
+		return sceneObject;
 	}
 
 	private static Camera MakeCamera(GameObject cameraObject)
