@@ -352,6 +352,12 @@ namespace UnityEngine
                     if (field == null || !Pointers.Type(field, typed.Length > 1 ? typed[1] : string.Empty))
                         Console.WriteLine("type: no input field " + typed[0]);
                     break;
+                case "drag":
+                    string[] dragged = arg.Split(' ');
+                    GameObject bar = FindNamed(dragged[0]);
+                    if (bar == null || dragged.Length < 2 || !Pointers.Drag(bar, float.Parse(dragged[1], CultureInfo.InvariantCulture)))
+                        Console.WriteLine("drag: no scrollbar or slider " + dragged[0]);
+                    break;
                 case "mouse":
                     Mouse(arg.Split(' '));
                     break;

@@ -92,10 +92,11 @@ namespace UnityEngine
         {
             if (Resources.IsAssetType(type))
                 return Resources.Blank(type, name);
-            GameObject child = MakeChild(owner, name);
+            Transform existing = owner.transform.FindExisting(name);
+            GameObject child = existing != null ? existing.gameObject : MakeChild(owner, name);
             if (type == typeof(GameObject))
                 return child;
-            return child.AddComponent(type);
+            return child.GetComponent(type) ?? child.AddComponent(type);
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in's own: a pointer click, enter and exit named by the command stream, delivered as Unity's event system delivers them.
+// Stand-in's own: a pointer click, enter, exit and drag named by the command stream, delivered as Unity's event system delivers them.
 using System.Linq;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -73,6 +73,22 @@ namespace UnityEngine
         {
             for (Transform t = target.transform; t != null; t = t.parent)
                 t.gameObject._components.OfType<EventTrigger>().FirstOrDefault()?.Raise(EventTriggerType.PointerExit, Data(target));
+        }
+
+        /// <summary>The handle of a scrollbar (0 to 1) or slider (its own range) dragged to that value.</summary>
+        internal static bool Drag(GameObject target, float value)
+        {
+            Selectable s = target._components.OfType<Selectable>().FirstOrDefault(c => c is Scrollbar || c is Slider);
+            if (s == null)
+                return false;
+            Over = target;
+            if (!s.IsInteractable() || !TakesPointer(target))
+                System.Console.WriteLine("drag: " + target.name + " is not interactable");
+            else if (s is Scrollbar bar)
+                bar.value = value;
+            else
+                ((Slider)s).value = value;
+            return true;
         }
 
         internal static bool Type(GameObject target, string text)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: text files from the game's Resources folder; blank placeholders for missing art, sound and prefabs.
+// Stand-in for UnityEngine.Resources: text files and prefab files from the game's Resources folder; blank placeholders for missing art, sound and prefabs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,7 +29,9 @@ namespace UnityEngine
                 return found;
             Object asset = null;
             string file = FindFile(path);
-            if (file != null && (type == typeof(TextAsset) || type == typeof(Object) || systemTypeInstance == null))
+            if (file != null && file.EndsWith(".prefab") && (type == typeof(GameObject) || type == typeof(Object)))
+                asset = Prefabs.Load(Path.GetFileName(path), File.ReadAllLines(file));
+            else if (file != null && (type == typeof(TextAsset) || type == typeof(Object) || systemTypeInstance == null))
                 asset = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) };
             else if (type == typeof(GameObject) || type == typeof(Object))
                 asset = Placeholders.Make(Path.GetFileName(path), true);
@@ -65,7 +67,8 @@ namespace UnityEngine
                 return typeof(AudioClip);
             if (top == "fonts")
                 return typeof(Font);
-            return FindFile(path) != null ? typeof(TextAsset) : typeof(GameObject);
+            string file = FindFile(path);
+            return file != null && !file.EndsWith(".prefab") ? typeof(TextAsset) : typeof(GameObject);
         }
 
         internal static bool IsAssetType(Type type)

@@ -1,0 +1,95 @@
+// Stand-in's own: a prefab's file (NAME.prefab under Resources) gives the children, components and values the code needs; the rest stays placeholder.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class Prefabs
+    {
+        /// <summary>
+        /// One entry a line: "path: Component" puts the component on the child at that path ("." is
+        /// the root), "path: Component.member = value" also sets its field or property: a text ("\n"
+        /// a line break), a number, true/false, an enum member, a vector as numbers split by spaces,
+        /// an asset by its Resources path.
+        /// </summary>
+        internal static GameObject Load(string name, string[] lines)
+        {
+            GameObject root = Placeholders.Make(name, true);
+            foreach (string raw in lines)
+            {
+                string line = raw.Trim();
+                int colon = line.IndexOf(':');
+                if (line.StartsWith("#") || colon < 0)
+                    continue;
+                string path = line.Substring(0, colon).Trim();
+                string entry = line.Substring(colon + 1);
+                string value = null;
+                int eq = entry.IndexOf('=');
+                if (eq >= 0)
+                {
+                    value = entry.Substring(eq + 1).Trim();
+                    entry = entry.Substring(0, eq);
+                }
+                string[] parts = entry.Trim().Split('.');
+                Transform t = path == "." ? root.transform : root.transform.Find(path);
+                Component c = t.gameObject.GetComponent(TypeNamed(parts[0]));
+                if (parts.Length > 1)
+                    Set(c, parts[1], value);
+            }
+            return root;
+        }
+
+        private static Type TypeNamed(string name)
+        {
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try
+                {
+                    types = a.GetTypes();
+                }
+                catch (ReflectionTypeLoadException e)
+                {
+                    types = e.Types.Where(x => x != null).ToArray();
+                }
+                Type found = types.FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x));
+                if (found != null)
+                    return found;
+            }
+            throw new ArgumentException("prefab: no component named " + name);
+        }
+
+        private static void Set(Component c, string member, string value)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            PropertyInfo p = c.GetType().GetProperty(member, flags);
+            if (p != null && p.CanWrite)
+            {
+                p.SetValue(c, Parse(p.PropertyType, value));
+                return;
+            }
+            FieldInfo f = c.GetType().GetField(member, flags);
+            if (f == null)
+                throw new ArgumentException("prefab: " + c.GetType().Name + " has no member " + member);
+            f.SetValue(c, Parse(f.FieldType, value));
+        }
+
+        private static object Parse(Type type, string value)
+        {
+            if (type == typeof(string))
+                return value.Replace("\\n", "\n");
+            if (type.IsEnum)
+                return Enum.Parse(type, value);
+            if (typeof(Object).IsAssignableFrom(type))
+                return Resources.Load(value, type);
+            if (type == typeof(Vector2) || type == typeof(Vector3))
+            {
+                float[] n = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                return type == typeof(Vector2) ? (object)new Vector2(n[0], n[1]) : new Vector3(n[0], n[1], n[2]);
+            }
+            return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+    }
+}
