@@ -133,6 +133,7 @@ public class OptionsWindowUIController : BaseUIController
         // Throws if the event carries no "scene" entry. Refill compares this value against
         // "match3".
         _currentScene = (string)e.Data["scene"];
+        Refill();
         return true;
     }
 
