@@ -418,7 +418,11 @@ namespace UnityEngine
             if (verb == "click")
             {
                 Pointers.Over = target;
+                // The button is held while OnMouseDown runs, as in the frame it goes down.
+                bool held = Input.Held[0];
+                Input.Held[0] = true;
                 Messages.Send(target, "OnMouseDown", null);
+                Input.Held[0] = held;
                 Messages.Send(target, "OnMouseUp", null);
                 Messages.Send(target, "OnMouseUpAsButton", null);
                 Pointers.Click(target);
