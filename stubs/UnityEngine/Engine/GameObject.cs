@@ -151,7 +151,17 @@ namespace UnityEngine
                     return c;
             }
             if (_isPlaceholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
-                return AddComponent(type);
+            {
+                // It stands for a component of the prefab, made before the one whose Start looks
+                // it up: Unity starts components in the order they were made, so it starts first.
+                Component made = AddComponent(type);
+                if (Messages.Current == "Start" && made is MonoBehaviour mb && mb._awoken && mb._enabled && IsLive && !mb._started)
+                {
+                    mb._started = true;
+                    Messages.Lifecycle(mb, "Start");
+                }
+                return made;
+            }
             return null;
         }
 

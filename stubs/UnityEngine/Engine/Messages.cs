@@ -9,6 +9,9 @@ namespace UnityEngine
     {
         private static readonly Dictionary<(Type, string), MethodInfo> Cache = new Dictionary<(Type, string), MethodInfo>();
 
+        /// <summary>The lifecycle message being called, or null.</summary>
+        internal static string Current;
+
         internal static MethodInfo Find(Type type, string name)
         {
             if (Cache.TryGetValue((type, name), out MethodInfo found))
@@ -64,7 +67,17 @@ namespace UnityEngine
             MethodInfo m = Find(target.GetType(), name);
             if (m == null || m.GetParameters().Length != 0)
                 return;
-            object result = Invoke(target, m, null);
+            string outer = Current;
+            Current = name;
+            object result;
+            try
+            {
+                result = Invoke(target, m, null);
+            }
+            finally
+            {
+                Current = outer;
+            }
             if (result is System.Collections.IEnumerator routine)
                 EngineLoop.StartCoroutine(target, routine, null);
         }
