@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     internal static class Placeholders
     {
-        /// <summary>How many items an unset list or array field of a placeholder gets.</summary>
+        /// <summary>How many items an unset list or array field of Unity objects gets; one of other values is left empty, as a prefab's list is never null.</summary>
         internal const int ListLength = 30;
 
         private static readonly Stack<Type> Filling = new Stack<Type>();
@@ -57,7 +57,9 @@ namespace UnityEngine
             if (type.IsArray)
             {
                 Type item = type.GetElementType();
-                if (!CanMake(item) || (current is Array a && a.Length > 0))
+                if (!CanMake(item))
+                    return current == null ? Array.CreateInstance(item, 0) : null;
+                if (current is Array a && a.Length > 0)
                     return null;
                 Array array = Array.CreateInstance(item, ListLength);
                 for (int i = 0; i < ListLength; i++)
@@ -67,7 +69,9 @@ namespace UnityEngine
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 Type item = type.GetGenericArguments()[0];
-                if (!CanMake(item) || (current is IList l && l.Count > 0))
+                if (!CanMake(item))
+                    return current == null ? Activator.CreateInstance(type) : null;
+                if (current is IList l && l.Count > 0)
                     return null;
                 IList list = (IList)Activator.CreateInstance(type);
                 for (int i = 0; i < ListLength; i++)
