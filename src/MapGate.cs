@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -9,8 +10,9 @@ public class MapGate : MonoBehaviour
 {
     private const float OPEN_TIME = 2f;
 
-    public GameObject Closed;
-    public GameObject Opened;
+    public SpriteRenderer Back;
+    // Closed, then open.
+    public List<Sprite> StateSprites;
     public PolygonCollider2D PolygonCollider;
     public AudioClip OpenClip;
 
@@ -51,8 +53,7 @@ public class MapGate : MonoBehaviour
     {
         _isShown = false;
         PolygonCollider.enabled = false;
-        Helpers.SetAlpha(Closed, 0f);
-        Helpers.SetAlpha(Opened, 0f);
+        Back.enabled = false;
     }
 
     public void ShowForce()
@@ -60,8 +61,7 @@ public class MapGate : MonoBehaviour
         _isShown = true;
         _isOpened = false;
         PolygonCollider.enabled = true;
-        Helpers.SetAlpha(Closed, 1f);
-        Helpers.SetAlpha(Opened, 0f);
+        SetLook(0);
     }
 
     public void OpenGateForce()
@@ -69,8 +69,7 @@ public class MapGate : MonoBehaviour
         _isShown = true;
         _isOpened = true;
         PolygonCollider.enabled = false;
-        Helpers.SetAlpha(Closed, 0f);
-        Helpers.SetAlpha(Opened, 1f);
+        SetLook(1);
     }
 
     public void OpenGate()
@@ -81,8 +80,20 @@ public class MapGate : MonoBehaviour
         {
             MusicManager.playSound(OpenClip);
         }
-        LeanTween.alpha(Closed, 0f, OPEN_TIME);
-        LeanTween.alpha(Opened, 1f, OPEN_TIME);
+        // The closed gate fades out, and the open one fades in.
+        LeanTween.alpha(Back.gameObject, 0f, OPEN_TIME / 2f).setOnComplete(() =>
+        {
+            SetLook(1);
+            Helpers.SetAlpha(Back.gameObject, 0f);
+            LeanTween.alpha(Back.gameObject, 1f, OPEN_TIME / 2f);
+        });
+    }
+
+    private void SetLook(int state)
+    {
+        Back.enabled = true;
+        Back.sprite = StateSprites[state];
+        Helpers.SetAlpha(Back.gameObject, 1f);
     }
 
     public void DisableTemporary()

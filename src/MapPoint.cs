@@ -12,7 +12,9 @@ public class MapPoint : MonoBehaviour
     public SpriteRenderer Back;
     // Indexed by MapPointState: blocked, active, completed.
     public List<Sprite> StateSprites;
-    public List<GameObject> Stars;
+    // Shown on a won point, with the sprite of its stars: indexed by the stars won, 0 to 3.
+    public SpriteRenderer Stars;
+    public List<Sprite> StarsSprites;
     public GameObject Badge;
     public PolygonCollider2D PolygonCollider;
     public AudioClip ClickSound;
@@ -133,9 +135,10 @@ public class MapPoint : MonoBehaviour
             }
         }
 
-        for (int i = 0; i < Stars.Count; i++)
+        Stars.enabled = viewState == (int)MapPointState.MPS_COMPLETED;
+        if (_starsCount < StarsSprites.Count)
         {
-            Stars[i].SetActive(viewState == (int)MapPointState.MPS_COMPLETED && i < _starsCount);
+            Stars.sprite = StarsSprites[_starsCount];
         }
     }
 

@@ -1,0 +1,190 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MapTests
+    {
+        private static readonly string[] ToMap = { "wait 5", "click ButtonPlay", "wait 6" };
+
+        /// <summary>
+        /// Makes the user Alice from the start, then gives her save the progress the test needs (her
+        /// horse chosen and tutorials off, so the map opens without the intro and tutorials).
+        /// </summary>
+        private static GameRun UserWithSave(Action<UserData> edit)
+        {
+            var run = new GameRun();
+            run.Play("wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 1");
+            EditUser(run, u =>
+            {
+                u.HorseType = 0;
+                u.Tutorials = false;
+                edit(u);
+            });
+            return run;
+        }
+
+        private static UserData EditUser(GameRun run, Action<UserData> edit)
+        {
+            string file = Path.Combine(run.Home, "Documents", "SilverTale", "save.die");
+            var saved = (StandaloneSavedData)BinarySaver.Load(file);
+            UserData user = saved.Users[saved.CurrentUser];
+            edit(user);
+            BinarySaver.Save(saved, file);
+            return user;
+        }
+
+        /// <summary>
+        /// Levels 1 to last won with two stars each, as the saves of the wins hold them.
+        /// </summary>
+        private static void WonUpTo(UserData user, int last, bool normalMode = true)
+        {
+            for (int i = 1; i <= last; i++)
+            {
+                user.MapPointsData[i.ToString()] = new MapPointData { Id = i.ToString(), State = (int)MapPointState.MPS_COMPLETED, Stars = 2, AnimationShowed = true, NormalModeEnded = normalMode };
+            }
+            user.Stars = 2 * last;
+        }
+
+        private static string Play(GameRun run, params string[] commands)
+        {
+            string[] all = new string[ToMap.Length + commands.Length];
+            ToMap.CopyTo(all, 0);
+            commands.CopyTo(all, ToMap.Length);
+            return run.Play(all);
+        }
+
+        [Fact]
+        public void PlayOpensTheMapOfTheSavedProgressAndItsHomeButtonLeadsBack()
+        {
+            using (GameRun run = UserWithSave(u =>
+            {
+                WonUpTo(u, 8);
+                u.MapGatesProgress[0] = 2;
+                u.UpgradesProgress["Bridge"] = 1;
+            }))
+            {
+                string output = Play(run, "screen", "click MapButtonHome", "wait 4", "screen main_menu");
+                Assert.Contains("  8\n    Back sprite StateSprites2 at (1227, 340)\n    Stars sprite StarsSprites2 at (1227, 340)\n", output);
+                Assert.Contains("  9\n    Back sprite StateSprites1 at (723, 340)\n  10\n    Back sprite StateSprites0 at (219, 340)\n", output);
+                Assert.Contains("gate_0\n    Back sprite StateSprites1 at (1731, 340)\n", output);
+                Assert.Contains("BoatUpgrade\n  Boat sprite Boat", output);
+                Assert.Contains("Zones1\n  Cloud sprite Cloud", output);
+                Assert.Contains("ArtifactsBubblePrefab(Clone)\n  Back sprite StateSprites0", output);
+                Assert.Contains("map_main_menu\n    MapButtonHome [button]", output);
+                Assert.Contains("ButtonPlay [button]", output.Substring(output.LastIndexOf("> screen main_menu")));
+                Assert.DoesNotContain("Exception", output);
+            }
+        }
+
+        [Fact]
+        public void DraggingScrollsTheMapUntilItsEdge()
+        {
+            using (GameRun run = UserWithSave(u => { }))
+            {
+                string output = Play(run, "mouse move 600 384", "mouse down 600 384", "mouse move 500 384", "mouse up 500 384", "wait 3", "screen PointsBaseTransform/1",
+                    "mouse down 100 384", "mouse move 1000 384", "mouse up 1000 384", "wait 5", "screen PointsBaseTransform/1");
+                Assert.Contains("Back sprite StateSprites1 at (-5, 151)", output);
+                Assert.Contains("Back sprite StateSprites1 at (882, 151)", output);
+            }
+        }
+
+        [Theory]
+        [InlineData(12, "[button]\n      Label \"Open the gate\"", "StateSprites1")]
+        [InlineData(9, "[button, off]\n      Label \"Locked\"", "StateSprites0")]
+        public void AGateOpensWithTheStarsItNeedsAndLetsItsPointOpen(int stars, string button, string gateAfterClick)
+        {
+            using (GameRun run = UserWithSave(u =>
+            {
+                WonUpTo(u, 6);
+                u.Stars = stars;
+                u.MapGatesProgress[0] = 1;
+                u.UpgradesProgress["Bridge"] = 1;
+            }))
+            {
+                string output = Play(run, "hover gate_0", "wait 1", "screen gates_pop-up", "click ButtonOpenGate", "wait 4", "screen GATES", "screen PointsBaseTransform/7");
+                Assert.Contains("StarsNeededText \"10 stars needed\"\n    ButtonOpenGate " + button, output);
+                Assert.Contains("gate_0\n    Back sprite " + gateAfterClick, output);
+                Assert.Contains("7\n  Back sprite " + (stars >= 10 ? "StateSprites1" : "StateSprites0"), output);
+            }
+        }
+
+        [Theory]
+        [InlineData(-1, "StateSprites0")]
+        [InlineData(1, "StateSprites1")]
+        public void AnObstaclePointStaysBlockedUntilItsUpgradeIsUnlocked(int bridge, string look)
+        {
+            using (GameRun run = UserWithSave(u =>
+            {
+                WonUpTo(u, 4);
+                u.UpgradesProgress["Bridge"] = bridge;
+            }))
+            {
+                string output = Play(run, "screen PointsBaseTransform/5");
+                Assert.Contains("5\n  Back sprite " + look, output);
+            }
+        }
+
+        [Fact]
+        public void APointOpensItsPlayWindowAndPlayStartsTheLevel()
+        {
+            using (GameRun run = UserWithSave(u => { }))
+            {
+                string output = Play(run, "click PointsBaseTransform/1", "wait 1", "screen play_window", "click PlayWindowPlayButton", "wait 3", "screen match_3_main_menu");
+                Assert.Contains("ValueText_3 \"64\"", output);
+                Assert.Contains("LevelText \"Level 1\"", output);
+                Assert.Contains("Score \"650 pts\"", output);
+                Assert.Contains("NameText \"Alice\"\n    PlaceText \"11\"", output);
+                Assert.Contains("match_3_main_menu\n", output);
+            }
+        }
+
+        [Theory]
+        [InlineData(true, "StateSprites2")]
+        [InlineData(false, "RelaxedPointNormal")]
+        public void AfterAWinTheMapShowsItsStarsAndTheNextPointOpen(bool normalMode, string look)
+        {
+            using (GameRun run = UserWithSave(u => WonUpTo(u, 1, normalMode)))
+            {
+                string output = Play(run, "screen PointsBaseTransform");
+                Assert.Contains("  1\n    Back sprite " + look + " at (219, 151)\n    Stars sprite StarsSprites2 at (219, 151)\n  2\n    Back sprite StateSprites1", output);
+            }
+        }
+
+        [Fact]
+        public void ACavePointOpensTheSpecialPlayWindow()
+        {
+            using (GameRun run = UserWithSave(u =>
+            {
+                WonUpTo(u, 5);
+                u.UpgradesProgress["Bridge"] = 1;
+            }))
+            {
+                string output = Play(run, "click PointsBaseTransform/6", "wait 1", "screen special_play_window");
+                Assert.Contains("LevelText \"Level 6\"", output);
+                Assert.Contains("PlayWindowPlayButton [button]", output);
+            }
+        }
+
+        [Fact]
+        public void MapUpgradesUnlockInTurn()
+        {
+            using (GameRun run = UserWithSave(u =>
+            {
+                u.UpgradesProgress["Windmill"] = 0;
+                u.UpgradesProgress["Ship"] = 0;
+            }))
+            {
+                string output = run.Play("wait 5", "click ButtonPlay", "wait 4", "screen UpgradesBaseTransform", "wait 3", "screen UpgradesBaseTransform");
+                int second = output.LastIndexOf("> screen UpgradesBaseTransform");
+                Assert.Contains("Windmill\n    WindmillUpgrade sprite WindmillUpgrade", output.Substring(0, second));
+                Assert.Contains("Ship\n    Ship_D sprite", output.Substring(0, second));
+                Assert.Contains("Ship\n    BoatUpgrade sprite BoatUpgrade", output.Substring(second));
+                UserData user = EditUser(run, u => { });
+                Assert.Equal(1, user.UpgradesProgress["Windmill"]);
+                Assert.Equal(1, user.UpgradesProgress["Ship"]);
+            }
+        }
+    }
+}
