@@ -65,7 +65,7 @@ namespace Game.Tests
                 u.UpgradesProgress["Bridge"] = 1;
             }))
             {
-                string output = Play(run, "screen", "click MapButtonHome", "wait 4", "screen main_menu");
+                string output = Play(run, "screen", "click ArtifactsBubblePrefab(Clone)", "wait 1", "screen artefacts_window", "click MapButtonHome", "wait 4", "screen main_menu");
                 Assert.Contains("  8\n    Back sprite StateSprites2 at (1227, 340)\n    Stars sprite StarsSprites2 at (1227, 340)\n", output);
                 Assert.Contains("  9\n    Back sprite StateSprites1 at (723, 340)\n  10\n    Back sprite StateSprites0 at (219, 340)\n", output);
                 Assert.Contains("gate_0\n    Back sprite StateSprites1 at (1731, 340)\n", output);
@@ -73,6 +73,7 @@ namespace Game.Tests
                 Assert.Contains("Zones1\n  Cloud sprite Cloud", output);
                 Assert.Contains("ArtifactsBubblePrefab(Clone)\n  Back sprite StateSprites0", output);
                 Assert.Contains("map_main_menu\n    MapButtonHome [button]", output);
+                Assert.Contains("artefacts_window\n", output);
                 Assert.Contains("ButtonPlay [button]", output.Substring(output.LastIndexOf("> screen main_menu")));
                 Assert.DoesNotContain("Exception", output);
             }
@@ -91,22 +92,26 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(12, "[button]\n      Label \"Open the gate\"", "StateSprites1")]
-        [InlineData(9, "[button, off]\n      Label \"Locked\"", "StateSprites0")]
-        public void AGateOpensWithTheStarsItNeedsAndLetsItsPointOpen(int stars, string button, string gateAfterClick)
+        [InlineData(18, 2, "[button]\n      Label \"Open the gate\"", "StateSprites1")]
+        [InlineData(15, 2, "[button, off]\n      Label \"Locked\"", "StateSprites0")]
+        [InlineData(18, 1, "[button, off]\n      Label \"Locked\"", "StateSprites0")]
+        public void AGateOpensWithTheStarsAndBadgesItNeedsAndLetsItsPointOpen(int stars, int badges, string button, string look)
         {
             using (GameRun run = UserWithSave(u =>
             {
-                WonUpTo(u, 6);
+                WonUpTo(u, 9);
                 u.Stars = stars;
-                u.MapGatesProgress[0] = 1;
+                u.Badges = badges;
+                u.MapGatesProgress[0] = 2;
+                u.MapGatesProgress[1] = 1;
                 u.UpgradesProgress["Bridge"] = 1;
             }))
             {
-                string output = Play(run, "hover gate_0", "wait 1", "screen gates_pop-up", "click ButtonOpenGate", "wait 4", "screen GATES", "screen PointsBaseTransform/7");
-                Assert.Contains("StarsNeededText \"10 stars needed\"\n    ButtonOpenGate " + button, output);
-                Assert.Contains("gate_0\n    Back sprite " + gateAfterClick, output);
-                Assert.Contains("7\n  Back sprite " + (stars >= 10 ? "StateSprites1" : "StateSprites0"), output);
+                string output = Play(run, "hover gate_1", "wait 1", "screen gates_pop-up", "click ButtonOpenGate", "wait 4", "screen gate_1", "screen PointsBaseTransform/10");
+                Assert.Contains("StarsNeededText \"16 stars needed\"", output);
+                Assert.Contains("BadgesNeededText \"2 badges needed\"\n    ButtonOpenGate " + button, output);
+                Assert.Contains("gate_1\n  Back sprite " + look, output);
+                Assert.Contains("10\n  Back sprite " + look, output);
             }
         }
 
@@ -137,6 +142,23 @@ namespace Game.Tests
                 Assert.Contains("Score \"650 pts\"", output);
                 Assert.Contains("NameText \"Alice\"\n    PlaceText \"11\"", output);
                 Assert.Contains("match_3_main_menu\n", output);
+            }
+        }
+
+        [Fact]
+        public void PlayingAnotherLevelThanTheSavedOneAsksToAbandonItAndSpendsALife()
+        {
+            using (GameRun run = UserWithSave(u =>
+            {
+                WonUpTo(u, 1);
+                u.SavedLevel = 2;
+            }))
+            {
+                string output = Play(run, "click PointsBaseTransform/1", "wait 1", "click PlayWindowPlayButton", "wait 1", "screen confirm_window", "click ButtonYes", "wait 3", "screen match_3_main_menu");
+                Assert.Contains("match_3_main_menu\n", output);
+                UserData user = EditUser(run, u => { });
+                Assert.Equal(Consts.MAX_LIVES_COUNT - 1, user.Lives);
+                Assert.Equal(-1, user.SavedLevel);
             }
         }
 
