@@ -8,8 +8,8 @@ namespace UnityEngine
 {
     internal static class Placeholders
     {
-        /// <summary>How many items an unset list or array field of Unity objects gets; one of other values is left empty, as a prefab's list is never null.</summary>
-        internal const int ListLength = 30;
+        /// <summary>How many items an unset list or array field of Unity objects gets (the highest index a caller reads is 41); one of other values is left empty, as a prefab's list is never null.</summary>
+        internal const int ListLength = 42;
 
         private static readonly Stack<Type> Filling = new Stack<Type>();
 
@@ -61,8 +61,9 @@ namespace UnityEngine
                     return current == null ? Array.CreateInstance(item, 0) : null;
                 if (current is Array a && a.Length > 0)
                     return null;
-                Array array = Array.CreateInstance(item, ListLength);
-                for (int i = 0; i < ListLength; i++)
+                int length = Length(owner, item, name);
+                Array array = Array.CreateInstance(item, length);
+                for (int i = 0; i < length; i++)
                     array.SetValue(MakeOne(owner, item, name + i), i);
                 return array;
             }
@@ -74,13 +75,25 @@ namespace UnityEngine
                 if (current is IList l && l.Count > 0)
                     return null;
                 IList list = (IList)Activator.CreateInstance(type);
-                for (int i = 0; i < ListLength; i++)
+                int length = Length(owner, item, name);
+                for (int i = 0; i < length; i++)
                     list.Add(MakeOne(owner, item, name + i));
                 return list;
             }
             if (current is Object o && o)
                 return null;
             return CanMake(type) ? MakeOne(owner, type, name) : null;
+        }
+
+        /// <summary>A list of objects whose first item is an existing child (NAME0) holds the existing children NAME0, NAME1... and no more.</summary>
+        private static int Length(GameObject owner, Type item, string name)
+        {
+            if (Resources.IsAssetType(item) || owner.transform.FindExisting(name + "0") == null)
+                return ListLength;
+            int length = 1;
+            while (owner.transform.FindExisting(name + length) != null)
+                length++;
+            return length;
         }
 
         private static bool CanMake(Type type)

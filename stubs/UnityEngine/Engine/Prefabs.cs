@@ -12,7 +12,8 @@ namespace UnityEngine
         /// One entry a line: "path: Component" puts the component on the child at that path ("." is
         /// the root), "path: Component.member = value" also sets its field or property: a text ("\n"
         /// a line break), a number, true/false, an enum member, a vector as numbers split by spaces,
-        /// an asset by its Resources path.
+        /// an asset by its Resources path. "path: GameObject.active = false" makes that object start
+        /// inactive.
         /// </summary>
         internal static GameObject Load(string name, string[] lines)
         {
@@ -34,6 +35,11 @@ namespace UnityEngine
                 }
                 string[] parts = entry.Trim().Split('.');
                 Transform t = path == "." ? root.transform : root.transform.Find(path);
+                if (parts[0] == "GameObject" && parts.Length > 1 && parts[1] == "active")
+                {
+                    t.gameObject.SetActive(bool.Parse(value));
+                    continue;
+                }
                 Component c = t.gameObject.GetComponent(TypeNamed(parts[0]));
                 if (parts.Length > 1)
                     Set(c, parts[1], value);

@@ -46,6 +46,9 @@ namespace UnityEngine
             CanvasGroup g = go._components.OfType<CanvasGroup>().FirstOrDefault();
             if (g != null && g.enabled && g.alpha <= 0.01f)
                 return true;
+            Vector3 s = go.transform.localScale;
+            if (Mathf.Abs(s.x) <= 0.01f || Mathf.Abs(s.y) <= 0.01f)
+                return true;
             if (go.transform is RectTransform)
             {
                 Vector3 p = go.transform.position - go.transform.root.position;
