@@ -101,8 +101,8 @@ public static class GameStart
 
 	/// <summary>
 	/// What the map scene file holds beside the map script: the world objects (out of the camera),
-	/// a level point at each map item, the upgrades' art by their items, the boat and the clouds of
-	/// the zones still closed.
+	/// a level point at each map item, the upgrades' art by their items, the slot machine's bubble
+	/// prefab, the boat and the clouds of the zones still closed.
 	/// </summary>
 	private static void MakeMapScene(MapScript map)
 	{
@@ -124,6 +124,7 @@ public static class GameStart
 				Art(upgradeObject.Find(element.Name)).position = new Vector3(element.X, element.Y, element.Layer);
 			}
 		}
+		map.SlotMachineBubblePrefab = Resources.Load<GameObject>("prefabs/Map/SlotMachineBubble");
 		Art(map.UpgradesBaseTransform.Find("Windmill/WindmillUpgrade/Blades"));
 		Art(map.UpgradesBaseTransform.Find("Windmill/WindmillUpgrade/Base")).parent.gameObject.AddComponent<WindmillUpgrade>();
 		foreach (Transform boat in new[] { map.BoatUpgrade.transform, map.UpgradesBaseTransform.Find("Ship/BoatUpgrade") })
