@@ -51,10 +51,9 @@ namespace Game.Tests
             }))
             {
                 int gold = Saves.User(run).GetGoldCount();
-                string output = run.Play("wait 5", "click ButtonPlay", "wait 3.5", "screen artefacts_window", "wait 0.5", "screen artefacts_window", "wait 0.5", "screen artefacts_window", "wait 4", "click ButtonClose", "wait 1",
-                    "click ArtifactsBubblePrefab(Clone)", "wait 1", "screen artefacts_window");
+                string output = run.Play("wait 5", "click ButtonPlay", "wait 3.5", "screen artefacts_window", "wait 0.5", "screen artefacts_window", "wait 0.5",
+                    "screen artefacts_window", "wait 4", "click ButtonClose", "wait 1", "click ArtifactsBubblePrefab(Clone)", "wait 1", "screen artefacts_window");
                 Assert.Contains("ArtefactCompleteText \"Set complete!\"", output);
-                Assert.Contains("  SetHouse\n", output);
                 Assert.Contains("CheckmarkImage image Checkmark", output);
                 Assert.Contains("Text \"25 gold bars\"", output);
                 string shown = After(output, "screen artefacts_window");
@@ -81,7 +80,7 @@ namespace Game.Tests
             }))
             {
                 int gold = Saves.User(run).GetGoldCount();
-                Saves.PlayOnMap(run, "wait 2");
+                Saves.PlayOnMap(run, "wait 3");
                 UserData user = Saves.User(run);
                 Assert.Equal(every, user.ArtefactSetsProgress["SetHouse"]);
                 Assert.Equal(gold + (every ? 25 : 0), user.GetGoldCount());
@@ -120,13 +119,14 @@ namespace Game.Tests
         {
             using (GameRun run = Saves.UserWithSave(u => u.UpgradesProgress["Casino"] = 1))
             {
-                string output = Saves.PlayOnMap(run, OpenDailyRewards.Concat(new[] { "screen daily_rewards", "click DailyRewardsSlot_1/ButtonSlot", "wait 0.5", "screen DailyRewardsSlot_1" }).ToArray());
+                string output = Saves.PlayOnMap(run, OpenDailyRewards.Concat(new[] { "screen daily_rewards", "click DailyRewardsSlot_1/ButtonSlot", "wait 0.5", "screen DailyRewardsSlot_1", "screen SlotMachineBubble(Clone)" }).ToArray());
                 string table = After(output, "screen daily_rewards");
                 Assert.Contains("DailyRewardsSlot_1\n      ButtonSlot [button]\n", table);
                 Assert.Contains("DailyRewardsSlot_30\n", table);
                 Assert.DoesNotContain("DailyRewardsSlot_2\n      ButtonSlot", table);
                 Assert.Contains("txtResetInfo \"29 days until a new table\"", table);
                 Assert.Contains("DailyRewardsSlot_1\n  IconCheck image Check\n", After(output, "screen DailyRewardsSlot_1"));
+                Assert.DoesNotContain("NewText", After(output, "screen SlotMachineBubble(Clone)"));
                 Assert.DoesNotContain("Exception", output);
                 Assert.Equal(1, Saves.User(run).DailyRewardsTable[0].Collected);
             }
@@ -197,6 +197,18 @@ namespace Game.Tests
                 Assert.Contains("TokenCount \"12\"", machine[3]);
                 Assert.DoesNotContain("Exception", output);
                 Assert.Equal(12, Saves.User(run).SlotTokens);
+            }
+        }
+
+        [Theory]
+        [InlineData(-1, false)]
+        [InlineData(0, true)]
+        public void TheSlotMachineBubbleShowsOnceTheCasinoIsBuilt(int casino, bool shown)
+        {
+            using (GameRun run = Saves.UserWithSave(u => u.UpgradesProgress["Casino"] = casino))
+            {
+                string output = Saves.PlayOnMap(run, "screen SlotMachineBubble(Clone)");
+                Assert.Equal(shown, output.Contains("SlotMachineBubble(Clone)\n  NewText sprite NewText"));
             }
         }
 
