@@ -111,17 +111,22 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Reads a file:// address at once; the texture is a blank of the file's name when it is an image.</summary>
+    /// <summary>Reads a file:// address at once; the texture is a blank of the file's name, or Unity's 8 x 8 stand-in image when nothing was read.</summary>
     public sealed class WWW : CustomYieldInstruction
     {
         public WWW(string url)
         {
             string path = url.StartsWith("file://") ? url.Substring(7) : url;
             if (System.IO.File.Exists(path))
+            {
                 text = System.IO.File.ReadAllText(path);
+                texture = new Texture2D { name = System.IO.Path.GetFileNameWithoutExtension(path) };
+            }
             else
+            {
                 error = "Couldn't open file " + path;
-            texture = new Texture2D { name = System.IO.Path.GetFileNameWithoutExtension(path) };
+                texture = new Texture2D(8, 8);
+            }
         }
 
         public string text { get; private set; } = string.Empty;
