@@ -37,6 +37,7 @@ namespace Game.Tests
         public void ALevelsSessionDataGoesToTheStatisticsServerSetInTheSettings()
         {
             GameManager manager = InProcess.Manager();
+            manager.Player.CurrentLevelNumber = 1;
             X_UniTMX.Map level = null;
             MapLoader loader = new GameObject("Map").AddComponent<MapLoader>();
             loader.LoadMap("level_1", m => level = m);
