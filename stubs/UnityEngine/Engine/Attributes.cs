@@ -1,4 +1,4 @@
-// Stand-in for Unity's script attributes (SerializeField, AddComponentMenu): markers only.
+// Stand-in for Unity's script attributes (SerializeField, AddComponentMenu, RequireComponent): markers; AddComponent honours RequireComponent.
 using System;
 
 namespace UnityEngine
@@ -19,5 +19,16 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class SelectionBase : Attribute
     {
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public readonly Type m_Type0;
+
+        public RequireComponent(Type requiredComponent)
+        {
+            m_Type0 = requiredComponent;
+        }
     }
 }

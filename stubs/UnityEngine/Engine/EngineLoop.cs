@@ -452,12 +452,21 @@ namespace UnityEngine
             return p == null ? go.name : PathOf(p.gameObject) + "/" + go.name;
         }
 
-        /// <summary>Stands for a button that a prefab wires to a public method: calls it on the active component that has it.</summary>
+        /// <summary>Stands for a button that a prefab wires to a method: calls the public method on the active component that
+        /// has it; "OBJECT/METHOD" calls it on a component of that object, private too, as a prefab's button may be wired.</summary>
         private static bool CallMethod(string method)
         {
+            int slash = method.LastIndexOf('/');
+            GameObject owner = slash > 0 ? FindNamed(method.Substring(0, slash)) : null;
+            if (slash > 0 && owner == null)
+                return false;
+            method = method.Substring(slash + 1);
             foreach (MonoBehaviour mb in LiveBehaviours().Reverse())
             {
-                System.Reflection.MethodInfo m = mb.GetType().GetMethod(method, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
+                if (owner != null && mb.gameObject != owner)
+                    continue;
+                System.Reflection.MethodInfo m = owner != null ? Messages.Find(mb.GetType(), method)
+                    : mb.GetType().GetMethod(method, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
                 if (m != null && m.GetParameters().Length == 0)
                 {
                     Messages.Invoke(mb, m, null);

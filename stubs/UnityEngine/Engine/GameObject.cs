@@ -111,6 +111,11 @@ namespace UnityEngine
                     ReplaceTransform((Transform)Activator.CreateInstance(type, true));
                 return _transform;
             }
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (GetComponent(required.m_Type0) == null)
+                    CreateComponent(required.m_Type0);
+            }
             Component.Constructing = this;
             Component c;
             try

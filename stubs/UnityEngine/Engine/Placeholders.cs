@@ -33,6 +33,9 @@ namespace UnityEngine
         internal static void Fill(Component component)
         {
             Type type = component.GetType();
+            // A placeholder's renderer draws the prefab's own art: a blank sprite named after the prefab.
+            if (component is SpriteRenderer renderer && renderer.sprite == null)
+                renderer.sprite = (Sprite)Resources.Blank(typeof(Sprite), component.gameObject.name.Replace("(Clone)", string.Empty));
             if (type.Assembly == typeof(Object).Assembly || Filling.Contains(type))
                 return;
             Filling.Push(type);
