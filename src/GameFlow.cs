@@ -294,7 +294,8 @@ public class GameFlow
 				_menu.SetMenuActive(false);
 			}
 		}
-		form.Show();
+		// By message, as a form's own Show may hide the base one rather than override it.
+		form.SendMessage("Show");
 	}
 
 	/// <summary>
