@@ -1,0 +1,192 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Match-three levels played from the program's start, reached through the level list (the
+    /// map's select-level button, shown with cheats on); chips are swapped with mouse clicks on their
+    /// screen pixels, 62 pixels a cell from cell (0, 0) at (357, 570).
+    /// </summary>
+    public class MatchLevelTests
+    {
+        // The chips that levels 1, 4 and 8 start with.
+        private static readonly string[] Pieces =
+        {
+            "12345123", "34512345", "51234512", "23451234", "35123451", "11414123", "34512345", "31234512"
+        };
+
+        [Fact]
+        public void ASwapThatMatchesClearsTheLineAndTheCascadeAndOneThatDoesNotGoesBack()
+        {
+            using (var run = new GameRun())
+            {
+                List<string> screens = Screens(run.Play(Level(1).Concat(new[] { "click tutor/ButtonOk", "wait 1", "screen" })
+                    .Concat(Swap(4, 2, 5, 2)).Concat(new[] { "wait 1", "screen" })
+                    .Concat(Swap(2, 5, 3, 5)).Concat(new[] { "wait 3", "screen" }).ToArray()));
+
+                Assert.Equal(Pieces, Board(screens[0]));
+                Assert.Contains("CounterText \"20\"", screens[0]);
+                Assert.Equal(Pieces, Board(screens[1]));
+                Assert.Contains("CounterText \"20\"", screens[1]);
+
+                // The 1s of row 5 go, the 3s of column 0 fall into a line and go too; new chips fill
+                // the tops of columns 0 to 2.
+                string[] after = Board(screens[2]);
+                Assert.Equal("3514", after[5].Substring(0, 4));
+                Assert.Equal(Pieces[0].Substring(3), after[0].Substring(3));
+                Assert.Contains("CounterText \"19\"", screens[2]);
+                Assert.Contains("PointsText \"30\"", screens[2]);
+                Assert.Contains("Glows0 image star", screens[2]);
+                Assert.Contains("FoodCount \"1\"", screens[2]);
+                Assert.Contains("StoneCount \"1\"", screens[2]);
+                Assert.DoesNotContain("dirt_0", screens[2]);
+                Assert.Equal(5, Regex.Matches(screens[2], "Icon image Chip_").Count);
+            }
+        }
+
+        [Fact]
+        public void ClearingTheGoalTilesLeadsThroughTheFinishWindowToTheStatisticsAndBackToTheMap()
+        {
+            using (var run = new GameRun())
+            {
+                string output = run.Play(Level(4).Concat(Swap(2, 5, 3, 5)).Concat(new[]
+                {
+                    "wait 6", "screen FinishLevelAnim", "click tutor/ButtonOk", "wait 1", "click FinishButton", "wait 2",
+                    "screen finishlevel_window", "click FinishLevelButton", "wait 5", "screen statistic_window",
+                    "click statistic_window/ButtonYes", "wait 5", "screen"
+                }).ToArray());
+                List<string> screens = Screens(output);
+
+                Assert.Contains("FinishButton [button]", screens[0]);
+                Assert.Contains("FinishLevelButton [button]", screens[1]);
+                Assert.Contains("GroundTilesCounterText \"0/2\"", screens[1]);
+                Assert.Contains("Level finished!!!!!", output);
+                Assert.Equal(3, Regex.Matches(screens[2], "Stars\\d image star").Count);
+                Assert.Contains("FoodCounter \"1\"", screens[2]);
+                Assert.Contains("ButtonYes [button]", screens[2]);
+                Assert.DoesNotContain("match_3_main_menu", screens[3]);
+            }
+        }
+
+        [Fact]
+        public void OutOfMovesTheResurrectWindowRetriesTheLevelOrLeavesIt()
+        {
+            using (var run = new GameRun())
+            {
+                string output = run.Play(Level(8).Concat(Swap(2, 5, 3, 5)).Concat(new[]
+                {
+                    "wait 4", "screen resurrect_window", "click RetryButton", "wait 5", "screen match_3_main_menu"
+                }).Concat(Swap(2, 5, 3, 5)).Concat(new[] { "wait 4", "click ExitButton", "wait 5", "screen" }).ToArray());
+                List<string> screens = Screens(output);
+
+                Assert.Contains("You are out of moves!!!!!", output);
+                Assert.Contains("RetryButton [button]", screens[0]);
+                Assert.Contains("ExitButton [button]", screens[0]);
+                Assert.Contains("Text \"Level 8\"", screens[1]);
+                Assert.Contains("CounterText \"1\"", screens[1]);
+                Assert.DoesNotContain("match_3_main_menu", screens[2]);
+            }
+        }
+
+        [Fact]
+        public void ABoardWithoutMovesIsReshuffled()
+        {
+            using (var run = new GameRun())
+            {
+                List<string> screens = Screens(run.Play(Level(10).Concat(new[] { "screen Map", "wait 5", "screen Map" }).ToArray()));
+
+                Assert.Equal("12345123", Board(screens[0])[0]);
+                Assert.NotEqual(Board(screens[0]), Board(screens[1]));
+            }
+        }
+
+        [Fact]
+        public void QuickRestartReloadsTheLevel()
+        {
+            using (var run = new GameRun())
+            {
+                string output = run.Play(Level(4).Concat(Swap(2, 5, 3, 5)).Concat(new[]
+                {
+                    "wait 2", "click ButtonMenu", "wait 1", "click options_window/ButtonRestartOnClick", "wait 1",
+                    "click confirm_window/ButtonYes", "wait 4", "screen Map", "screen MovesCounter"
+                }).ToArray());
+                List<string> screens = Screens(output);
+
+                Assert.Contains("RESTARTING....", output);
+                Assert.Equal(Pieces, Board(screens[0]));
+                Assert.Contains("CounterText \"15\"", screens[1]);
+            }
+        }
+
+        [Fact]
+        public void ALevelLeftInTheMiddleIsResumedAfterARestart()
+        {
+            using (var run = new GameRun())
+            {
+                List<string> left = Screens(run.Play(Level(1).Concat(new[] { "click tutor/ButtonOk", "wait 1" })
+                    .Concat(Swap(2, 5, 3, 5)).Concat(new[]
+                    {
+                        "wait 3", "screen", "click ButtonMenu", "wait 1", "click options_window/ButtonQuitOnClick", "wait 1",
+                        "click confirm_window/ButtonYes", "wait 5"
+                    }).ToArray()));
+                List<string> resumed = Screens(run.Play("wait 5", "click ButtonPlay", "wait 5", "click ButtonSelectLevelOnClick",
+                    "wait 3", "click LevelBtn_1", "wait 5", "screen"));
+
+                Assert.Equal(Board(left[0]), Board(resumed[0]));
+                Assert.Contains("CounterText \"19\"", resumed[0]);
+                Assert.Contains("PointsText \"30\"", resumed[0]);
+            }
+        }
+
+        /// <summary>
+        /// A new player, the map, the level list and the level's button.
+        /// </summary>
+        private static IEnumerable<string> Level(int level)
+        {
+            return new[]
+            {
+                "wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 2", "click ButtonPlay", "wait 5",
+                "click ButtonSelectLevelOnClick", "wait 3", "click LevelBtn_" + level, level == 1 ? "wait 7" : "wait 5"
+            };
+        }
+
+        private static IEnumerable<string> Swap(int x1, int y1, int x2, int y2)
+        {
+            string first = (357 + 62 * x1) + " " + (570 - 62 * y1);
+            string second = (357 + 62 * x2) + " " + (570 - 62 * y2);
+            return new[] { "mouse down " + first, "mouse up " + first, "mouse down " + second, "mouse up " + second };
+        }
+
+        private static List<string> Screens(string output)
+        {
+            return output.Split("> screen").Skip(1).ToList();
+        }
+
+        /// <summary>
+        /// The chip types of the board's rows, "." for a cell without a chip.
+        /// </summary>
+        private static string[] Board(string screen)
+        {
+            var chips = new SortedDictionary<(int, int), char>();
+            (int, int) cell = (-1, -1);
+            foreach (string line in screen.Split('\n'))
+            {
+                Match c = Regex.Match(line, @"^\s+Cell_(\d+)_(\d+)");
+                if (c.Success)
+                {
+                    cell = (int.Parse(c.Groups[2].Value), int.Parse(c.Groups[1].Value));
+                    chips[cell] = '.';
+                }
+                Match chip = Regex.Match(line, @"sprite Chip_(\d)");
+                if (chip.Success && cell.Item1 >= 0)
+                {
+                    chips[cell] = chip.Groups[1].Value[0];
+                }
+            }
+            return chips.GroupBy(p => p.Key.Item1).Select(row => new string(row.Select(p => p.Value).ToArray())).ToArray();
+        }
+    }
+}

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The board's rules in-process: a MatchBoard built from a small map whose rows give the chip
+    /// types, driven frame by frame.
+    /// </summary>
+    public class MatchRulesTests
+    {
+        [Theory]
+        [InlineData(new[] { "1121", "2343" }, 2, 0, 3, 0, true)]        // three in a row
+        [InlineData(new[] { "12", "21", "13", "24" }, 0, 1, 1, 1, true)] // three in a column
+        [InlineData(new[] { "1123", "2345" }, 2, 0, 3, 0, false)]       // two side by side
+        [InlineData(new[] { "113", "425", "231" }, 1, 0, 1, 1, false)]  // three on a diagonal
+        public void ASwapUsesAMoveOnlyWhenItMakesALineOfThree(string[] rows, int x1, int y1, int x2, int y2, bool match)
+        {
+            TestBoard t = new TestBoard(rows, 10);
+            Assert.True(t.Board.SwapCell(t.Board.GetCell(x1, y1), t.Board.GetCell(x2, y2)));
+            t.Run(2f);
+            Assert.Equal(match ? 9 : 10, t.Board.MatchBoardData.MoveCount);
+            Assert.Equal(match ? 1 : 0, t.Board.MatchBoardData.Match3);
+        }
+
+        [Fact]
+        public void ChipsThatFallIntoALineAreClearedToo()
+        {
+            // Clearing the 1s of the middle row lets the 2 above the first one fall onto two 2s.
+            TestBoard t = new TestBoard(new[] { "3452", "2534", "1141", "2353", "2425" }, 10);
+            t.Board.SwapCell(t.Board.GetCell(2, 2), t.Board.GetCell(3, 2));
+            t.Run(3f);
+            Assert.Equal(2, t.Board.MatchBoardData.Match3);
+        }
+
+        [Theory]
+        [InlineData(1, true)]
+        [InlineData(2, false)]
+        public void TheLevelFailsWhenTheLastMoveIsUsed(int moves, bool outOfMoves)
+        {
+            TestBoard t = new TestBoard(new[] { "1121", "2343", "3454" }, moves);
+            t.Board.SwapCell(t.Board.GetCell(2, 0), t.Board.GetCell(3, 0));
+            t.Run(3f);
+            Assert.Equal(outOfMoves, t.Values.Contains(BoardValueType.BVT_OutOfMoves));
+        }
+
+        [Fact]
+        public void NoSwapIsMadeWithoutMovesLeft()
+        {
+            TestBoard t = new TestBoard(new[] { "1121", "2343", "3454" }, 0);
+            Assert.False(t.Board.SwapCell(t.Board.GetCell(2, 0), t.Board.GetCell(3, 0)));
+        }
+
+        /// <summary>
+        /// The game's manager and a camera once per run (saves under a temporary HOME), then a
+        /// board per test with a strategy that records the values the board sets.
+        /// </summary>
+        private sealed class TestBoard : IBoardStrategy
+        {
+            private static bool _started;
+
+            public readonly MatchBoard Board;
+            public readonly List<BoardValueType> Values = new List<BoardValueType>();
+
+            public TestBoard(string[] rows, int moves)
+            {
+                if (!_started)
+                {
+                    string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+                    Directory.CreateDirectory(Path.Combine(home, "Documents"));
+                    Environment.SetEnvironmentVariable("HOME", home);
+                    new GameObject("GameManager").AddComponent<GameManager>();
+                    GameObject camera = new GameObject("Main Camera");
+                    camera.tag = "MainCamera";
+                    camera.AddComponent<Camera>();
+                    _started = true;
+                }
+                Board = new MatchBoard();
+                X_UniTMX.Map map = new X_UniTMX.Map("test", Tmx(rows, moves), string.Empty, new GameObject("Board"), null, new Material(), 0, true, null);
+                Board.AddBoardStrategy(new StatisticStrategy());
+                Board.AddBoardStrategy(this);
+                Board.Init(map, null, LevelType.Normal);
+                Board.BoardState = GameBoardState.GBS_Normal;
+            }
+
+            public void Run(float seconds)
+            {
+                for (float time = 0f; time < seconds; time += 1f / 30f)
+                {
+                    Board.Update(1f / 30f);
+                    EngineLoop.Frame();
+                }
+            }
+
+            private static string Tmx(string[] rows, int moves)
+            {
+                int width = rows[0].Length;
+                string pieces = string.Join(",", rows.SelectMany(r => r.Select(c => (c - '0' + 1).ToString())));
+                // The last cell holds the level's one goal tile, so no test board starts with its goal met.
+                string cells = string.Join(",", Enumerable.Repeat("1", width * rows.Length - 1)) + ",7";
+                string chips = string.Concat(Enumerable.Range(1, 5).Select(i =>
+                    "<tile id=\"" + i + "\"><properties><property name=\"chip_type\" value=\"" + i + "\"/></properties></tile>"));
+                return "<map width=\"" + width + "\" height=\"" + rows.Length + "\" tilewidth=\"62\" tileheight=\"62\">"
+                    + "<properties><property name=\"scores\" value=\"100\"/><property name=\"moveslimit\" value=\"" + moves + "\"/></properties>"
+                    + "<tileset firstgid=\"1\" name=\"cells\" tilewidth=\"62\" tileheight=\"62\"><tile id=\"0\"><properties><property name=\"cell_type\" value=\"empty\"/></properties></tile>" + chips
+                    + "<tile id=\"6\"><properties><property name=\"cell_type\" value=\"leveltile\"/></properties></tile></tileset>"
+                    + "<layer name=\"Main\"><data encoding=\"csv\">" + cells + "</data></layer>"
+                    + "<layer name=\"Game Pieces\"><data encoding=\"csv\">" + pieces + "</data></layer></map>";
+            }
+
+            public void OnInit(MatchBoard board)
+            {
+            }
+
+            public void OnUnInit()
+            {
+            }
+
+            public void OnMatch(MatchBoard board, RefreshType type, BoardPos lastCell, List<Cell> aDellCell)
+            {
+            }
+
+            public void Update(MatchBoard board, float dt)
+            {
+            }
+
+            public void OnLevelComplete(MatchBoard board)
+            {
+            }
+
+            public void OnSetValue(MatchBoard board, BoardValueType type, int id, float value, BoardPos boardPos)
+            {
+                Values.Add(type);
+            }
+        }
+    }
+}
