@@ -33,7 +33,11 @@ public static class PrefabScripts
 		score.StarsWidths = new List<float> { 60f, 60f, 60f };
 		score.LinesStarsWidths = new List<float> { 60f, 60f, 60f };
 		Star(score.Glows);
-		Script<SequenceDock>(MATCH3_MENU, "SequenceDock");
+		SequenceDock sequence = Script<SequenceDock>(MATCH3_MENU, "SequenceDock");
+		sequence.SequenceCompleteText.name = "CompleteText";
+		// The slot is a prefab of its own, whose back glows while its chip is matched.
+		sequence.SequenceSlotPrefab.transform.SetParent(null);
+		sequence.SequenceSlotPrefab.transform.Find("BackGlow").gameObject.AddComponent<Image>().sprite = Resources.Load<Sprite>("art/ui/slot_glow");
 		Script<ResourcesDock>(MATCH3_MENU, "ResourcesDock");
 		Script<PowerUpsDock>(MATCH3_MENU, "PowerUpsDock");
 		Script<FinishLevelAnim>(MATCH3_MENU, "FinishLevelAnim");

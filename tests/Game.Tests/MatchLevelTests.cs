@@ -15,7 +15,7 @@ namespace Game.Tests
         // The chips that levels 1, 4 and 8 start with.
         private static readonly string[] Pieces =
         {
-            "12345123", "34512345", "51234512", "23451234", "35123451", "11414123", "34512345", "31234512"
+            "25211513", "52353254", "53212545", "44511445", "35123451", "11414123", "34512345", "31234512"
         };
 
         [Fact]
@@ -35,7 +35,7 @@ namespace Game.Tests
                 // The 1s of row 5 go, the 3s of column 0 fall into a line and go too; new chips fill
                 // the tops of columns 0 to 2.
                 string[] after = Board(screens[2]);
-                Assert.Equal("3514", after[5].Substring(0, 4));
+                Assert.Equal("5514", after[5].Substring(0, 4));
                 Assert.Equal(Pieces[0].Substring(3), after[0].Substring(3));
                 Assert.Contains("CounterText \"19\"", screens[2]);
                 Assert.Contains("PointsText \"30\"", screens[2]);
@@ -44,6 +44,31 @@ namespace Game.Tests
                 Assert.Contains("StoneCount \"1\"", screens[2]);
                 Assert.DoesNotContain("dirt_0", screens[2]);
                 Assert.Equal(5, Regex.Matches(screens[2], "Icon image Chip_").Count);
+            }
+        }
+
+        [Fact]
+        public void MatchingTheNextChipOfTheSequenceLightsItsSlot()
+        {
+            // Level 1 holds a swap that lines up each chip type; the sequence is dealt at random, so a
+            // first run reads which type comes first.
+            var swaps = new Dictionary<string, int[]>
+            {
+                { "1", new[] { 3, 0, 3, 1 } }, { "2", new[] { 1, 0, 1, 1 } }, { "3", new[] { 0, 4, 0, 5 } },
+                { "4", new[] { 5, 2, 6, 2 } }, { "5", new[] { 0, 0, 1, 0 } }
+            };
+            string[] start = Level(1).Concat(new[] { "click tutor/ButtonOk", "wait 1" }).ToArray();
+            string first;
+            using (var run = new GameRun())
+            {
+                first = Regex.Match(run.Play(start.Concat(new[] { "screen SequenceDock" }).ToArray()), "Icon image Chip_(\\d)").Groups[1].Value;
+            }
+            int[] s = swaps[first];
+            using (var run = new GameRun())
+            {
+                string dock = Screens(run.Play(start.Concat(Swap(s[0], s[1], s[2], s[3])).Concat(new[] { "wait 3", "screen SequenceDock" }).ToArray()))[0];
+                Assert.Matches("\\n    0\\n      BackGlow image slot_glow\\n      Icon image Chip_" + first, dock);
+                Assert.Single(Regex.Matches(dock, "BackGlow"));
             }
         }
 
