@@ -352,6 +352,12 @@ namespace UnityEngine
                     if (field == null || !Pointers.Type(field, typed.Length > 1 ? typed[1] : string.Empty))
                         Console.WriteLine("type: no input field " + typed[0]);
                     break;
+                case "drag":
+                    string[] dragged = arg.Split(' ');
+                    GameObject bar = FindNamed(dragged[0]);
+                    if (bar == null || dragged.Length < 2 || !Pointers.Drag(bar, float.Parse(dragged[1], CultureInfo.InvariantCulture)))
+                        Console.WriteLine("drag: no scrollbar or slider " + dragged[0]);
+                    break;
                 case "mouse":
                     Mouse(arg.Split(' '));
                     break;
@@ -412,7 +418,11 @@ namespace UnityEngine
             if (verb == "click")
             {
                 Pointers.Over = target;
+                // The button is held while OnMouseDown runs, as in the frame it goes down.
+                bool held = Input.Held[0];
+                Input.Held[0] = true;
                 Messages.Send(target, "OnMouseDown", null);
+                Input.Held[0] = held;
                 Messages.Send(target, "OnMouseUp", null);
                 Messages.Send(target, "OnMouseUpAsButton", null);
                 Pointers.Click(target);
@@ -439,7 +449,7 @@ namespace UnityEngine
             {
                 foreach (GameObject go in GameObject.Descendants(root))
                 {
-                    if (go.activeInHierarchy && (go.name == name || PathOf(go).EndsWith("/" + name)))
+                    if (go.activeInHierarchy && (go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name)))
                         found = go;
                 }
             }

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     internal static class Placeholders
     {
-        /// <summary>How many items an unset list or array field of a placeholder gets.</summary>
+        /// <summary>How many items an unset list or array field of Unity objects gets; one of other values is left empty, as a prefab's list is never null.</summary>
         internal const int ListLength = 30;
 
         private static readonly Stack<Type> Filling = new Stack<Type>();
@@ -60,7 +60,9 @@ namespace UnityEngine
             if (type.IsArray)
             {
                 Type item = type.GetElementType();
-                if (!CanMake(item) || (current is Array a && a.Length > 0))
+                if (!CanMake(item))
+                    return current == null ? Array.CreateInstance(item, 0) : null;
+                if (current is Array a && a.Length > 0)
                     return null;
                 Array array = Array.CreateInstance(item, ListLength);
                 for (int i = 0; i < ListLength; i++)
@@ -70,7 +72,9 @@ namespace UnityEngine
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
                 Type item = type.GetGenericArguments()[0];
-                if (!CanMake(item) || (current is IList l && l.Count > 0))
+                if (!CanMake(item))
+                    return current == null ? Activator.CreateInstance(type) : null;
+                if (current is IList l && l.Count > 0)
                     return null;
                 IList list = (IList)Activator.CreateInstance(type);
                 for (int i = 0; i < ListLength; i++)
@@ -95,10 +99,11 @@ namespace UnityEngine
         {
             if (Resources.IsAssetType(type))
                 return Resources.Blank(type, name);
-            GameObject child = MakeChild(owner, name);
+            Transform existing = owner.transform.FindExisting(name);
+            GameObject child = existing != null ? existing.gameObject : MakeChild(owner, name);
             if (type == typeof(GameObject))
                 return child;
-            return child.AddComponent(type);
+            return child.GetComponent(type) ?? child.AddComponent(type);
         }
     }
 }
