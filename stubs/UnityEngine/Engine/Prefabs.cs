@@ -11,8 +11,8 @@ namespace UnityEngine
         /// <summary>
         /// One entry a line: "path: Component" puts the component on the child at that path ("." is
         /// the root), "path: Component.member = value" also sets its field or property: a text ("\n"
-        /// a line break), a number, true/false, an enum member, a vector as numbers split by spaces,
-        /// an asset by its Resources path.
+        /// a line break), a number, true/false, an enum member, a vector or a list as values split by
+        /// spaces, an asset or prefab by its Resources path, an object of this prefab by "./path".
         /// </summary>
         internal static GameObject Load(string name, string[] lines)
         {
@@ -67,23 +67,35 @@ namespace UnityEngine
             PropertyInfo p = c.GetType().GetProperty(member, flags);
             if (p != null && p.CanWrite)
             {
-                p.SetValue(c, Parse(p.PropertyType, value));
+                p.SetValue(c, Parse(p.PropertyType, value, c));
                 return;
             }
             FieldInfo f = c.GetType().GetField(member, flags);
             if (f == null)
                 throw new ArgumentException("prefab: " + c.GetType().Name + " has no member " + member);
-            f.SetValue(c, Parse(f.FieldType, value));
+            f.SetValue(c, Parse(f.FieldType, value, c));
         }
 
-        private static object Parse(Type type, string value)
+        private static object Parse(Type type, string value, Component owner)
         {
             if (type == typeof(string))
                 return value.Replace("\\n", "\n");
             if (type.IsEnum)
                 return Enum.Parse(type, value);
+            if (typeof(Object).IsAssignableFrom(type) && value.StartsWith("./"))
+            {
+                GameObject inPrefab = owner.transform.root.Find(value.Substring(2)).gameObject;
+                return type == typeof(GameObject) ? inPrefab : (object)inPrefab.GetComponent(type);
+            }
             if (typeof(Object).IsAssignableFrom(type))
                 return Resources.Load(value, type);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+            {
+                var list = (System.Collections.IList)Activator.CreateInstance(type);
+                foreach (string item in value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                    list.Add(Parse(type.GetGenericArguments()[0], item, owner));
+                return list;
+            }
             if (type == typeof(Vector2) || type == typeof(Vector3))
             {
                 float[] n = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
