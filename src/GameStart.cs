@@ -36,7 +36,6 @@ public static class GameStart
 		if (!_started)
 		{
 			SceneManager.sceneLoaded += OnSceneLoaded;
-			PrefabScripts.Add();
 			_started = true;
 		}
 		if (Singleton<GameManager>.Instance == null)

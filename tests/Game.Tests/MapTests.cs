@@ -137,9 +137,9 @@ namespace Game.Tests
             using (GameRun run = UserWithSave(u => { }))
             {
                 string output = Play(run, "click PointsBaseTransform/1", "wait 1", "screen play_window", "click PlayWindowPlayButton", "wait 3", "screen match_3_main_menu");
-                Assert.Contains("ValueText_3 \"64\"", output);
+                Assert.Contains("ValueText_3 \"5\"", output);
                 Assert.Contains("LevelText \"Level 1\"", output);
-                Assert.Contains("Score \"650 pts\"", output);
+                Assert.Contains("Score \"30 pts\"", output);
                 Assert.Contains("NameText \"Alice\"\n    PlaceText \"11\"", output);
                 Assert.Contains("match_3_main_menu\n", output);
             }
