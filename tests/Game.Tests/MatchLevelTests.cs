@@ -6,9 +6,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Match-three levels played from the program's start, reached through the level list (the
-    /// map's select-level button, shown with cheats on); chips are swapped with mouse clicks on their
-    /// screen pixels, 62 pixels a cell from cell (0, 0) at (357, 570).
+    /// Match-three levels played from the program's start, reached through the map's play window or
+    /// the level list (the map's select-level button, shown with cheats on); chips are swapped with
+    /// mouse clicks on their screen pixels, 62 pixels a cell from cell (0, 0) at (357, 570).
     /// </summary>
     public class MatchLevelTests
     {
@@ -23,7 +23,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                List<string> screens = Screens(run.Play(Level(1).Concat(new[] { "click tutor/ButtonOk", "wait 1", "screen" })
+                List<string> screens = Screens(run.Play(Level(1).Concat(new[] { "screen" })
                     .Concat(Swap(4, 2, 5, 2)).Concat(new[] { "wait 1", "screen" })
                     .Concat(Swap(2, 5, 3, 5)).Concat(new[] { "wait 3", "screen" }).ToArray()));
 
@@ -57,7 +57,7 @@ namespace Game.Tests
                 { "1", new[] { 3, 0, 3, 1 } }, { "2", new[] { 1, 0, 1, 1 } }, { "3", new[] { 0, 4, 0, 5 } },
                 { "4", new[] { 5, 2, 6, 2 } }, { "5", new[] { 0, 0, 1, 0 } }
             };
-            string[] start = Level(1).Concat(new[] { "click tutor/ButtonOk", "wait 1" }).ToArray();
+            string[] start = Level(1).ToArray();
             string first;
             using (var run = new GameRun())
             {
@@ -151,31 +151,33 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                List<string> left = Screens(run.Play(Level(1).Concat(new[] { "click tutor/ButtonOk", "wait 1" })
-                    .Concat(Swap(2, 5, 3, 5)).Concat(new[]
+                List<string> left = Screens(run.Play(Level(1).Concat(Swap(2, 5, 3, 5)).Concat(new[]
                     {
                         "wait 3", "screen", "click ButtonMenu", "wait 1", "click options_window/ButtonQuitOnClick", "wait 1",
                         "click confirm_window/ButtonYes", "wait 5"
                     }).ToArray()));
-                List<string> resumed = Screens(run.Play("wait 5", "click ButtonPlay", "wait 5", "click ButtonSelectLevelOnClick",
-                    "wait 3", "click LevelBtn_1", "wait 5", "screen"));
+                List<string> resumed = Screens(run.Play("wait 5", "click ButtonPlay", "wait 5", "click PointsBaseTransform/1", "wait 1",
+                    "screen PlayWindowPlayButton", "click PlayWindowPlayButton", "wait 5", "screen"));
 
-                Assert.Equal(Board(left[0]), Board(resumed[0]));
-                Assert.Contains("CounterText \"19\"", resumed[0]);
-                Assert.Contains("PointsText \"30\"", resumed[0]);
+                Assert.Contains("Text \"Resume\"", resumed[0]);
+                Assert.Equal(Board(left[0]), Board(resumed[1]));
+                Assert.Contains("CounterText \"19\"", resumed[1]);
+                Assert.Contains("PointsText \"30\"", resumed[1]);
             }
         }
 
         /// <summary>
-        /// A new player, the map, the level list and the level's button.
+        /// A new player, the map, and level 1 (the one open) through its point and play window, or
+        /// another level through the level list; level 1 then shows its first tutorial.
         /// </summary>
         private static IEnumerable<string> Level(int level)
         {
-            return new[]
+            string[] start = { "wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 2", "click ButtonPlay", "wait 5" };
+            if (level == 1)
             {
-                "wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 2", "click ButtonPlay", "wait 5",
-                "click ButtonSelectLevelOnClick", "wait 3", "click LevelBtn_" + level, level == 1 ? "wait 7" : "wait 5"
-            };
+                return start.Concat(new[] { "click PointsBaseTransform/1", "wait 1", "click PlayWindowPlayButton", "wait 7", "click tutor/ButtonOk", "wait 1" });
+            }
+            return start.Concat(new[] { "click ButtonSelectLevelOnClick", "wait 3", "click LevelBtn_" + level, "wait 5" });
         }
 
         private static IEnumerable<string> Swap(int x1, int y1, int x2, int y2)
