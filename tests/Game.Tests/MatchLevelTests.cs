@@ -153,7 +153,7 @@ namespace Game.Tests
             {
                 List<string> left = Screens(run.Play(Level(1).Concat(Swap(2, 5, 3, 5)).Concat(new[]
                     {
-                        "wait 3", "screen", "click ButtonMenu", "wait 1", "click options_window/ButtonQuitOnClick", "wait 1",
+                        "wait 3", "screen", "click ButtonMenu", "wait 1", "click ButtonQuit", "wait 1",
                         "click confirm_window/ButtonYes", "wait 5"
                     }).ToArray()));
                 List<string> resumed = Screens(run.Play("wait 5", "click ButtonPlay", "wait 5", "click PointsBaseTransform/1", "wait 1",
