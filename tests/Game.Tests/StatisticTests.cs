@@ -39,7 +39,7 @@ namespace Game.Tests
             GameManager manager = InProcess.Manager();
             manager.Player.CurrentLevelNumber = 1;
             X_UniTMX.Map level = null;
-            MapLoader loader = new GameObject("Map").AddComponent<MapLoader>();
+            MapLoader loader = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Map"))).AddComponent<MapLoader>();
             loader.LoadMap("level_1", m => level = m);
             new MatchBoard().Init(level, null, LevelType.Normal);
             UnityEngine.Object.Destroy(loader.gameObject);
