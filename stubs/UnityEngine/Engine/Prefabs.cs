@@ -1,5 +1,7 @@
 // Stand-in's own: a prefab's file (NAME.prefab under Resources) gives the children, components and values the code needs; the rest stays placeholder.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -12,7 +14,8 @@ namespace UnityEngine
         /// One entry a line: "path: Component" puts the component on the child at that path ("." is
         /// the root), "path: Component.member = value" also sets its field or property: a text ("\n"
         /// a line break), a number, true/false, an enum member, a vector as numbers split by spaces,
-        /// an asset by its Resources path.
+        /// an object of this prefab by its path ("." the root) or else an asset by its Resources path, a
+        /// list or array as its items split by spaces.
         /// </summary>
         internal static GameObject Load(string name, string[] lines)
         {
@@ -36,7 +39,7 @@ namespace UnityEngine
                 Transform t = path == "." ? root.transform : root.transform.Find(path);
                 Component c = t.gameObject.GetComponent(TypeNamed(parts[0]));
                 if (parts.Length > 1)
-                    Set(c, parts[1], value);
+                    Set(root, c, parts[1], value);
             }
             return root;
         }
@@ -61,29 +64,48 @@ namespace UnityEngine
             throw new ArgumentException("prefab: no component named " + name);
         }
 
-        private static void Set(Component c, string member, string value)
+        private static void Set(GameObject root, Component c, string member, string value)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             PropertyInfo p = c.GetType().GetProperty(member, flags);
             if (p != null && p.CanWrite)
             {
-                p.SetValue(c, Parse(p.PropertyType, value));
+                p.SetValue(c, Parse(root, p.PropertyType, value));
                 return;
             }
             FieldInfo f = c.GetType().GetField(member, flags);
             if (f == null)
                 throw new ArgumentException("prefab: " + c.GetType().Name + " has no member " + member);
-            f.SetValue(c, Parse(f.FieldType, value));
+            f.SetValue(c, Parse(root, f.FieldType, value));
         }
 
-        private static object Parse(Type type, string value)
+        private static object Parse(GameObject root, Type type, string value)
         {
+            if (type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                Type item = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                string[] parts = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                IList list = type.IsArray ? Array.CreateInstance(item, parts.Length) : (IList)Activator.CreateInstance(type);
+                for (int i = 0; i < parts.Length; i++)
+                {
+                    if (type.IsArray)
+                        list[i] = Parse(root, item, parts[i]);
+                    else
+                        list.Add(Parse(root, item, parts[i]));
+                }
+                return list;
+            }
             if (type == typeof(string))
                 return value.Replace("\\n", "\n");
             if (type.IsEnum)
                 return Enum.Parse(type, value);
             if (typeof(Object).IsAssignableFrom(type))
-                return Resources.Load(value, type);
+            {
+                Transform own = value == "." ? root.transform : root.transform.FindExisting(value);
+                if (own == null)
+                    return Resources.Load(value, type);
+                return type == typeof(GameObject) ? (object)own.gameObject : own.gameObject.GetComponent(type);
+            }
             if (type == typeof(Vector2) || type == typeof(Vector3))
             {
                 float[] n = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
