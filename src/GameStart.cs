@@ -77,7 +77,7 @@ public static class GameStart
 				mainCamera.AddComponent<MatchCameraAutoSize>();
 				break;
 			case UIConsts.SCENE_ID.MAP:
-				MapScript map = mainCamera.AddComponent<MapScript>();
+				MapScript map = mainCamera.GetComponent<MapScript>();
 				map.ACamera = camera;
 				map.UICamera = uiCamera;
 				MakeMapScene(map);
