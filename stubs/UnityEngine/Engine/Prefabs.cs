@@ -1,7 +1,5 @@
 // Stand-in's own: a prefab's file (NAME.prefab under Resources) gives the children, components and values the code needs; the rest stays placeholder.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -13,9 +11,8 @@ namespace UnityEngine
         /// <summary>
         /// One entry a line: "path: Component" puts the component on the child at that path ("." is
         /// the root), "path: Component.member = value" also sets its field or property: a text ("\n"
-        /// a line break), a number, true/false, an enum member, a vector as numbers split by spaces,
-        /// an object of this prefab by its path ("." the root) or else an asset by its Resources path, a
-        /// list or array as its items split by spaces.
+        /// a line break), a number, true/false, an enum member, a vector or a list as values split by
+        /// spaces, an asset or prefab by its Resources path, an object of this prefab by "./path".
         /// </summary>
         internal static GameObject Load(string name, string[] lines)
         {
@@ -39,7 +36,7 @@ namespace UnityEngine
                 Transform t = path == "." ? root.transform : root.transform.Find(path);
                 Component c = t.gameObject.GetComponent(TypeNamed(parts[0]));
                 if (parts.Length > 1)
-                    Set(root, c, parts[1], value);
+                    Set(c, parts[1], value);
             }
             return root;
         }
@@ -64,47 +61,40 @@ namespace UnityEngine
             throw new ArgumentException("prefab: no component named " + name);
         }
 
-        private static void Set(GameObject root, Component c, string member, string value)
+        private static void Set(Component c, string member, string value)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             PropertyInfo p = c.GetType().GetProperty(member, flags);
             if (p != null && p.CanWrite)
             {
-                p.SetValue(c, Parse(root, p.PropertyType, value));
+                p.SetValue(c, Parse(p.PropertyType, value, c));
                 return;
             }
             FieldInfo f = c.GetType().GetField(member, flags);
             if (f == null)
                 throw new ArgumentException("prefab: " + c.GetType().Name + " has no member " + member);
-            f.SetValue(c, Parse(root, f.FieldType, value));
+            f.SetValue(c, Parse(f.FieldType, value, c));
         }
 
-        private static object Parse(GameObject root, Type type, string value)
+        private static object Parse(Type type, string value, Component owner)
         {
-            if (type.IsArray || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                Type item = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
-                string[] parts = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                IList list = type.IsArray ? Array.CreateInstance(item, parts.Length) : (IList)Activator.CreateInstance(type);
-                for (int i = 0; i < parts.Length; i++)
-                {
-                    if (type.IsArray)
-                        list[i] = Parse(root, item, parts[i]);
-                    else
-                        list.Add(Parse(root, item, parts[i]));
-                }
-                return list;
-            }
             if (type == typeof(string))
                 return value.Replace("\\n", "\n");
             if (type.IsEnum)
                 return Enum.Parse(type, value);
-            if (typeof(Object).IsAssignableFrom(type))
+            if (typeof(Object).IsAssignableFrom(type) && value.StartsWith("./"))
             {
-                Transform own = value == "." ? root.transform : root.transform.FindExisting(value);
-                if (own == null)
-                    return Resources.Load(value, type);
-                return type == typeof(GameObject) ? (object)own.gameObject : own.gameObject.GetComponent(type);
+                GameObject inPrefab = owner.transform.root.Find(value.Substring(2)).gameObject;
+                return type == typeof(GameObject) ? inPrefab : (object)inPrefab.GetComponent(type);
+            }
+            if (typeof(Object).IsAssignableFrom(type))
+                return Resources.Load(value, type);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+            {
+                var list = (System.Collections.IList)Activator.CreateInstance(type);
+                foreach (string item in value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                    list.Add(Parse(type.GetGenericArguments()[0], item, owner));
+                return list;
             }
             if (type == typeof(Vector2) || type == typeof(Vector3))
             {
