@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
@@ -60,6 +61,43 @@ namespace Game.Tests
             probe.Stop();
             Assert.False(Post(null));
             Assert.False(Post(closed));
+        }
+    }
+
+    /// <summary>
+    /// The replacement statistics server (stubs/StatisticsServer) on a free loopback port; Stop ends it
+    /// and returns what it printed.
+    /// </summary>
+    public sealed class StatisticsServerRun : IDisposable
+    {
+        private readonly Process _process;
+
+        public readonly string Address;
+
+        public StatisticsServerRun()
+        {
+            var start = new ProcessStartInfo("dotnet", "exec \"" + typeof(StatisticsServer).Assembly.Location + "\"")
+            {
+                RedirectStandardOutput = true,
+                UseShellExecute = false,
+            };
+            _process = Process.Start(start);
+            Address = _process.StandardOutput.ReadLine().Substring("listening on ".Length);
+        }
+
+        public string Stop()
+        {
+            Dispose();
+            return _process.StandardOutput.ReadToEnd();
+        }
+
+        public void Dispose()
+        {
+            if (!_process.HasExited)
+            {
+                _process.Kill();
+                _process.WaitForExit();
+            }
         }
     }
 }
