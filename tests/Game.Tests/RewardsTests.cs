@@ -80,7 +80,7 @@ namespace Game.Tests
             }))
             {
                 int gold = Saves.User(run).GetGoldCount();
-                Saves.PlayOnMap(run, "wait 3");
+                Saves.OnMap(run, "wait 3");
                 UserData user = Saves.User(run);
                 Assert.Equal(every, user.ArtefactSetsProgress["SetHouse"]);
                 Assert.Equal(gold + (every ? 25 : 0), user.GetGoldCount());
@@ -97,7 +97,7 @@ namespace Game.Tests
                 u.gameDayCount = 2;
             }))
             {
-                string output = Saves.PlayOnMap(run, OpenDailyRewards.Concat(new[] { "click DailyRewardsSlot_1/ButtonSlot", "click DailyRewardsSlot_2/ButtonSlot", "wait 1.5",
+                string output = Saves.OnMap(run, OpenDailyRewards.Concat(new[] { "click DailyRewardsSlot_1/ButtonSlot", "click DailyRewardsSlot_2/ButtonSlot", "wait 1.5",
                     "screen UICanvas", "wait 1", "click ButtonClose", "wait 1", "screen UICanvas", "click ButtonViewArtifacts", "wait 1", "screen UICanvas",
                     "click ButtonClose", "wait 1", "screen UICanvas" }).ToArray());
                 List<GameData.ItemType> found = Saves.User(run).ArtefactItems.Keys.ToList();
@@ -119,7 +119,7 @@ namespace Game.Tests
         {
             using (GameRun run = Saves.UserWithSave(u => u.UpgradesProgress["Casino"] = 1))
             {
-                string output = Saves.PlayOnMap(run, OpenDailyRewards.Concat(new[] { "screen daily_rewards", "click DailyRewardsSlot_1/ButtonSlot", "wait 0.5", "screen DailyRewardsSlot_1", "screen SlotMachineBubble(Clone)" }).ToArray());
+                string output = Saves.OnMap(run, OpenDailyRewards.Concat(new[] { "screen daily_rewards", "click DailyRewardsSlot_1/ButtonSlot", "wait 0.5", "screen DailyRewardsSlot_1", "screen SlotMachineBubble(Clone)" }).ToArray());
                 string table = After(output, "screen daily_rewards");
                 Assert.Contains("DailyRewardsSlot_1\n      ButtonSlot [button]\n", table);
                 Assert.Contains("DailyRewardsSlot_30\n", table);
@@ -138,13 +138,13 @@ namespace Game.Tests
             using (GameRun run = Saves.UserWithSave(u => DayTable(u, GameData.DailyRewardType.DRT_Gold, 3)))
             {
                 int gold = Saves.User(run).GetGoldCount();
-                string first = Saves.PlayOnMap(run, OpenDailyRewards.Concat(new[] { "click DailyRewardsSlot_1/ButtonSlot", "wait 1", "click DailyRewardsSlot_1/ButtonSlot", "wait 1" }).ToArray());
+                string first = Saves.OnMap(run, OpenDailyRewards.Concat(new[] { "click DailyRewardsSlot_1/ButtonSlot", "wait 1", "click DailyRewardsSlot_1/ButtonSlot", "wait 1" }).ToArray());
                 Assert.Contains("click: nothing named DailyRewardsSlot_1/ButtonSlot", first);
                 Assert.Equal(gold + 3, Saves.User(run).GetGoldCount());
-                string sameDay = Saves.PlayOnMap(run, OpenDailyRewards.Concat(new[] { "screen SlotsContainer" }).ToArray());
+                string sameDay = Saves.OnMap(run, OpenDailyRewards.Concat(new[] { "screen SlotsContainer" }).ToArray());
                 Assert.DoesNotContain("ButtonSlot", After(sameDay, "screen SlotsContainer"));
                 Saves.EditUser(run, u => u.lastLoginDate = DateTime.Now.AddDays(-1));
-                string nextDay = Saves.PlayOnMap(run, OpenDailyRewards.Concat(new[] { "screen SlotsContainer" }).ToArray());
+                string nextDay = Saves.OnMap(run, OpenDailyRewards.Concat(new[] { "screen SlotsContainer" }).ToArray());
                 Assert.Contains("DailyRewardsSlot_1\n    IconCheck image Check\n", nextDay);
                 Assert.Contains("DailyRewardsSlot_2\n    ButtonSlot [button]\n", nextDay);
                 Assert.Equal(gold + 3, Saves.User(run).GetGoldCount());
@@ -167,7 +167,7 @@ namespace Game.Tests
             using (GameRun run = Saves.UserWithSave(u => DayTable(u, reward, 2)))
             {
                 int before = held(Saves.User(run));
-                Saves.PlayOnMap(run, OpenDailyRewards.Concat(new[] { "click DailyRewardsSlot_1/ButtonSlot", "wait 1" }).ToArray());
+                Saves.OnMap(run, OpenDailyRewards.Concat(new[] { "click DailyRewardsSlot_1/ButtonSlot", "wait 1" }).ToArray());
                 Assert.Equal(before + 2, held(Saves.User(run)));
             }
         }
@@ -181,7 +181,7 @@ namespace Game.Tests
                 u.SlotTokens = 1;
             }))
             {
-                string output = Saves.PlayOnMap(run, "screen SlotMachineBubble(Clone)", "click SlotMachineBubble(Clone)", "wait 1", "screen SlotMachine",
+                string output = Saves.OnMap(run, "screen SlotMachineBubble(Clone)", "click SlotMachineBubble(Clone)", "wait 1", "screen SlotMachine",
                     "click SpinKnobDown", "wait 1.5", "screen SlotMachine", "wait 8", "screen AfterQuestPopup(Clone)",
                     "mouse down 500 300", "mouse up 500 300", "wait 1", "screen SlotMachine",
                     "click OnBuyMoreButtonClick", "wait 1", "click ButtonBuy", "wait 1", "click ButtonCloseOnClick", "wait 1.5", "screen SlotMachine");
@@ -207,7 +207,7 @@ namespace Game.Tests
         {
             using (GameRun run = Saves.UserWithSave(u => u.UpgradesProgress["Casino"] = casino))
             {
-                string output = Saves.PlayOnMap(run, "screen SlotMachineBubble(Clone)");
+                string output = Saves.OnMap(run, "screen SlotMachineBubble(Clone)");
                 Assert.Equal(shown, output.Contains("SlotMachineBubble(Clone)\n  NewText sprite NewText"));
             }
         }

@@ -1,19 +1,20 @@
 using System;
 using System.IO;
+using System.Linq;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// The user Alice made from the start, her save edited between runs, and runs that go on to the
-    /// map.
+    /// The user Alice made from the start, her save then edited for the progress a test needs, and
+    /// runs that go from the main menu to the map.
     /// </summary>
     public static class Saves
     {
-        private static readonly string[] ToMap = { "wait 5", "click ButtonPlay", "wait 6" };
+        public static readonly string[] ToMap = { "wait 5", "click ButtonPlay", "wait 6" };
 
         /// <summary>
-        /// Makes Alice in a first run, then gives her save the progress the test needs (her horse
-        /// chosen and tutorials off, so the map opens without the intro and tutorials).
+        /// Alice with her horse chosen and tutorials off, so the map opens without the intro and
+        /// tutorials.
         /// </summary>
         public static GameRun UserWithSave(Action<UserData> edit)
         {
@@ -28,9 +29,6 @@ namespace Game.Tests
             return run;
         }
 
-        /// <summary>
-        /// Edits Alice's save and returns her data as saved.
-        /// </summary>
         public static UserData EditUser(GameRun run, Action<UserData> edit)
         {
             string file = Path.Combine(run.Home, "Documents", "SilverTale", "save.die");
@@ -53,20 +51,17 @@ namespace Game.Tests
             user.Stars = 2 * last;
         }
 
+        /// <summary>
+        /// Alice's data as saved.
+        /// </summary>
         public static UserData User(GameRun run)
         {
             return EditUser(run, u => { });
         }
 
-        /// <summary>
-        /// A run from the start to the map, then the commands.
-        /// </summary>
-        public static string PlayOnMap(GameRun run, params string[] commands)
+        public static string OnMap(GameRun run, params string[] commands)
         {
-            string[] all = new string[ToMap.Length + commands.Length];
-            ToMap.CopyTo(all, 0);
-            commands.CopyTo(all, ToMap.Length);
-            return run.Play(all);
+            return run.Play(ToMap.Concat(commands).ToArray());
         }
     }
 }

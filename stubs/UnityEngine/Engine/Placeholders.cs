@@ -33,6 +33,9 @@ namespace UnityEngine
         internal static void Fill(Component component)
         {
             Type type = component.GetType();
+            // A placeholder's renderer draws the prefab's own art: a blank sprite named after the prefab.
+            if (component is SpriteRenderer renderer && renderer.sprite == null)
+                renderer.sprite = (Sprite)Resources.Blank(typeof(Sprite), component.gameObject.name.Replace("(Clone)", string.Empty));
             if (type.Assembly == typeof(Object).Assembly || Filling.Contains(type))
                 return;
             Filling.Push(type);
@@ -61,9 +64,8 @@ namespace UnityEngine
                     return current == null ? Array.CreateInstance(item, 0) : null;
                 if (current is Array a && a.Length > 0)
                     return null;
-                int length = Length(owner, item, name);
-                Array array = Array.CreateInstance(item, length);
-                for (int i = 0; i < length; i++)
+                Array array = Array.CreateInstance(item, ListLength);
+                for (int i = 0; i < ListLength; i++)
                     array.SetValue(MakeOne(owner, item, name + i), i);
                 return array;
             }
@@ -75,25 +77,13 @@ namespace UnityEngine
                 if (current is IList l && l.Count > 0)
                     return null;
                 IList list = (IList)Activator.CreateInstance(type);
-                int length = Length(owner, item, name);
-                for (int i = 0; i < length; i++)
+                for (int i = 0; i < ListLength; i++)
                     list.Add(MakeOne(owner, item, name + i));
                 return list;
             }
             if (current is Object o && o)
                 return null;
             return CanMake(type) ? MakeOne(owner, type, name) : null;
-        }
-
-        /// <summary>A list of objects whose first item is an existing child (NAME0) holds the existing children NAME0, NAME1... and no more.</summary>
-        private static int Length(GameObject owner, Type item, string name)
-        {
-            if (Resources.IsAssetType(item) || owner.transform.FindExisting(name + "0") == null)
-                return ListLength;
-            int length = 1;
-            while (owner.transform.FindExisting(name + length) != null)
-                length++;
-            return length;
         }
 
         private static bool CanMake(Type type)
