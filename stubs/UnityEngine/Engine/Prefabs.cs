@@ -11,8 +11,8 @@ namespace UnityEngine
         /// <summary>
         /// One entry a line: "path: Component" puts the component on the child at that path ("." is
         /// the root), "path: Component.member = value" also sets its field or property: a text ("\n"
-        /// a line break), a number, true/false, an enum member, a vector or a list as values split by
-        /// spaces, an asset or prefab by its Resources path, an object of this prefab by "./path".
+        /// a line break), a number, true/false, an enum member, a vector, list or array as values split
+        /// by spaces, an asset or prefab by its Resources path, an object of this prefab by "./path".
         /// "path: GameObject.active = false" makes that object start inactive.
         /// </summary>
         internal static GameObject Load(string name, string[] lines)
@@ -101,6 +101,14 @@ namespace UnityEngine
                 foreach (string item in value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
                     list.Add(Parse(type.GetGenericArguments()[0], item, owner));
                 return list;
+            }
+            if (type.IsArray)
+            {
+                string[] items = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                Array array = Array.CreateInstance(type.GetElementType(), items.Length);
+                for (int i = 0; i < items.Length; i++)
+                    array.SetValue(Parse(type.GetElementType(), items[i], owner), i);
+                return array;
             }
             if (type == typeof(Vector2) || type == typeof(Vector3))
             {
