@@ -4,7 +4,13 @@ namespace UnityEngine
     public static class Random
     {
         // Same fixed seed at each start of the process, so a run repeats.
-        private static readonly System.Random _rng = new System.Random(0);
+        private static System.Random _rng = new System.Random(0);
+
+        // Starts the numbers again from the seed, as the process start does with 0.
+        public static void InitState(int seed)
+        {
+            _rng = new System.Random(seed);
+        }
 
         // A float in [0, 1], both ends included.
         public static float value => _rng.Next(0x1000001) / (float)0x1000000;
