@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -217,7 +216,7 @@ namespace Game.Tests
         [InlineData(3, 0, 3, 1)]
         public void ThreePowerUpIconsGiveFivePowerUpsAndTwoGiveOne(int reel1, int reel2, int reel3, int powerUps)
         {
-            UserData user = InProcessUser();
+            UserData user = InProcess.Settings().User;
             int before = user.PowerUpCounter.Values.Sum();
             Stop(reel1, reel2, reel3);
             Assert.Equal(before + powerUps, user.PowerUpCounter.Values.Sum());
@@ -226,7 +225,7 @@ namespace Game.Tests
         [Fact]
         public void NoMatchingIconsGiveASmallReward()
         {
-            UserData user = InProcessUser();
+            UserData user = InProcess.Settings().User;
             Func<int> held = () => user.GetGoldCount() + (int)user.Resources.Values.Sum() + user.GetItemsCount(GameData.ItemType.silver_treasure_chest_key) + user.Lives;
             int before = held();
             Stop(0, 1, 2);
@@ -234,28 +233,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The game's manager in this process (saves under a temporary HOME) with a current user.
-        /// </summary>
-        private static UserData InProcessUser()
-        {
-            if (Singleton<GameManager>.Instance == null)
-            {
-                string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(Path.Combine(home, "Documents"));
-                Environment.SetEnvironmentVariable("HOME", home);
-                new GameObject("GameManager").AddComponent<GameManager>();
-            }
-            PlayerSettings settings = Singleton<GameManager>.Instance.Settings;
-            if (settings.User == null)
-            {
-                settings.AddUser("Rules");
-                settings.ChangeUser("Rules");
-            }
-            return settings.User;
-        }
-
-        /// <summary>
-        /// A slot machine whose reels stopped on these icons, run until its reward shows.
+        /// A slot machine whose reels stopped on these icons, run until its reward shows; the random
+        /// numbers then start again as in a fresh process, for the other tests made in this one.
         /// </summary>
         private static void Stop(params int[] icons)
         {
@@ -270,6 +249,7 @@ namespace Game.Tests
             }
             UnityEngine.Object.Destroy(form);
             EngineLoop.Frame();
+            UnityEngine.Random.InitState(0);
         }
     }
 }
