@@ -441,19 +441,28 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>An active object named so, or whose path ends so; the last made wins, as it lies on top.</summary>
+        /// <summary>An active object named so, or whose path ends so; the last made wins, as it lies on top.
+        /// "NAME#N" takes the N-th of them (from 1) in hierarchy order.</summary>
         internal static GameObject FindNamed(string name)
         {
+            int hash = name.LastIndexOf('#');
+            int nth = hash > 0 && int.TryParse(name.Substring(hash + 1), out int n) ? n : 0;
+            if (nth > 0)
+                name = name.Substring(0, hash);
             GameObject found = null;
             foreach (GameObject root in Roots())
             {
                 foreach (GameObject go in GameObject.Descendants(root))
                 {
                     if (go.activeInHierarchy && (go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name)))
+                    {
                         found = go;
+                        if (--nth == 0)
+                            return go;
+                    }
                 }
             }
-            return found;
+            return nth > 0 ? null : found;
         }
 
         internal static string PathOf(GameObject go)

@@ -66,13 +66,13 @@ namespace UnityEngine
         internal static void Enter(GameObject target)
         {
             for (Transform t = target.transform; t != null; t = t.parent)
-                t.gameObject._components.OfType<EventTrigger>().FirstOrDefault()?.Raise(EventTriggerType.PointerEnter, Data(target));
+                t.gameObject._components.OfType<EventTrigger>().FirstOrDefault(e => e.enabled)?.Raise(EventTriggerType.PointerEnter, Data(target));
         }
 
         internal static void Exit(GameObject target)
         {
             for (Transform t = target.transform; t != null; t = t.parent)
-                t.gameObject._components.OfType<EventTrigger>().FirstOrDefault()?.Raise(EventTriggerType.PointerExit, Data(target));
+                t.gameObject._components.OfType<EventTrigger>().FirstOrDefault(e => e.enabled)?.Raise(EventTriggerType.PointerExit, Data(target));
         }
 
         /// <summary>The handle of a scrollbar (0 to 1) or slider (its own range) dragged to that value.</summary>

@@ -10,9 +10,12 @@ namespace UnityEngine
     {
         /// <summary>
         /// One entry a line: "path: Component" puts the component on the child at that path ("." is
-        /// the root), "path: Component.member = value" also sets its field or property: a text ("\n"
-        /// a line break), a number, true/false, an enum member, a vector as numbers split by spaces,
-        /// an asset by its Resources path.
+        /// the root; "Component#2" a second one of that type), "path: Component.member = value" also
+        /// sets its field or property: a text ("\n" a line break), a number, true/false, an enum
+        /// member, a vector as numbers split by spaces, an asset by its Resources path, "@path" the
+        /// object at that path of the prefab (or its component of the field's type).
+        /// "path: EventTrigger.PointerEnter = METHOD" gives the trigger an entry of that type that
+        /// sends METHOD to its object, as a persistent call to GameObject.SendMessage does.
         /// </summary>
         internal static GameObject Load(string name, string[] lines)
         {
@@ -33,10 +36,17 @@ namespace UnityEngine
                     entry = entry.Substring(0, eq);
                 }
                 string[] parts = entry.Trim().Split('.');
-                Transform t = path == "." ? root.transform : root.transform.Find(path);
-                Component c = t.gameObject.GetComponent(TypeNamed(parts[0]));
-                if (parts.Length > 1)
-                    Set(c, parts[1], value);
+                string[] typeAndIndex = parts[0].Split('#');
+                Type type = TypeNamed(typeAndIndex[0]);
+                int index = typeAndIndex.Length > 1 ? int.Parse(typeAndIndex[1]) : 1;
+                GameObject go = Find(root, path).gameObject;
+                Component c = go.GetComponent(type);
+                while (go.GetComponents(type).Length < index)
+                    c = go.AddComponent(type);
+                if (parts.Length > 1 && c is EventSystems.EventTrigger trigger && Enum.TryParse(parts[1], out EventSystems.EventTriggerType id))
+                    trigger.triggers.Add(new EventSystems.EventTrigger.Entry { eventID = id, Message = value });
+                else if (parts.Length > 1)
+                    Set(c, parts[1], value, root);
             }
             return root;
         }
@@ -61,23 +71,33 @@ namespace UnityEngine
             throw new ArgumentException("prefab: no component named " + name);
         }
 
-        private static void Set(Component c, string member, string value)
+        private static Transform Find(GameObject root, string path)
+        {
+            return path == "." ? root.transform : root.transform.Find(path);
+        }
+
+        private static void Set(Component c, string member, string value, GameObject root)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             PropertyInfo p = c.GetType().GetProperty(member, flags);
             if (p != null && p.CanWrite)
             {
-                p.SetValue(c, Parse(p.PropertyType, value));
+                p.SetValue(c, Parse(p.PropertyType, value, root));
                 return;
             }
             FieldInfo f = c.GetType().GetField(member, flags);
             if (f == null)
                 throw new ArgumentException("prefab: " + c.GetType().Name + " has no member " + member);
-            f.SetValue(c, Parse(f.FieldType, value));
+            f.SetValue(c, Parse(f.FieldType, value, root));
         }
 
-        private static object Parse(Type type, string value)
+        private static object Parse(Type type, string value, GameObject root)
         {
+            if (value.StartsWith("@") && typeof(Object).IsAssignableFrom(type))
+            {
+                GameObject go = Find(root, value.Substring(1)).gameObject;
+                return type == typeof(GameObject) ? (object)go : go.GetComponent(type);
+            }
             if (type == typeof(string))
                 return value.Replace("\\n", "\n");
             if (type.IsEnum)

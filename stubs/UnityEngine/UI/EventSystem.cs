@@ -80,6 +80,8 @@ namespace UnityEngine.EventSystems
         {
             public EventTriggerType eventID = EventTriggerType.PointerClick;
             public TriggerEvent callback = new TriggerEvent();
+            /// <summary>Set by a prefab's file: the entry sends this message to the trigger's object, as a persistent call to GameObject.SendMessage does.</summary>
+            internal string Message;
         }
 
         [SerializeField] private List<Entry> m_Delegates;
@@ -95,6 +97,11 @@ namespace UnityEngine.EventSystems
             bool any = false;
             foreach (Entry e in triggers.ToArray())
             {
+                if (e.eventID == id && e.Message != null)
+                {
+                    any = true;
+                    gameObject.SendMessage(e.Message);
+                }
                 if (e.eventID == id && e.callback != null)
                 {
                     any = true;
