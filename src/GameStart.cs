@@ -80,6 +80,7 @@ public static class GameStart
 				MapScript map = mainCamera.AddComponent<MapScript>();
 				map.ACamera = camera;
 				map.UICamera = uiCamera;
+				map.BlacksmithBubblePrefab = Resources.Load<GameObject>("Prefabs/Map/BlacksmithBubble");
 				MakeMapScene(map);
 				break;
 			case UIConsts.SCENE_ID.MATCH3:
