@@ -12,8 +12,8 @@ namespace UnityEngine
         /// One entry a line: "path: Component" puts the component on the child at that path ("." is
         /// the root; "Component#2" a second one of that type), "path: Component.member = value" also
         /// sets its field or property: a text ("\n" a line break), a number, true/false, an enum
-        /// member, a vector as numbers split by spaces, an asset by its Resources path, "@path" the
-        /// object at that path of the prefab (or its component of the field's type).
+        /// member, a vector or a list as values split by spaces, an asset or prefab by its Resources
+        /// path, an object of this prefab by "./path" ("./" the root).
         /// "path: EventTrigger.PointerEnter = METHOD" gives the trigger an entry of that type that
         /// sends METHOD to its object, as a persistent call to GameObject.SendMessage does.
         /// </summary>
@@ -39,14 +39,14 @@ namespace UnityEngine
                 string[] typeAndIndex = parts[0].Split('#');
                 Type type = TypeNamed(typeAndIndex[0]);
                 int index = typeAndIndex.Length > 1 ? int.Parse(typeAndIndex[1]) : 1;
-                GameObject go = Find(root, path).gameObject;
+                GameObject go = (path == "." ? root.transform : root.transform.Find(path)).gameObject;
                 Component c = go.GetComponent(type);
                 while (go.GetComponents(type).Length < index)
                     c = go.AddComponent(type);
                 if (parts.Length > 1 && c is EventSystems.EventTrigger trigger && Enum.TryParse(parts[1], out EventSystems.EventTriggerType id))
                     trigger.triggers.Add(new EventSystems.EventTrigger.Entry { eventID = id, Message = value });
                 else if (parts.Length > 1)
-                    Set(c, parts[1], value, root);
+                    Set(c, parts[1], value);
             }
             return root;
         }
@@ -71,39 +71,41 @@ namespace UnityEngine
             throw new ArgumentException("prefab: no component named " + name);
         }
 
-        private static Transform Find(GameObject root, string path)
-        {
-            return path == "." ? root.transform : root.transform.Find(path);
-        }
-
-        private static void Set(Component c, string member, string value, GameObject root)
+        private static void Set(Component c, string member, string value)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             PropertyInfo p = c.GetType().GetProperty(member, flags);
             if (p != null && p.CanWrite)
             {
-                p.SetValue(c, Parse(p.PropertyType, value, root));
+                p.SetValue(c, Parse(p.PropertyType, value, c));
                 return;
             }
             FieldInfo f = c.GetType().GetField(member, flags);
             if (f == null)
                 throw new ArgumentException("prefab: " + c.GetType().Name + " has no member " + member);
-            f.SetValue(c, Parse(f.FieldType, value, root));
+            f.SetValue(c, Parse(f.FieldType, value, c));
         }
 
-        private static object Parse(Type type, string value, GameObject root)
+        private static object Parse(Type type, string value, Component owner)
         {
-            if (value.StartsWith("@") && typeof(Object).IsAssignableFrom(type))
-            {
-                GameObject go = Find(root, value.Substring(1)).gameObject;
-                return type == typeof(GameObject) ? (object)go : go.GetComponent(type);
-            }
             if (type == typeof(string))
                 return value.Replace("\\n", "\n");
             if (type.IsEnum)
                 return Enum.Parse(type, value);
+            if (typeof(Object).IsAssignableFrom(type) && value.StartsWith("./"))
+            {
+                GameObject inPrefab = owner.transform.root.Find(value.Substring(2)).gameObject;
+                return type == typeof(GameObject) ? inPrefab : (object)inPrefab.GetComponent(type);
+            }
             if (typeof(Object).IsAssignableFrom(type))
                 return Resources.Load(value, type);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+            {
+                var list = (System.Collections.IList)Activator.CreateInstance(type);
+                foreach (string item in value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                    list.Add(Parse(type.GetGenericArguments()[0], item, owner));
+                return list;
+            }
             if (type == typeof(Vector2) || type == typeof(Vector3))
             {
                 float[] n = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
