@@ -33,9 +33,9 @@ namespace Game.Tests
                 u.RoyalCommendation = 1;
             }))
             {
-                string output = PlayOnMap(run, "screen BlacksmithBubble(Clone)", "click BlacksmithBubble(Clone)", "wait 2", "screen SlotsContainer", "click BlacksmithSlot#5", "wait 1", "screen BlacksmithPopup",
+                string output = OnMap(run, "screen BlacksmithBubblePrefab(Clone)", "click BlacksmithBubblePrefab(Clone)", "wait 2", "screen SlotsContainer", "click BlacksmithSlot#5", "wait 1", "screen BlacksmithPopup",
                     "click BlacksmithSlot#1", "wait 1", "click ButtonCraft", "wait 2", "screen blacksmith", "wait 4", "screen blacksmith",
-                    "click ButtonClose", "wait 2", "screen BlacksmithBubble(Clone)");
+                    "click ButtonClose", "wait 2", "screen BlacksmithBubblePrefab(Clone)");
                 Assert.Contains("SlotsContainer\n  BlacksmithSlot image StateSprites0\n    Icon image AveilableIcons1\n    BlacksmithNewText \"NEW\"\n"
                     + "  BlacksmithSlot image StateSprites0\n    Icon image AveilableIcons2\n    BlacksmithNewText \"NEW\"\n"
                     + "  BlacksmithSlot\n    Icon image AveilableIcons3\n    SoldOutText \"Sold out\"\n"
@@ -44,7 +44,7 @@ namespace Game.Tests
                     + "  BlacksmithPopupSlot(Clone)\n    Icon image iron_ore.png\n    Text \"3\"\n  BlacksmithPopupSlot(Clone)\n    Icon image nails.png\n    Text \"3\"\n"
                     + "  BlacksmithPopupSlot(Clone)\n    Icon image coal.png\n    Text \"2\"\n  BlacksmithPopupSlot(Clone)\n    Icon image Stone.png\n    Text \"30\"\n"
                     + "  ButtonCraft [button, off]", output);
-                Assert.Contains("BlacksmithBubble(Clone)\n  Icon sprite BlacksmithIcon", output);
+                Assert.Contains("BlacksmithBubblePrefab(Clone)\n  Icon sprite BlacksmithIcon", output);
                 int ended = output.LastIndexOf("> screen blacksmith");
                 string crafting = output.Substring(0, ended).Substring(output.LastIndexOf("> click ButtonCraft"));
                 Assert.Contains("ButtonClose [button, off]", crafting);
@@ -53,9 +53,9 @@ namespace Game.Tests
                 Assert.DoesNotContain("AfterQuestPopup", crafting);
                 Assert.Contains("ButtonClose [button]", output.Substring(ended));
                 Assert.Contains("BonusDescriptionText \"The bomb power-up is yours.\"\n      BonusNameText \"Bomb\"", output.Substring(ended));
-                Assert.Contains("> screen BlacksmithBubble(Clone)\nBlacksmithBubble(Clone)\n  NoIcon sprite BlacksmithNoIcon at (349, 170)\n  CommedationImage", output.Substring(ended));
+                Assert.Contains("> screen BlacksmithBubblePrefab(Clone)\nBlacksmithBubblePrefab(Clone)\n  NoIcon sprite BlacksmithNoIcon at (349, 170)\n  CommedationImage", output.Substring(ended));
                 Assert.DoesNotContain("Exception", output);
-                UserData user = SavedUser(run);
+                UserData user = EditUser(run, u => { });
                 Assert.Equal(0, user.RoyalCommendation);
                 Assert.Equal(4, user.CraftItemsProgress[GameData.CraftItemType.Bomb].X);
                 Assert.Equal(0, user.GetItemsCount(GameData.ItemType.arcane_cinders));
@@ -79,7 +79,7 @@ namespace Game.Tests
                 u.RoyalCommendation = commendations;
             }))
             {
-                string output = PlayOnMap(run, "click BlacksmithBubble(Clone)", "wait 2", "click BlacksmithSlot#1", "wait 1", "hover ButtonCraft", "wait 1", "screen ButtonCraft");
+                string output = OnMap(run, "click BlacksmithBubblePrefab(Clone)", "wait 2", "click BlacksmithSlot#1", "wait 1", "hover ButtonCraft", "wait 1", "screen ButtonCraft");
                 string shown = output.Substring(output.LastIndexOf("> screen ButtonCraft"));
                 Assert.StartsWith("> screen ButtonCraft\nButtonCraft " + button + "\n  Text \"Craft\"\n", shown);
                 if (hint == null)
@@ -111,8 +111,8 @@ namespace Game.Tests
                 u.CraftItemsProgress[GameData.CraftItemType.Brush] = new SerVect2i(3, -1);
             }))
             {
-                string output = PlayOnMap(run, "screen BlacksmithBubble(Clone)");
-                Assert.Contains("BlacksmithBubble(Clone)\n  " + shown, output);
+                string output = OnMap(run, "screen BlacksmithBubblePrefab(Clone)");
+                Assert.Contains("BlacksmithBubblePrefab(Clone)\n  " + shown, output);
             }
         }
     }

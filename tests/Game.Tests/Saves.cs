@@ -1,20 +1,22 @@
 using System;
 using System.IO;
+using System.Linq;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// A user made from the start whose save a test then edits, and runs from the start to the map.
+    /// The user Alice made from the start, her save then edited for the progress a test needs, and
+    /// runs that go from the main menu to the map.
     /// </summary>
-    internal static class Saves
+    public static class Saves
     {
-        private static readonly string[] ToMap = { "wait 5", "click ButtonPlay", "wait 6" };
+        public static readonly string[] ToMap = { "wait 5", "click ButtonPlay", "wait 6" };
 
         /// <summary>
-        /// Makes the user Alice from the start, then gives her save the progress the test needs (her
-        /// horse chosen and tutorials off, so the map opens without the intro and tutorials).
+        /// Alice with her horse chosen and tutorials off, so the map opens without the intro and
+        /// tutorials.
         /// </summary>
-        internal static GameRun UserWithSave(Action<UserData> edit)
+        public static GameRun UserWithSave(Action<UserData> edit)
         {
             var run = new GameRun();
             run.Play("wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 1");
@@ -27,7 +29,7 @@ namespace Game.Tests
             return run;
         }
 
-        internal static UserData EditUser(GameRun run, Action<UserData> edit)
+        public static UserData EditUser(GameRun run, Action<UserData> edit)
         {
             string file = Path.Combine(run.Home, "Documents", "SilverTale", "save.die");
             var saved = (StandaloneSavedData)BinarySaver.Load(file);
@@ -37,22 +39,9 @@ namespace Game.Tests
             return user;
         }
 
-        internal static UserData SavedUser(GameRun run)
+        public static string OnMap(GameRun run, params string[] commands)
         {
-            return EditUser(run, u => { });
-        }
-
-        internal static string PlayOnMap(GameRun run, params string[] commands)
-        {
-            string[] all = new string[ToMap.Length + commands.Length];
-            ToMap.CopyTo(all, 0);
-            commands.CopyTo(all, ToMap.Length);
-            return run.Play(all);
-        }
-
-        internal static void SetGold(UserData user, int gold)
-        {
-            user.AddGoldWithoutMessage(gold - user.GetGoldCount());
+            return run.Play(ToMap.Concat(commands).ToArray());
         }
     }
 }

@@ -5,6 +5,11 @@ namespace Game.Tests
 {
     public class ShopTests
     {
+        private static void SetGold(UserData user, int gold)
+        {
+            user.AddGoldWithoutMessage(gold - user.GetGoldCount());
+        }
+
         private static string After(string output, string command)
         {
             return output.Substring(output.LastIndexOf("> " + command));
@@ -19,7 +24,7 @@ namespace Game.Tests
                 u.Resources[ResourceType.Stone] = 35;
             }))
             {
-                string output = PlayOnMap(run, "click PlusButton", "wait 1", "screen shop", "click ButtonBuy#1", "wait 2", "screen GoldDock",
+                string output = OnMap(run, "click PlusButton", "wait 1", "screen shop", "click ButtonBuy#1", "wait 2", "screen GoldDock",
                     "click ShopTabButton_2", "wait 1", "click ButtonBuy#2", "wait 2", "screen GoldDock",
                     "click ShopTabButton_3", "wait 1", "screen ButtonScrollLeft", "screen ButtonScrollRight", "click ButtonScrollRight", "wait 1", "screen ButtonScrollLeft",
                     "screen ButtonScrollRight", "click ButtonScrollRight", "wait 1", "screen ButtonScrollRight");
@@ -34,7 +39,7 @@ namespace Game.Tests
                 Assert.Contains("screen ButtonScrollLeft\nscreen: nothing named ButtonScrollLeft\n> screen ButtonScrollRight\nButtonScrollRight [button]\n> click ButtonScrollRight\n> wait 1\n> screen ButtonScrollLeft\nButtonScrollLeft [button]\n> screen ButtonScrollRight\nButtonScrollRight [button]\n", tab3);
                 Assert.EndsWith("> screen ButtonScrollRight\nscreen: nothing named ButtonScrollRight\n", tab3.Substring(0, tab3.IndexOf("TrySaveGameToDisk")));
                 Assert.DoesNotContain("Exception", output);
-                UserData user = SavedUser(run);
+                UserData user = EditUser(run, u => { });
                 Assert.Equal(90, user.GetGoldCount());
                 Assert.Equal(Consts.START_FEATHERS_COUNT + 5, user.Feathers);
                 Assert.Equal(70, user.Resources[ResourceType.Wood]);
@@ -55,7 +60,7 @@ namespace Game.Tests
                 u.Resources[ResourceType.Stone] = stone;
             }))
             {
-                string output = PlayOnMap(run, "click PlusButton", "wait 1", "screen ButtonBuy#1", "click ShopTabButton_2", "wait 1", "screen ButtonBuy#1");
+                string output = OnMap(run, "click PlusButton", "wait 1", "screen ButtonBuy#1", "click ShopTabButton_2", "wait 1", "screen ButtonBuy#1");
                 Assert.Contains("> screen ButtonBuy#1\nButtonBuy " + chest + "\n", output);
                 Assert.Contains("> screen ButtonBuy#1\nButtonBuy " + feathers + "\n", After(output, "click ShopTabButton_2"));
             }
@@ -73,11 +78,11 @@ namespace Game.Tests
                 u.Resources[ResourceType.Stone] = Consts.ConvertResourcesRate;
             }))
             {
-                string output = PlayOnMap(run, "click BlacksmithBubble(Clone)", "wait 2", "click ButtonTrade", "wait 1", "screen TradePopup", "click Button_0", "wait 1", "screen TradePopup", "screen GoldDock");
+                string output = OnMap(run, "click BlacksmithBubblePrefab(Clone)", "wait 2", "click ButtonTrade", "wait 1", "screen TradePopup", "click Button_0", "wait 1", "screen TradePopup", "screen GoldDock");
                 Assert.Contains("Groups0\n    Button_0 [button]\n  Groups1\n    Button_1 [button, off]\n  Groups2\n    Button_2 [button]\n  DownText \"10 of a resource for 1 gold bar\"", output);
                 Assert.Contains("Groups0\n    Button_0 [button, off]", After(output, "click Button_0"));
                 Assert.Contains("CountText \"101\"", After(output, "click Button_0"));
-                UserData user = SavedUser(run);
+                UserData user = EditUser(run, u => { });
                 Assert.Equal(5, user.Resources[ResourceType.Food]);
                 Assert.Equal(Consts.START_GOLD_COUNT + 1, user.GetGoldCount());
             }
