@@ -77,9 +77,10 @@ public static class GameStart
 				mainCamera.AddComponent<MatchCameraAutoSize>();
 				break;
 			case UIConsts.SCENE_ID.MAP:
-				MapScript map = mainCamera.AddComponent<MapScript>();
+				MapScript map = mainCamera.GetComponent<MapScript>();
 				map.ACamera = camera;
 				map.UICamera = uiCamera;
+				map.BlacksmithBubblePrefab = Resources.Load<GameObject>("Prefabs/Map/BlacksmithBubblePrefab");
 				MakeMapScene(map);
 				break;
 			case UIConsts.SCENE_ID.MATCH3:
