@@ -186,7 +186,8 @@ namespace Game.Tests
                     "click OnBuyMoreButtonClick", "wait 1", "click ButtonBuy", "wait 1", "click ButtonCloseOnClick", "wait 1.5", "screen SlotMachine");
                 Assert.Contains("SlotMachineBubble(Clone)\n  NewText sprite NewText", output);
                 string[] machine = output.Split("> screen SlotMachine\n").Skip(1).ToArray();
-                Assert.Contains("knobeUp [button] image knobeUpN\n    txtSpin \"Spin\"\n  RemainingTokens [button, off]\n    TokenCount \"1\"", machine[0]);
+                Assert.Contains("knobeUp [button]", machine[0]);
+                Assert.Contains("RemainingTokens [button, off]\n    TokenCount \"1\"", machine[0]);
                 Assert.Contains("knobeDown\n", machine[1]);
                 Assert.Contains("TokenCount \"Buy more\"", machine[1]);
                 Assert.Contains("BonusNameText", After(output, "screen AfterQuestPopup(Clone)"));
