@@ -11,8 +11,8 @@ namespace UnityEngine
         /// <summary>
         /// One entry a line: "path: Component" puts the component on the child at that path ("." is
         /// the root), "path: Component.member = value" also sets its field or property: a text ("\n"
-        /// a line break), a number, true/false, an enum member, a vector as numbers split by spaces,
-        /// an asset by its Resources path.
+        /// a line break), a number, true/false, an enum member, a vector or a colour (r g b a) as
+        /// numbers split by spaces, an asset by its Resources path.
         /// </summary>
         internal static GameObject Load(string name, string[] lines)
         {
@@ -84,9 +84,11 @@ namespace UnityEngine
                 return Enum.Parse(type, value);
             if (typeof(Object).IsAssignableFrom(type))
                 return Resources.Load(value, type);
-            if (type == typeof(Vector2) || type == typeof(Vector3))
+            if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color))
             {
                 float[] n = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                if (type == typeof(Color))
+                    return new Color(n[0], n[1], n[2], n[3]);
                 return type == typeof(Vector2) ? (object)new Vector2(n[0], n[1]) : new Vector3(n[0], n[1], n[2]);
             }
             return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
