@@ -1,0 +1,47 @@
+using System;
+using System.IO;
+using System.Linq;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The user Alice made from the start, her save then edited for the progress a test needs, and
+    /// runs that go from the main menu to the map.
+    /// </summary>
+    public static class Saves
+    {
+        public static readonly string[] ToMap = { "wait 5", "click ButtonPlay", "wait 6" };
+
+        /// <summary>
+        /// Alice with her horse chosen and tutorials off, so the map opens without the intro and
+        /// tutorials.
+        /// </summary>
+        public static GameRun UserWithSave(Action<UserData> edit)
+        {
+            var run = new GameRun();
+            run.Play("wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 1");
+            EditUser(run, u =>
+            {
+                u.HorseType = 0;
+                u.Tutorials = false;
+                edit(u);
+            });
+            return run;
+        }
+
+        public static UserData EditUser(GameRun run, Action<UserData> edit)
+        {
+            string file = Path.Combine(run.Home, "Documents", "SilverTale", "save.die");
+            var saved = (StandaloneSavedData)BinarySaver.Load(file);
+            UserData user = saved.Users[saved.CurrentUser];
+            edit(user);
+            BinarySaver.Save(saved, file);
+            return user;
+        }
+
+        public static string OnMap(GameRun run, params string[] commands)
+        {
+            return run.Play(ToMap.Concat(commands).ToArray());
+        }
+    }
+}
