@@ -11,14 +11,19 @@ namespace Game.Tests
     {
         public static PlayerSettings Settings()
         {
+            return Manager().Settings;
+        }
+
+        public static GameManager Manager()
+        {
             if (GameManager.Instance == null)
             {
                 string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(home);
+                Directory.CreateDirectory(Path.Combine(home, "Documents"));
                 Environment.SetEnvironmentVariable("HOME", home);
                 new GameObject("GameManager").AddComponent<GameManager>();
             }
-            return GameManager.Instance.Settings;
+            return GameManager.Instance;
         }
     }
 }
