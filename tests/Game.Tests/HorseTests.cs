@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -32,12 +33,15 @@ namespace Game.Tests
         [Fact]
         public void AChosenAndNamedHorseShowsItsStateItsMetersAndItsStateWindow()
         {
-            using (GameRun run = Saves.UserWithSave(u => u.HorseType = -1))
+            using (var run = new GameRun())
             {
-                string output = Saves.OnMap(run, "screen map_main_menu", "click CallHorseSelection", "wait 1", "click ButtonHorse_2", "wait 1",
+                // The map's intro, its dialogue and the first quest's card lead to the horse selection.
+                string output = run.Play("wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 2", "click RelaxedButtonYes", "wait 1",
+                    "click ButtonPlay", "wait 6", "screen map_main_menu", "wait 8", "mouse down 500 400", "mouse up 500 400", "wait 3", "click ButtonHorse_2", "wait 1",
                     "type InputField Star", "click ButtonOk", "wait 1", "screen HorseAvatarDock", "screen HorseFoodMeterDock", "screen HorseStaminaMeterDock",
                     "click Button_0OnClick", "wait 1", "screen horse_state");
-                Assert.DoesNotContain("HorseAvatarDock", output.Substring(0, output.IndexOf("> click CallHorseSelection")));
+                // No horse docks before the horse is chosen.
+                Assert.Contains("map_main_menu\n  MapButtonHome [button]\n  HeartDock", output);
                 Assert.Contains("NameText \"Star\"\n  StateText \"Healthy\"\n  Base\n    ImageCurrent image HealthySprites2", output);
                 Assert.Equal(15, Sticks(output, "HorseFoodMeterDock"));
                 Assert.Equal(15, Sticks(output, "HorseStaminaMeterDock"));
@@ -110,6 +114,18 @@ namespace Game.Tests
                 string output = Saves.OnMap(run, "screen HorseAvatarDock", "screen HorseFoodMeterDock");
                 Assert.Contains("StateText \"Normal\"", output);
                 Assert.Equal(9, Sticks(output, "HorseFoodMeterDock"));
+            }
+        }
+
+        [Fact]
+        public void AWonLevelWearsTheHorseDownAStepAndItsStateGivesTheLevelsExtraMoves()
+        {
+            using (GameRun run = LevelRuns.Before(4, u => u.HorseFoodTimer = MapConsts.HORSE_FOOD_MAX_TIME * 0.75f))
+            {
+                string output = Saves.OnMap(run, LevelRuns.Play(4, LevelRuns.Finish.Concat(new[] { "wait 6", "click statistic_window/ButtonYes", "wait 5", "screen HorseAvatarDock" }).ToArray()));
+                // Level 4's 15 moves and 10 for a healthy horse.
+                Assert.Contains("CounterText \"25\"", output);
+                Assert.Contains("StateText \"Normal\"", output.Substring(output.LastIndexOf("> screen")));
             }
         }
     }

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Game.Tests
@@ -50,6 +52,33 @@ namespace Game.Tests
                 string output = Saves.OnMap(run, "click HeartDock/PlusButton", "wait 1", "click LivesFeatherPopup(Clone)/FeatherButton", "wait 1", "screen shop", "screen HeartDock");
                 Assert.Contains("ShopTabButton_2 [button, off]", output);
                 Assert.Contains("CountText \"3\"", output);
+            }
+        }
+
+        [Fact]
+        public void ALostLevelCostsALifeAndStartsTheCountdown()
+        {
+            using (GameRun run = LevelRuns.Before(8, u => { }))
+            {
+                string output = Saves.OnMap(run, LevelRuns.Play(8, "wait 4", "click ExitButton", "wait 5", "screen HeartDock"));
+                Assert.Matches("HeartDock\n  PlusButton \\[button\\]\n  CountText \"4\"\n  DescriptionText \"29:[0-5][0-9]\"", output.Substring(output.LastIndexOf("> screen")));
+            }
+        }
+
+        [Fact]
+        public void TheGoldDockCountsUpToABadgeReward()
+        {
+            // The third badge pays 10 gold when the next level is won.
+            using (GameRun run = LevelRuns.Before(4, u => { }))
+            {
+                string output = Saves.OnMap(run, LevelRuns.Play(4, LevelRuns.Finish.Concat(new[] { "wait 3" })
+                    .Concat(Enumerable.Repeat(new[] { "wait 0.033", "screen GoldDock" }, 60).SelectMany(c => c)).ToArray()));
+                int[] shown = Regex.Matches(output, "GoldDock\n  CountText \"(\\d+)\"").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+                Assert.Equal(100, shown[0]);
+                Assert.Equal(110, shown[shown.Length - 1]);
+                Assert.Contains(shown, n => n > 100 && n < 110);
+                Assert.Equal(shown.OrderBy(n => n), shown);
+                Assert.Contains("HeartDockPlusPopup(Clone)\n    CounterText \"+10\"", output);
             }
         }
     }

@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Alice's levels played from her map: level 4 won with its first swap, level 8 lost with it.
+    /// </summary>
+    public static class LevelRuns
+    {
+        /// <summary>
+        /// Swaps the chips of cells (2, 5) and (3, 5), 62 pixels a cell from cell (0, 0) at (357, 570):
+        /// a line of three in levels 1, 4 and 8.
+        /// </summary>
+        public static readonly string[] Match = { "mouse down 481 260", "mouse up 481 260", "mouse down 543 260", "mouse up 543 260" };
+
+        /// <summary>
+        /// Alice with the levels before the given one won, each with a badge.
+        /// </summary>
+        public static GameRun Before(int level, Action<UserData> edit)
+        {
+            return Saves.UserWithSave(u =>
+            {
+                for (int i = 1; i < level; i++)
+                {
+                    u.MapPointsData[i.ToString()] = new MapPointData { Id = i.ToString(), State = (int)MapPointState.MPS_COMPLETED, Stars = 2, Badge = true, AnimationShowed = true, NormalModeEnded = true };
+                }
+                u.Stars = 2 * (level - 1);
+                u.Badges = level - 1;
+                u.MapGatesProgress[0] = 2;
+                u.UpgradesProgress["Bridge"] = 1;
+                edit(u);
+            });
+        }
+
+        /// <summary>
+        /// From the map into the level, screen the level's menu, and make the swap.
+        /// </summary>
+        public static string[] Play(int level, params string[] after)
+        {
+            return new[] { "click PointsBaseTransform/" + level, "wait 1", "click PlayWindowPlayButton", "wait 7", "screen match_3_main_menu" }
+                .Concat(Match).Concat(after).ToArray();
+        }
+
+        /// <summary>
+        /// Level 4's finish: its animation and window, then the statistics, which count for some seconds.
+        /// </summary>
+        public static readonly string[] Finish = { "wait 6", "click FinishButton", "wait 2", "click FinishLevelButton" };
+    }
+}
