@@ -80,6 +80,7 @@ public static class GameStart
 				MapScript map = mainCamera.GetComponent<MapScript>();
 				map.ACamera = camera;
 				map.UICamera = uiCamera;
+				map.BlacksmithBubblePrefab = Resources.Load<GameObject>("Prefabs/Map/BlacksmithBubblePrefab");
 				MakeMapScene(map);
 				break;
 			case UIConsts.SCENE_ID.MATCH3:

@@ -41,7 +41,7 @@ namespace Game.Tests
                     "type InputField Star", "click ButtonOk", "wait 1", "screen HorseAvatarDock", "screen HorseFoodMeterDock", "screen HorseStaminaMeterDock",
                     "click Button_0OnClick", "wait 1", "screen horse_state");
                 // No horse docks before the horse is chosen.
-                Assert.Contains("map_main_menu\n  MapButtonHome [button]\n  HeartDock", output);
+                Assert.Contains("map_main_menu\n  MapButtonHome [button]\n  ButtonInventory [button]\n  HeartDock", output);
                 Assert.Contains("NameText \"Star\"\n  StateText \"Healthy\"\n  Base\n    ImageCurrent image HealthySprites2", output);
                 Assert.Equal(15, Sticks(output, "HorseFoodMeterDock"));
                 Assert.Equal(15, Sticks(output, "HorseStaminaMeterDock"));
