@@ -33,6 +33,7 @@ namespace Game.Tests
                 Assert.Contains("AvatarDock\n  NameText \"Finn\"\n  ScoreText \"32\"", output);
                 Assert.Equal("1 Jon 52, 2 Ida 47, 3 Hugo 42, 4 Greta 37, 5 Finn 32, 6 Alice 30", Rows(output));
                 Assert.Contains("Highlight image DarkHighlight\n      NameText \"Alice\"", output);
+                Assert.DoesNotContain("Exception", output);
             }
         }
 
