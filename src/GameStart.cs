@@ -64,7 +64,9 @@ public static class GameStart
 		scaler.referenceResolution = UIConsts.DESIGN_RESOLUTION;
 		new GameObject("EventSystem").AddComponent<EventSystem>();
 
-		GameObject mainCamera = SceneObject(scene, "Main Camera", null);
+		// The board scenes' camera sets no fields: a plain object, answering no lookup of a missing component.
+		bool board = id == UIConsts.SCENE_ID.MATCH3 || id == UIConsts.SCENE_ID.MATCH3_CHALLANGE;
+		GameObject mainCamera = board ? new GameObject("Main Camera") : SceneObject(scene, "Main Camera", null);
 		mainCamera.tag = "MainCamera";
 		Camera camera = MakeCamera(mainCamera);
 
