@@ -10,9 +10,12 @@ namespace UnityEngine
     {
         /// <summary>
         /// One entry a line: "path: Component" puts the component on the child at that path ("." is
-        /// the root), "path: Component.member = value" also sets its field or property: a text ("\n"
-        /// a line break), a number, true/false, an enum member, a vector or a list as values split by
-        /// spaces, an asset or prefab by its Resources path, an object of this prefab by "./path".
+        /// the root; "Component#2" a second one of that type), "path: Component.member = value" also
+        /// sets its field or property: a text ("\n" a line break), a number, true/false, an enum
+        /// member, a vector or a list as values split by spaces, an asset or prefab by its Resources
+        /// path, an object of this prefab by "./path" ("./" the root).
+        /// "path: EventTrigger.PointerEnter = METHOD" gives the trigger an entry of that type that
+        /// sends METHOD to its object, as a persistent call to GameObject.SendMessage does.
         /// </summary>
         internal static GameObject Load(string name, string[] lines)
         {
@@ -33,9 +36,16 @@ namespace UnityEngine
                     entry = entry.Substring(0, eq);
                 }
                 string[] parts = entry.Trim().Split('.');
-                Transform t = path == "." ? root.transform : root.transform.Find(path);
-                Component c = t.gameObject.GetComponent(TypeNamed(parts[0]));
-                if (parts.Length > 1)
+                string[] typeAndIndex = parts[0].Split('#');
+                Type type = TypeNamed(typeAndIndex[0]);
+                int index = typeAndIndex.Length > 1 ? int.Parse(typeAndIndex[1]) : 1;
+                GameObject go = (path == "." ? root.transform : root.transform.Find(path)).gameObject;
+                Component c = go.GetComponent(type);
+                while (go.GetComponents(type).Length < index)
+                    c = go.AddComponent(type);
+                if (parts.Length > 1 && c is EventSystems.EventTrigger trigger && Enum.TryParse(parts[1], out EventSystems.EventTriggerType id))
+                    trigger.triggers.Add(new EventSystems.EventTrigger.Entry { eventID = id, Message = value });
+                else if (parts.Length > 1)
                     Set(c, parts[1], value);
             }
             return root;
