@@ -142,7 +142,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A cave board three cells wide: rows 0 to 2 open, row 3 the top ground, row 4 the last; the
+        /// A cave board three cells wide: rows 0 to 2 chips, row 3 the top ground, row 4 the last; the
         /// view starts on row 5. The i-th cell cleared is (i, row), by the game's GetTileAction.
         /// </summary>
         [Theory]
@@ -236,13 +236,16 @@ namespace Game.Tests
         private static MatchBoard CaveBoard(List<BoardValueType> values)
         {
             string rows = "1,1,1,\n1,1,1,\n1,1,1,\n1,1,1,\n1,1,1";
+            string chips = string.Concat(Enumerable.Range(1, 3).Select(i =>
+                "<tile id=\"" + (i + 2) + "\"><properties><property name=\"chip_type\" value=\"" + i + "\"/></properties></tile>"));
             string tmx = "<map width=\"3\" height=\"5\" tilewidth=\"62\" tileheight=\"62\">"
                 + "<properties><property name=\"leveltype\" value=\"cave\"/><property name=\"scores\" value=\"100\"/><property name=\"moveslimit\" value=\"10\"/></properties>"
                 + "<tileset firstgid=\"1\" name=\"cells\" tilewidth=\"62\" tileheight=\"62\"><tile id=\"0\"><properties><property name=\"cell_type\" value=\"empty\"/></properties></tile>"
                 + "<tile id=\"1\"><properties><property name=\"cell_type\" value=\"topground\"/></properties></tile>"
-                + "<tile id=\"2\"><properties><property name=\"cell_type\" value=\"ground\"/></properties></tile></tileset>"
+                + "<tile id=\"2\"><properties><property name=\"cell_type\" value=\"ground\"/></properties></tile>" + chips + "</tileset>"
                 + "<layer name=\"Main\"><data encoding=\"csv\">" + rows + "</data></layer>"
-                + "<layer name=\"Blockers\"><data encoding=\"csv\">0,0,0,0,0,0,0,0,0,2,2,2,3,3,3</data></layer></map>";
+                + "<layer name=\"Blockers\"><data encoding=\"csv\">0,0,0,0,0,0,0,0,0,2,2,2,3,3,3</data></layer>"
+                + "<layer name=\"Game Pieces\"><data encoding=\"csv\">4,5,6,5,6,4,6,4,5,0,0,0,0,0,0</data></layer></map>";
             var board = new MatchBoard();
             X_UniTMX.Map map = new X_UniTMX.Map("cave", tmx, string.Empty, new GameObject("Board"), null, new Material(), 0, true, null);
             board.AddBoardStrategy(new CaveLevelStrategy());
