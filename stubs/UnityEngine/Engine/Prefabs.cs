@@ -12,8 +12,8 @@ namespace UnityEngine
         /// One entry a line: "path: Component" puts the component on the child at that path ("." is
         /// the root; "Component#2" a second one of that type), "path: Component.member = value" also
         /// sets its field or property: a text ("\n" a line break), a number, true/false, an enum
-        /// member, a vector, list or array as values split by spaces, an asset or prefab by its
-        /// Resources path, an object of this prefab by "./path" ("./" the root).
+        /// member, a vector, a colour (r g b a), a list or an array as values split by spaces, an asset
+        /// or prefab by its Resources path, an object of this prefab by "./path" ("./" the root).
         /// "path: GameObject.active = false" makes that object start inactive.
         /// "path: EventTrigger.PointerEnter = METHOD" gives the trigger an entry of that type that
         /// sends METHOD to its object, as a persistent call to GameObject.SendMessage does.
@@ -120,9 +120,11 @@ namespace UnityEngine
                     array.SetValue(Parse(type.GetElementType(), items[i], owner), i);
                 return array;
             }
-            if (type == typeof(Vector2) || type == typeof(Vector3))
+            if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color))
             {
                 float[] n = value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+                if (type == typeof(Color))
+                    return new Color(n[0], n[1], n[2], n[3]);
                 return type == typeof(Vector2) ? (object)new Vector2(n[0], n[1]) : new Vector3(n[0], n[1], n[2]);
             }
             return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
