@@ -80,6 +80,7 @@ namespace Game.Tests
                     camera.AddComponent<Camera>();
                     _started = true;
                 }
+                UnityEngine.Random.InitState(0);
                 Board = new MatchBoard();
                 X_UniTMX.Map map = new X_UniTMX.Map("test", Tmx(rows, moves), string.Empty, new GameObject("Board"), null, new Material(), 0, true, null);
                 Board.AddBoardStrategy(new StatisticStrategy());
