@@ -82,7 +82,6 @@ public static class GameStart
 				MapScript map = mainCamera.GetComponent<MapScript>();
 				map.ACamera = camera;
 				map.UICamera = uiCamera;
-				map.BlacksmithBubblePrefab = Resources.Load<GameObject>("Prefabs/Map/BlacksmithBubblePrefab");
 				MakeMapScene(map);
 				break;
 			case UIConsts.SCENE_ID.MATCH3:
@@ -127,7 +126,6 @@ public static class GameStart
 				Art(upgradeObject.Find(element.Name)).position = new Vector3(element.X, element.Y, element.Layer);
 			}
 		}
-		map.SlotMachineBubblePrefab = Resources.Load<GameObject>("prefabs/Map/SlotMachineBubble");
 		Art(map.UpgradesBaseTransform.Find("Windmill/WindmillUpgrade/Blades"));
 		Art(map.UpgradesBaseTransform.Find("Windmill/WindmillUpgrade/Base")).parent.gameObject.AddComponent<WindmillUpgrade>();
 		foreach (Transform boat in new[] { map.BoatUpgrade.transform, map.UpgradesBaseTransform.Find("Ship/BoatUpgrade") })
