@@ -1,60 +1,12 @@
 using System;
 using System.IO;
 using Xunit;
+using static Game.Tests.Saves;
 
 namespace Game.Tests
 {
     public class MapTests
     {
-        private static readonly string[] ToMap = { "wait 5", "click ButtonPlay", "wait 6" };
-
-        /// <summary>
-        /// Makes the user Alice from the start, then gives her save the progress the test needs (her
-        /// horse chosen and tutorials off, so the map opens without the intro and tutorials).
-        /// </summary>
-        private static GameRun UserWithSave(Action<UserData> edit)
-        {
-            var run = new GameRun();
-            run.Play("wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 1");
-            EditUser(run, u =>
-            {
-                u.HorseType = 0;
-                u.Tutorials = false;
-                edit(u);
-            });
-            return run;
-        }
-
-        private static UserData EditUser(GameRun run, Action<UserData> edit)
-        {
-            string file = Path.Combine(run.Home, "Documents", "SilverTale", "save.die");
-            var saved = (StandaloneSavedData)BinarySaver.Load(file);
-            UserData user = saved.Users[saved.CurrentUser];
-            edit(user);
-            BinarySaver.Save(saved, file);
-            return user;
-        }
-
-        /// <summary>
-        /// Levels 1 to last won with two stars each, as the saves of the wins hold them.
-        /// </summary>
-        private static void WonUpTo(UserData user, int last, bool normalMode = true)
-        {
-            for (int i = 1; i <= last; i++)
-            {
-                user.MapPointsData[i.ToString()] = new MapPointData { Id = i.ToString(), State = (int)MapPointState.MPS_COMPLETED, Stars = 2, AnimationShowed = true, NormalModeEnded = normalMode };
-            }
-            user.Stars = 2 * last;
-        }
-
-        private static string Play(GameRun run, params string[] commands)
-        {
-            string[] all = new string[ToMap.Length + commands.Length];
-            ToMap.CopyTo(all, 0);
-            commands.CopyTo(all, ToMap.Length);
-            return run.Play(all);
-        }
-
         [Fact]
         public void PlayOpensTheMapOfTheSavedProgressAndItsHomeButtonLeadsBack()
         {
@@ -65,7 +17,7 @@ namespace Game.Tests
                 u.UpgradesProgress["Bridge"] = 1;
             }))
             {
-                string output = Play(run, "screen", "click ArtifactsBubblePrefab(Clone)", "wait 1", "screen artefacts_window", "click MapButtonHome", "wait 4", "screen main_menu");
+                string output = OnMap(run, "screen", "click ArtifactsBubblePrefab(Clone)", "wait 1", "screen artefacts_window", "click MapButtonHome", "wait 4", "screen main_menu");
                 Assert.Contains("  8\n    Back sprite StateSprites2 at (1227, 340)\n    Stars sprite StarsSprites2 at (1227, 340)\n", output);
                 Assert.Contains("  9\n    Back sprite StateSprites1 at (723, 340)\n  10\n    Back sprite StateSprites0 at (219, 340)\n", output);
                 Assert.Contains("gate_0\n    Back sprite StateSprites1 at (1731, 340)\n", output);
@@ -84,7 +36,7 @@ namespace Game.Tests
         {
             using (GameRun run = UserWithSave(u => { }))
             {
-                string output = Play(run, "mouse move 600 384", "mouse down 600 384", "mouse move 500 384", "mouse up 500 384", "wait 3", "screen PointsBaseTransform/1",
+                string output = OnMap(run, "mouse move 600 384", "mouse down 600 384", "mouse move 500 384", "mouse up 500 384", "wait 3", "screen PointsBaseTransform/1",
                     "mouse down 100 384", "mouse move 1000 384", "mouse up 1000 384", "wait 5", "screen PointsBaseTransform/1");
                 Assert.Contains("Back sprite StateSprites1 at (-5, 151)", output);
                 Assert.Contains("Back sprite StateSprites1 at (882, 151)", output);
@@ -107,7 +59,7 @@ namespace Game.Tests
                 u.UpgradesProgress["Bridge"] = 1;
             }))
             {
-                string output = Play(run, "hover gate_1", "wait 1", "screen gates_pop-up", "click ButtonOpenGate", "wait 4", "screen gate_1", "screen PointsBaseTransform/10");
+                string output = OnMap(run, "hover gate_1", "wait 1", "screen gates_pop-up", "click ButtonOpenGate", "wait 4", "screen gate_1", "screen PointsBaseTransform/10");
                 Assert.Contains("StarsNeededText \"16 stars needed\"", output);
                 Assert.Contains("BadgesNeededText \"2 badges needed\"\n    ButtonOpenGate " + button, output);
                 Assert.Contains("gate_1\n  Back sprite " + look, output);
@@ -126,7 +78,7 @@ namespace Game.Tests
                 u.UpgradesProgress["Bridge"] = bridge;
             }))
             {
-                string output = Play(run, "screen PointsBaseTransform/5");
+                string output = OnMap(run, "screen PointsBaseTransform/5");
                 Assert.Contains("5\n  Back sprite " + look, output);
             }
         }
@@ -136,7 +88,7 @@ namespace Game.Tests
         {
             using (GameRun run = UserWithSave(u => { }))
             {
-                string output = Play(run, "click PointsBaseTransform/1", "wait 1", "screen play_window", "click PlayWindowPlayButton", "wait 3", "screen match_3_main_menu");
+                string output = OnMap(run, "click PointsBaseTransform/1", "wait 1", "screen play_window", "click PlayWindowPlayButton", "wait 3", "screen match_3_main_menu");
                 Assert.Contains("ValueText_3 \"5\"", output);
                 Assert.Contains("LevelText \"Level 1\"", output);
                 Assert.Contains("Score \"30 pts\"", output);
@@ -154,7 +106,7 @@ namespace Game.Tests
                 u.SavedLevel = 2;
             }))
             {
-                string output = Play(run, "click PointsBaseTransform/1", "wait 1", "click PlayWindowPlayButton", "wait 1", "screen confirm_window", "click ButtonYes", "wait 3", "screen match_3_main_menu");
+                string output = OnMap(run, "click PointsBaseTransform/1", "wait 1", "click PlayWindowPlayButton", "wait 1", "screen confirm_window", "click ButtonYes", "wait 3", "screen match_3_main_menu");
                 Assert.Contains("match_3_main_menu\n", output);
                 UserData user = EditUser(run, u => { });
                 Assert.Equal(Consts.MAX_LIVES_COUNT - 1, user.Lives);
@@ -169,7 +121,7 @@ namespace Game.Tests
         {
             using (GameRun run = UserWithSave(u => WonUpTo(u, 1, normalMode)))
             {
-                string output = Play(run, "screen PointsBaseTransform");
+                string output = OnMap(run, "screen PointsBaseTransform");
                 Assert.Contains("  1\n    Back sprite " + look + " at (219, 151)\n    Stars sprite StarsSprites2 at (219, 151)\n  2\n    Back sprite StateSprites1", output);
             }
         }
@@ -183,7 +135,7 @@ namespace Game.Tests
                 u.UpgradesProgress["Bridge"] = 1;
             }))
             {
-                string output = Play(run, "click PointsBaseTransform/6", "wait 1", "screen special_play_window");
+                string output = OnMap(run, "click PointsBaseTransform/6", "wait 1", "screen special_play_window");
                 Assert.Contains("LevelText \"Level 6\"", output);
                 Assert.Contains("PlayWindowPlayButton [button]", output);
             }

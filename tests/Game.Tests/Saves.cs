@@ -42,11 +42,11 @@ namespace Game.Tests
         /// <summary>
         /// Levels 1 to last won with two stars each, as the saves of the wins hold them.
         /// </summary>
-        public static void WonUpTo(UserData user, int last)
+        public static void WonUpTo(UserData user, int last, bool normalMode = true)
         {
             for (int i = 1; i <= last; i++)
             {
-                user.MapPointsData[i.ToString()] = new MapPointData { Id = i.ToString(), State = (int)MapPointState.MPS_COMPLETED, Stars = 2, AnimationShowed = true, NormalModeEnded = true };
+                user.MapPointsData[i.ToString()] = new MapPointData { Id = i.ToString(), State = (int)MapPointState.MPS_COMPLETED, Stars = 2, AnimationShowed = true, NormalModeEnded = normalMode };
             }
             user.Stars = 2 * last;
         }
