@@ -152,11 +152,6 @@ namespace Game.Tests
         [InlineData(new[] { 4 }, 4, new float[0], true)]
         public void OnlyANewDeepestGroundLineMovesTheViewAndTheMeterAndTheLastOneFinishesTheCave(int[] dug, int viewRow, float[] meter, bool finished)
         {
-            InProcess.Manager();
-            if (Camera.main == null)
-            {
-                new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-            }
             var positions = new List<float>();
             EventController.MethodContainer record = e =>
             {
@@ -168,18 +163,18 @@ namespace Game.Tests
             EventManager.OnCaveMarkerPositionChangedEvent += record;
             try
             {
-                var values = new List<BoardValueType>();
-                MatchBoard board = CaveBoard(values);
+                var recorder = new InProcess.Recorder();
+                MatchBoard board = CaveBoard(recorder);
                 for (int i = 0; i < dug.Length; i++)
                 {
                     board.AddParalelAction(new GetTileAction(board, board.GetCell(i, dug[i])));
-                    Run(board, 1.5f);
+                    InProcess.Run(board, 1.5f);
                 }
-                Run(board, 9f);
+                InProcess.Run(board, 9f);
 
                 Assert.Equal(viewRow, board.MatchBoardData.AreaData[0].Center.y);
                 Assert.Equal(meter, positions);
-                Assert.Equal(finished, values.Contains(BoardValueType.BVT_CaveLevelFinished));
+                Assert.Equal(finished, recorder.Values.Contains(BoardValueType.BVT_CaveLevelFinished));
             }
             finally
             {
@@ -233,7 +228,7 @@ namespace Game.Tests
             EngineLoop.Frame();
         }
 
-        private static MatchBoard CaveBoard(List<BoardValueType> values)
+        private static MatchBoard CaveBoard(InProcess.Recorder recorder)
         {
             string rows = "1,1,1,\n1,1,1,\n1,1,1,\n1,1,1,\n1,1,1";
             string chips = string.Concat(Enumerable.Range(1, 3).Select(i =>
@@ -246,60 +241,7 @@ namespace Game.Tests
                 + "<layer name=\"Main\"><data encoding=\"csv\">" + rows + "</data></layer>"
                 + "<layer name=\"Blockers\"><data encoding=\"csv\">0,0,0,0,0,0,0,0,0,2,2,2,3,3,3</data></layer>"
                 + "<layer name=\"Game Pieces\"><data encoding=\"csv\">4,5,6,5,6,4,6,4,5,0,0,0,0,0,0</data></layer></map>";
-            var board = new MatchBoard();
-            X_UniTMX.Map map = new X_UniTMX.Map("cave", tmx, string.Empty, new GameObject("Board"), null, new Material(), 0, true, null);
-            board.AddBoardStrategy(new CaveLevelStrategy());
-            board.AddBoardStrategy(new Recorder(values));
-            board.Init(map, null, LevelType.Cave);
-            board.BoardState = GameBoardState.GBS_Normal;
-            return board;
-        }
-
-        private static void Run(MatchBoard board, float seconds)
-        {
-            for (float time = 0f; time < seconds; time += 1f / 30f)
-            {
-                board.Update(1f / 30f);
-                EngineLoop.Frame();
-            }
-        }
-
-        /// <summary>
-        /// Records the values the board sets.
-        /// </summary>
-        private sealed class Recorder : IBoardStrategy
-        {
-            private readonly List<BoardValueType> _values;
-
-            public Recorder(List<BoardValueType> values)
-            {
-                _values = values;
-            }
-
-            public void OnInit(MatchBoard board)
-            {
-            }
-
-            public void OnUnInit()
-            {
-            }
-
-            public void OnMatch(MatchBoard board, RefreshType type, BoardPos lastCell, List<Cell> aDellCell)
-            {
-            }
-
-            public void Update(MatchBoard board, float dt)
-            {
-            }
-
-            public void OnLevelComplete(MatchBoard board)
-            {
-            }
-
-            public void OnSetValue(MatchBoard board, BoardValueType type, int id, float value, BoardPos boardPos)
-            {
-                _values.Add(type);
-            }
+            return InProcess.Board(tmx, LevelType.Cave, new CaveLevelStrategy(), recorder);
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 namespace Game.Tests
 {
@@ -35,6 +37,14 @@ namespace Game.Tests
                 p.WaitForExit();
                 return output + errors;
             }
+        }
+
+        /// <summary>
+        /// What each `screen` command of the output printed, in order.
+        /// </summary>
+        public static List<string> Screens(string output)
+        {
+            return output.Split("> screen").Skip(1).ToList();
         }
 
         public void Dispose()

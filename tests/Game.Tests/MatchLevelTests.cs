@@ -23,9 +23,9 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                List<string> screens = Screens(run.Play(Level(1).Concat(new[] { "screen" })
-                    .Concat(Swap(4, 2, 5, 2)).Concat(new[] { "wait 1", "screen" })
-                    .Concat(Swap(2, 5, 3, 5)).Concat(new[] { "wait 3", "screen" }).ToArray()));
+                List<string> screens = GameRun.Screens(run.Play(Level(1).Concat(new[] { "screen" })
+                    .Concat(Saves.Swap(4, 2, 5, 2)).Concat(new[] { "wait 1", "screen" })
+                    .Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[] { "wait 3", "screen" }).ToArray()));
 
                 Assert.Equal(Pieces, Board(screens[0]));
                 Assert.Contains("CounterText \"20\"", screens[0]);
@@ -66,7 +66,7 @@ namespace Game.Tests
             int[] s = swaps[first];
             using (var run = new GameRun())
             {
-                string dock = Screens(run.Play(start.Concat(Swap(s[0], s[1], s[2], s[3])).Concat(new[] { "wait 3", "screen SequenceDock" }).ToArray()))[0];
+                string dock = GameRun.Screens(run.Play(start.Concat(Saves.Swap(s[0], s[1], s[2], s[3])).Concat(new[] { "wait 3", "screen SequenceDock" }).ToArray()))[0];
                 Assert.Matches("\\n    0\\n      BackGlow image slot_glow\\n      Icon image Chip_" + first, dock);
                 Assert.Single(Regex.Matches(dock, "BackGlow"));
             }
@@ -77,13 +77,13 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                string output = run.Play(Level(4).Concat(Swap(2, 5, 3, 5)).Concat(new[]
+                string output = run.Play(Level(4).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
                 {
                     "wait 6", "screen FinishLevelAnim", "click tutor/ButtonOk", "wait 1", "click FinishButton", "wait 2",
                     "screen finishlevel_window", "click FinishLevelButton", "wait 5", "screen statistic_window",
                     "click statistic_window/ButtonYes", "wait 5", "screen"
                 }).ToArray());
-                List<string> screens = Screens(output);
+                List<string> screens = GameRun.Screens(output);
 
                 Assert.Contains("FinishButton [button]", screens[0]);
                 Assert.Contains("FinishLevelButton [button]", screens[1]);
@@ -101,11 +101,11 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                string output = run.Play(Level(8).Concat(Swap(2, 5, 3, 5)).Concat(new[]
+                string output = run.Play(Level(8).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
                 {
                     "wait 4", "screen resurrect_window", "click RetryButton", "wait 5", "screen match_3_main_menu"
-                }).Concat(Swap(2, 5, 3, 5)).Concat(new[] { "wait 4", "click ExitButton", "wait 5", "screen" }).ToArray());
-                List<string> screens = Screens(output);
+                }).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[] { "wait 4", "click ExitButton", "wait 5", "screen" }).ToArray());
+                List<string> screens = GameRun.Screens(output);
 
                 Assert.Contains("You are out of moves!!!!!", output);
                 Assert.Contains("RetryButton [button]", screens[0]);
@@ -121,7 +121,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                List<string> screens = Screens(run.Play(Level(10).Concat(new[] { "screen Map", "wait 5", "screen Map" }).ToArray()));
+                List<string> screens = GameRun.Screens(run.Play(Level(10).Concat(new[] { "screen Map", "wait 5", "screen Map" }).ToArray()));
 
                 Assert.Equal("12345123", Board(screens[0])[0]);
                 Assert.NotEqual(Board(screens[0]), Board(screens[1]));
@@ -133,12 +133,12 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                string output = run.Play(Level(4).Concat(Swap(2, 5, 3, 5)).Concat(new[]
+                string output = run.Play(Level(4).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
                 {
                     "wait 2", "click ButtonMenu", "wait 1", "click options_window/ButtonRestartOnClick", "wait 1",
                     "click confirm_window/ButtonYes", "wait 4", "screen Map", "screen MovesCounter"
                 }).ToArray());
-                List<string> screens = Screens(output);
+                List<string> screens = GameRun.Screens(output);
 
                 Assert.Contains("RESTARTING....", output);
                 Assert.Equal(Pieces, Board(screens[0]));
@@ -151,12 +151,12 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                List<string> left = Screens(run.Play(Level(1).Concat(Swap(2, 5, 3, 5)).Concat(new[]
+                List<string> left = GameRun.Screens(run.Play(Level(1).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
                     {
                         "wait 3", "screen", "click ButtonMenu", "wait 1", "click ButtonQuit", "wait 1",
                         "click confirm_window/ButtonYes", "wait 5"
                     }).ToArray()));
-                List<string> resumed = Screens(run.Play("wait 5", "click ButtonPlay", "wait 5", "click PointsBaseTransform/1", "wait 1",
+                List<string> resumed = GameRun.Screens(run.Play("wait 5", "click ButtonPlay", "wait 5", "click PointsBaseTransform/1", "wait 1",
                     "screen PlayWindowPlayButton", "click PlayWindowPlayButton", "wait 5", "screen"));
 
                 Assert.Contains("Text \"Resume\"", resumed[0]);
@@ -178,18 +178,6 @@ namespace Game.Tests
                 return start.Concat(new[] { "click PointsBaseTransform/1", "wait 1", "click PlayWindowPlayButton", "wait 7", "click tutor/ButtonOk", "wait 1" });
             }
             return start.Concat(new[] { "click ButtonSelectLevelOnClick", "wait 3", "click LevelBtn_" + level, "wait 5" });
-        }
-
-        private static IEnumerable<string> Swap(int x1, int y1, int x2, int y2)
-        {
-            string first = (357 + 62 * x1) + " " + (570 - 62 * y1);
-            string second = (357 + 62 * x2) + " " + (570 - 62 * y2);
-            return new[] { "mouse down " + first, "mouse up " + first, "mouse down " + second, "mouse up " + second };
-        }
-
-        private static List<string> Screens(string output)
-        {
-            return output.Split("> screen").Skip(1).ToList();
         }
 
         /// <summary>

@@ -1,8 +1,5 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -57,45 +54,28 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The game's manager and a camera once per run (saves under a temporary HOME), then a
-        /// board per test with a strategy that records the values the board sets.
+        /// A board per test from the rows, starting from the same random numbers, with a recorder of
+        /// the values the board sets.
         /// </summary>
-        private sealed class TestBoard : IBoardStrategy
+        private sealed class TestBoard
         {
-            private static bool _started;
-
             public readonly MatchBoard Board;
-            public readonly List<BoardValueType> Values = new List<BoardValueType>();
+            private readonly InProcess.Recorder _recorder = new InProcess.Recorder();
 
             public TestBoard(string[] rows, int moves)
             {
-                if (!_started)
-                {
-                    string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-                    Directory.CreateDirectory(Path.Combine(home, "Documents"));
-                    Environment.SetEnvironmentVariable("HOME", home);
-                    new GameObject("GameManager").AddComponent<GameManager>();
-                    GameObject camera = new GameObject("Main Camera");
-                    camera.tag = "MainCamera";
-                    camera.AddComponent<Camera>();
-                    _started = true;
-                }
                 UnityEngine.Random.InitState(0);
-                Board = new MatchBoard();
-                X_UniTMX.Map map = new X_UniTMX.Map("test", Tmx(rows, moves), string.Empty, new GameObject("Board"), null, new Material(), 0, true, null);
-                Board.AddBoardStrategy(new StatisticStrategy());
-                Board.AddBoardStrategy(this);
-                Board.Init(map, null, LevelType.Normal);
-                Board.BoardState = GameBoardState.GBS_Normal;
+                Board = InProcess.Board(Tmx(rows, moves), LevelType.Normal, new StatisticStrategy(), _recorder);
+            }
+
+            public List<BoardValueType> Values
+            {
+                get { return _recorder.Values; }
             }
 
             public void Run(float seconds)
             {
-                for (float time = 0f; time < seconds; time += 1f / 30f)
-                {
-                    Board.Update(1f / 30f);
-                    EngineLoop.Frame();
-                }
+                InProcess.Run(Board, seconds);
             }
 
             private static string Tmx(string[] rows, int moves)
@@ -112,31 +92,6 @@ namespace Game.Tests
                     + "<tile id=\"6\"><properties><property name=\"cell_type\" value=\"leveltile\"/></properties></tile></tileset>"
                     + "<layer name=\"Main\"><data encoding=\"csv\">" + cells + "</data></layer>"
                     + "<layer name=\"Game Pieces\"><data encoding=\"csv\">" + pieces + "</data></layer></map>";
-            }
-
-            public void OnInit(MatchBoard board)
-            {
-            }
-
-            public void OnUnInit()
-            {
-            }
-
-            public void OnMatch(MatchBoard board, RefreshType type, BoardPos lastCell, List<Cell> aDellCell)
-            {
-            }
-
-            public void Update(MatchBoard board, float dt)
-            {
-            }
-
-            public void OnLevelComplete(MatchBoard board)
-            {
-            }
-
-            public void OnSetValue(MatchBoard board, BoardValueType type, int id, float value, BoardPos boardPos)
-            {
-                Values.Add(type);
             }
         }
     }

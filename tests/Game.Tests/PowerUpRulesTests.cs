@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -75,30 +73,9 @@ namespace Game.Tests
             return cells.Select(c => (c.BoardPos.x - 1) + "," + (c.BoardPos.y - 1)).OrderBy(s => s).ToArray();
         }
 
-        /// <summary>
-        /// The game's manager and a camera once per test run, then a board of the rows.
-        /// </summary>
         private static MatchBoard Board(string[] rows)
         {
-            if (GameManager.Instance == null)
-            {
-                string home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(Path.Combine(home, "Documents"));
-                Environment.SetEnvironmentVariable("HOME", home);
-                new GameObject("GameManager").AddComponent<GameManager>();
-            }
-            if (Camera.main == null)
-            {
-                GameObject camera = new GameObject("Main Camera");
-                camera.tag = "MainCamera";
-                camera.AddComponent<Camera>();
-            }
-            var board = new MatchBoard();
-            var map = new X_UniTMX.Map("test", Tmx(rows.Select(r => r.Split(' ')).ToArray()), string.Empty, new GameObject("Board"), null, new Material(), 0, true, null);
-            board.AddBoardStrategy(new StatisticStrategy());
-            board.Init(map, null, LevelType.Normal);
-            board.BoardState = GameBoardState.GBS_Normal;
-            return board;
+            return InProcess.Board(Tmx(rows.Select(r => r.Split(' ')).ToArray()), LevelType.Normal, new StatisticStrategy());
         }
 
         private static string Tmx(string[][] cells)

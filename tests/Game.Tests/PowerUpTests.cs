@@ -24,7 +24,7 @@ namespace Game.Tests
         public void ABombClearsTheThreeByThreeCellsAroundTheCellItIsPutOn()
         {
             string output = OnLevel11(u => Owns(u, 3), Use("PowerUpBombOnClick", 1, 1).Concat(new[] { "wait 0.5", "screen Map", "screen PowerUpsDock", "wait 3", "screen Map" }));
-            List<string> screens = Screens(output);
+            List<string> screens = GameRun.Screens(output);
             string[] board = Board(screens[0]);
 
             Assert.Contains("PwrUp Bomb - Finished", output);
@@ -43,7 +43,7 @@ namespace Game.Tests
             {
                 commands.AddRange(new[] { "wait 0.4", "screen Map" });
             }
-            List<string> screens = Screens(OnLevel11(u => Owns(u, 3), commands.Concat(new[] { "wait 2", "screen Map", "screen PowerUpsDock" })));
+            List<string> screens = GameRun.Screens(OnLevel11(u => Owns(u, 3), commands.Concat(new[] { "wait 2", "screen Map", "screen PowerUpsDock" })));
 
             // The cell of each step is burnt (empty) at its step; (7, 3), a 1 that touches none, stays.
             int[][] steps = { new[] { 0, 0 }, new[] { 1, 0 }, new[] { 1, 1 }, new[] { 2, 1 }, new[] { 2, 2 }, new[] { 3, 2 } };
@@ -58,7 +58,7 @@ namespace Game.Tests
         [Fact]
         public void LightningStrikesEveryChipOfTheTypeItIsPutOn()
         {
-            string[] board = Board(Screens(OnLevel11(u => Owns(u, 3), Use("PowerUpLightingOnClick", 3, 0).Concat(new[] { "wait 0.7", "screen Map" })))[0]);
+            string[] board = Board(GameRun.Screens(OnLevel11(u => Owns(u, 3), Use("PowerUpLightingOnClick", 3, 0).Concat(new[] { "wait 0.7", "screen Map" })))[0]);
 
             // Every 3 is struck, the rest stays.
             Assert.Equal(Start.Select(r => r.Replace('3', '.')), board);
@@ -67,7 +67,7 @@ namespace Game.Tests
         [Fact]
         public void ATornadoBlowsAwayTwoOfTheThreeCratesIceAndChains()
         {
-            List<string> screens = Screens(OnLevel11(u => Owns(u, 3), new[] { "click PowerUpTornadoOnClick", "wait 1", "screen Map", "screen PowerUpsDock", "wait 4", "screen Map" }));
+            List<string> screens = GameRun.Screens(OnLevel11(u => Owns(u, 3), new[] { "click PowerUpTornadoOnClick", "wait 1", "screen Map", "screen PowerUpsDock", "wait 4", "screen Map" }));
 
             Assert.Equal(Start, Board(screens[0]));
             Assert.Contains("PowerUpTornado [button, off]", screens[1]);
@@ -88,7 +88,7 @@ namespace Game.Tests
             {
                 commands.AddRange(Tap(x, 7).Concat(new[] { "wait 0.5" }));
             }
-            List<string> screens = Screens(OnLevel11(u => { Owns(u, 3); u.PowerUpsUpgradeLevel[GameData.PowerUpType.Morningstar] = 2; }, commands.Concat(new[] { "wait 1", "screen MovesCounter", "screen PowerUpsDock" })));
+            List<string> screens = GameRun.Screens(OnLevel11(u => { Owns(u, 3); u.PowerUpsUpgradeLevel[GameData.PowerUpType.Morningstar] = 2; }, commands.Concat(new[] { "wait 1", "screen MovesCounter", "screen PowerUpsDock" })));
 
             Assert.Contains("AText \"Morningstar: smashes 5 chips of your choice, one a blow.\"", screens[0]);
             Assert.Contains("MorningstarCounter \"5\"", screens[1]);
@@ -102,7 +102,7 @@ namespace Game.Tests
         [Fact]
         public void BootsGiveTwentyMoreMoves()
         {
-            List<string> screens = Screens(OnLevel11(u => Owns(u, 3), new[] { "screen MovesCounter", "click PowerUpJumpOnClick", "wait 1", "screen MovesCounter", "screen PowerUpsDock" }));
+            List<string> screens = GameRun.Screens(OnLevel11(u => Owns(u, 3), new[] { "screen MovesCounter", "click PowerUpJumpOnClick", "wait 1", "screen MovesCounter", "screen PowerUpsDock" }));
 
             Assert.Contains("CounterText \"3\"", screens[0]);
             Assert.Contains("CounterText \"23\"", screens[1]);
@@ -114,9 +114,9 @@ namespace Game.Tests
         {
             // Level 8 has one move; after the resurrect, row 0 holds a swap that lines up three 1s.
             string output = Play(u => Owns(u, 1), new[] { "wait 5", "click ButtonPlay", "wait 6", "click ButtonSelectLevelOnClick", "wait 3", "click LevelBtn_8", "wait 5" }
-                .Concat(Swap(2, 5, 3, 5)).Concat(new[] { "wait 4", "screen resurrect_window", "click ResurrectButtonOnClick", "wait 3", "screen UICanvas" })
-                .Concat(Swap(1, 0, 2, 0)).Concat(new[] { "wait 3", "screen MovesCounter" }));
-            List<string> screens = Screens(output);
+                .Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[] { "wait 4", "screen resurrect_window", "click ResurrectButtonOnClick", "wait 3", "screen UICanvas" })
+                .Concat(Saves.Swap(1, 0, 2, 0)).Concat(new[] { "wait 3", "screen MovesCounter" }));
+            List<string> screens = GameRun.Screens(output);
 
             Assert.Contains("You are out of moves!!!!!", output);
             Assert.Contains("ResurrectButton [button]", screens[0]);
@@ -132,7 +132,7 @@ namespace Game.Tests
         {
             // Lightning may not strike a crate: put on it, nothing happens and it stays taken; the
             // right button gives it back.
-            List<string> screens = Screens(OnLevel11(u => Owns(u, 3), Use("PowerUpLightingOnClick", 0, 1)
+            List<string> screens = GameRun.Screens(OnLevel11(u => Owns(u, 3), Use("PowerUpLightingOnClick", 0, 1)
                 .Concat(new[] { "wait 1", "screen Map", "screen PowerUpsDock", "mouse rdown 357 508", "mouse rup 357 508", "wait 0.5", "screen PowerUpsDock" })));
 
             Assert.Equal(Start, Board(screens[0]));
@@ -145,7 +145,7 @@ namespace Game.Tests
         {
             using (GameRun run = User(u => { Owns(u, 0); u.AddGoldWithoutMessage(25 - u.GetGoldCount()); }))
             {
-                List<string> screens = Screens(run.Play(ToLevel11.Concat(new[]
+                List<string> screens = GameRun.Screens(run.Play(ToLevel11.Concat(new[]
                 {
                     "screen PowerUpsDock", "click PowerUpBombAddOnClick", "wait 1", "screen powerup_buy", "click PowerupBuyButtonOnClick", "wait 1",
                     "click PowerupBuyButtonOnClick", "wait 1", "screen PowerUpsDock", "click PowerupBuyButtonOnClick", "wait 2", "screen UICanvas"
@@ -171,7 +171,7 @@ namespace Game.Tests
             // The meter stands one short of full; a line of three 4s (the power-up chips) fills it.
             using (GameRun run = User(u => { Owns(u, 3); u.BluePotionsMeter = PowerupMetter.MAX_FILLER_VALUE - 1; }))
             {
-                List<string> screens = Screens(run.Play(ToLevel11.Concat(new[] { "screen PowerupMetter" }).Concat(Swap(5, 6, 5, 7)).Concat(new[]
+                List<string> screens = GameRun.Screens(run.Play(ToLevel11.Concat(new[] { "screen PowerupMetter" }).Concat(Saves.Swap(5, 6, 5, 7)).Concat(new[]
                 {
                     "wait 4", "screen PowerupMetter", "click OnFreePowerUpButtonClicked", "wait 1", "screen PowerUpsDock",
                     "click PowerUpFireOnClick", "wait 1", "screen PowerUpsDock", "screen PowerupMetter"
@@ -240,18 +240,6 @@ namespace Game.Tests
         {
             string at = (357 + 62 * x) + " " + (570 - 62 * y);
             return new[] { "mouse move " + at, "wait 0.5", "mouse down " + at, "mouse up " + at };
-        }
-
-        private static IEnumerable<string> Swap(int x1, int y1, int x2, int y2)
-        {
-            string first = (357 + 62 * x1) + " " + (570 - 62 * y1);
-            string second = (357 + 62 * x2) + " " + (570 - 62 * y2);
-            return new[] { "mouse down " + first, "mouse up " + first, "mouse down " + second, "mouse up " + second };
-        }
-
-        private static List<string> Screens(string output)
-        {
-            return output.Split("> screen").Skip(1).ToList();
         }
 
         private static string Cell(string[] board, int x, int y)

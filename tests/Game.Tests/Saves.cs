@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -57,6 +58,16 @@ namespace Game.Tests
         public static UserData User(GameRun run)
         {
             return EditUser(run, u => { });
+        }
+
+        /// <summary>
+        /// Swaps two cells of an 8 x 8 board with the mouse: cell (x, y) is at pixel (357 + 62x, 570 - 62y).
+        /// </summary>
+        public static IEnumerable<string> Swap(int x1, int y1, int x2, int y2)
+        {
+            string first = (357 + 62 * x1) + " " + (570 - 62 * y1);
+            string second = (357 + 62 * x2) + " " + (570 - 62 * y2);
+            return new[] { "mouse down " + first, "mouse up " + first, "mouse down " + second, "mouse up " + second };
         }
 
         public static string OnMap(GameRun run, params string[] commands)
