@@ -454,7 +454,7 @@ namespace UnityEngine
             {
                 foreach (GameObject go in GameObject.Descendants(root))
                 {
-                    if (go.activeInHierarchy && (go.name == name || PathOf(go) == name || PathOf(go).EndsWith("/" + name)))
+                    if (go.activeInHierarchy && (go.name == name || IsPath(PathOf(go), name)))
                     {
                         found = go;
                         if (--nth == 0)
@@ -463,6 +463,11 @@ namespace UnityEngine
                 }
             }
             return nth > 0 ? null : found;
+        }
+
+        private static bool IsPath(string path, string name)
+        {
+            return path == name || path.EndsWith("/" + name);
         }
 
         internal static string PathOf(GameObject go)

@@ -57,8 +57,12 @@ namespace UnityEngine
             return root;
         }
 
+        private static readonly System.Collections.Generic.Dictionary<string, Type> Types = new System.Collections.Generic.Dictionary<string, Type>();
+
         private static Type TypeNamed(string name)
         {
+            if (Types.TryGetValue(name, out Type known))
+                return known;
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type[] types;
@@ -72,7 +76,7 @@ namespace UnityEngine
                 }
                 Type found = types.FirstOrDefault(x => x.Name == name && typeof(Component).IsAssignableFrom(x));
                 if (found != null)
-                    return found;
+                    return Types[name] = found;
             }
             throw new ArgumentException("prefab: no component named " + name);
         }

@@ -8,6 +8,7 @@ namespace UnityEngine
     public static class Resources
     {
         private static readonly Dictionary<string, Object> Loaded = new Dictionary<string, Object>();
+        private static readonly Dictionary<string, string> Files = new Dictionary<string, string>();
 
         public static string Folder = Path.Combine(AppContext.BaseDirectory, "Resources");
 
@@ -23,12 +24,12 @@ namespace UnityEngine
 
         public static Object Load(string path, Type systemTypeInstance)
         {
-            Type type = systemTypeInstance ?? GuessType(path);
+            string file = FindFile(path);
+            Type type = systemTypeInstance ?? GuessType(path, file);
             string key = type.Name + ":" + path;
             if (Loaded.TryGetValue(key, out Object found))
                 return found;
             Object asset = null;
-            string file = FindFile(path);
             if (file != null && file.EndsWith(".prefab") && (type == typeof(GameObject) || type == typeof(Object)))
                 asset = Prefabs.Load(Path.GetFileName(path), File.ReadAllLines(file));
             else if (file != null && (type == typeof(TextAsset) || type == typeof(Object) || systemTypeInstance == null))
@@ -46,28 +47,35 @@ namespace UnityEngine
             return Load(path, type);
         }
 
+        /// <summary>The file of that path (any extension), or null; each path is looked up on disk once.</summary>
         private static string FindFile(string path)
         {
+            if (Files.TryGetValue(path, out string known))
+                return known;
+            string file = null;
             string dir = Path.Combine(Folder, Path.GetDirectoryName(path) ?? string.Empty);
-            if (!Directory.Exists(dir))
-                return null;
-            foreach (string f in Directory.GetFiles(dir, Path.GetFileName(path) + ".*"))
+            if (Directory.Exists(dir))
             {
-                if (Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path))
-                    return f;
+                foreach (string f in Directory.GetFiles(dir, Path.GetFileName(path) + ".*"))
+                {
+                    if (Path.GetFileNameWithoutExtension(f) == Path.GetFileName(path))
+                    {
+                        file = f;
+                        break;
+                    }
+                }
             }
-            return null;
+            return Files[path] = file;
         }
 
         /// <summary>An untyped load of a missing asset is taken as a prefab, a sound or a font by its top folder.</summary>
-        private static Type GuessType(string path)
+        private static Type GuessType(string path, string file)
         {
             string top = path.Split('/')[0].ToLowerInvariant();
             if (top == "sounds" || top == "music")
                 return typeof(AudioClip);
             if (top == "fonts")
                 return typeof(Font);
-            string file = FindFile(path);
             return file != null && !file.EndsWith(".prefab") ? typeof(TextAsset) : typeof(GameObject);
         }
 
