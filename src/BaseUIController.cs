@@ -82,19 +82,8 @@ public abstract class BaseUIController : MonoBehaviour
 	{
 		Reset();
 		Invoke("PlaySlideSound", UIConsts.SHOW_DELAY_TIME);
-		RectTransform rect = GetComponent<RectTransform>();
-		rect.anchoredPosition3D = UIConsts.START_POSITION;
-		int slide = ++_slide;
-		LeanTween.value(gameObject, UIConsts.START_POSITION, UIConsts.STOP_POSITION, UIConsts.SHOW_TWEEN_TIME)
-			.setEase(UIConsts.SHOW_EASE)
-			.setDelay(UIConsts.SHOW_DELAY_TIME)
-			.setOnUpdate((Vector3 val) =>
-			{
-				if (slide == _slide)
-				{
-					rect.anchoredPosition3D = val;
-				}
-			});
+		GetComponent<RectTransform>().anchoredPosition3D = UIConsts.START_POSITION;
+		Slide(UIConsts.START_POSITION, UIConsts.STOP_POSITION, UIConsts.SHOW_TWEEN_TIME, UIConsts.SHOW_EASE, UIConsts.SHOW_DELAY_TIME);
 	}
 
 	public virtual void Hide()
@@ -104,11 +93,21 @@ public abstract class BaseUIController : MonoBehaviour
 		eventData.Data["form"] = (UIConsts.FORM_ID)System.Array.IndexOf(UIConsts.CLASS_NAMES, GetType());
 		Singleton<GameManager>.Instance.EventManager.CallOnHideWindowEvent(eventData);
 		MusicManager.playSound("menu_slide_in");
+		Slide(UIConsts.STOP_POSITION, UIConsts.START_POSITION, UIConsts.HIDE_TWEEN_TIME, UIConsts.HIDE_EASE, UIConsts.HIDE_DELAY_TIME, () =>
+		{
+			gameObject.SetActive(false);
+			OnHided();
+		});
+	}
+
+	/// <summary>
+	/// Slides the form, then calls done; a later slide takes over from this one, which then calls nothing.
+	/// </summary>
+	private void Slide(Vector3 from, Vector3 to, float time, LeanTweenType ease, float delay, System.Action done = null)
+	{
 		RectTransform rect = GetComponent<RectTransform>();
 		int slide = ++_slide;
-		LeanTween.value(gameObject, UIConsts.STOP_POSITION, UIConsts.START_POSITION, UIConsts.HIDE_TWEEN_TIME)
-			.setEase(UIConsts.HIDE_EASE)
-			.setDelay(UIConsts.HIDE_DELAY_TIME)
+		LeanTween.value(gameObject, from, to, time).setEase(ease).setDelay(delay)
 			.setOnUpdate((Vector3 val) =>
 			{
 				if (slide == _slide)
@@ -118,10 +117,9 @@ public abstract class BaseUIController : MonoBehaviour
 			})
 			.setOnComplete(() =>
 			{
-				if (slide == _slide)
+				if (slide == _slide && done != null)
 				{
-					gameObject.SetActive(false);
-					OnHided();
+					done();
 				}
 			});
 	}

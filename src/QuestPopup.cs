@@ -18,12 +18,8 @@ public class QuestPopup : MonoBehaviour
     {
         _innerData.Init(quest);
         _isShowing = true;
-        CanvasGroup group = transform.GetComponent<CanvasGroup>();
         LeanTween.cancel(gameObject);
-        LeanTween.value(gameObject, group.alpha, 1f, CHANGE_SPEED).setOnUpdate((float val) =>
-        {
-            group.alpha = val;
-        });
+        MatchHelperTools.FadeInCanvasGroup(GetComponent<CanvasGroup>(), CHANGE_SPEED);
     }
 
     public void HidePopupForce()
@@ -34,12 +30,8 @@ public class QuestPopup : MonoBehaviour
 
     private void HidePopup()
     {
-        CanvasGroup group = transform.GetComponent<CanvasGroup>();
         LeanTween.cancel(gameObject);
-        LeanTween.value(gameObject, group.alpha, 0f, CHANGE_SPEED).setOnUpdate((float val) =>
-        {
-            group.alpha = val;
-        });
+        MatchHelperTools.FadeOutCanvasGroup(GetComponent<CanvasGroup>(), CHANGE_SPEED);
         onHide();
     }
 
