@@ -122,11 +122,6 @@ namespace UnityEngine
             Invokes.RemoveAll(i => i.Target == target && (method == null || i.Method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return Invokes.Any(i => i.Target == target && (method == null || i.Method == method));
-        }
-
         internal static Coroutine StartCoroutine(MonoBehaviour owner, System.Collections.IEnumerator routine, string methodName)
         {
             if (!owner.gameObject.activeInHierarchy)

@@ -175,11 +175,6 @@ namespace UnityEngine
             return (T)(object)GetComponent(typeof(T));
         }
 
-        public Component GetComponent(string type)
-        {
-            return _components.FirstOrDefault(c => !c._destroyed && c.GetType().Name == type);
-        }
-
         public T[] GetComponents<T>()
         {
             return _components.Where(c => !c._destroyed).OfType<T>().ToArray();
@@ -188,11 +183,6 @@ namespace UnityEngine
         public Component[] GetComponents(Type type)
         {
             return _components.Where(c => !c._destroyed && type.IsInstanceOfType(c)).ToArray();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
@@ -209,17 +199,6 @@ namespace UnityEngine
             result.AddRange(go._components.Where(c => !c._destroyed).OfType<T>());
             foreach (Transform child in go._transform._children)
                 CollectInChildren(child.gameObject, includeInactive, result);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = _transform; t != null; t = t._parent)
-            {
-                T found = t.gameObject._components.Where(c => !c._destroyed).OfType<T>().FirstOrDefault();
-                if (found != null)
-                    return found;
-            }
-            return default(T);
         }
 
         public void SendMessage(string methodName)

@@ -19,13 +19,6 @@ namespace UnityEngine
             set { _name = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
-
-        public int GetInstanceID()
-        {
-            return _id;
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";
@@ -91,29 +84,6 @@ namespace UnityEngine
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go != null)
                 go.transform.root.gameObject._dontDestroy = true;
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (GameObject root in EngineLoop.Roots())
-            {
-                foreach (GameObject go in GameObject.Descendants(root))
-                {
-                    if (!go.activeInHierarchy)
-                        continue;
-                    if (type == typeof(GameObject))
-                        return go;
-                    Component c = go._components.Find(x => !x._destroyed && type.IsInstanceOfType(x));
-                    if (c != null)
-                        return c;
-                }
-            }
-            return null;
         }
 
         public static Object Instantiate(Object original)
@@ -287,19 +257,5 @@ namespace UnityEngine
             }
             return value;
         }
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
     }
 }

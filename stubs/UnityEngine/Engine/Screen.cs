@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public int width;
         public int height;
-        public int refreshRate;
     }
 
     public static class Screen
@@ -18,7 +17,7 @@ namespace UnityEngine
 
         public static Resolution[] resolutions
         {
-            get { return new[] { new Resolution { width = 1024, height = 768, refreshRate = 60 } }; }
+            get { return new[] { new Resolution { width = 1024, height = 768 } }; }
         }
 
         public static void SetResolution(int width, int height, bool fullscreen)
@@ -49,8 +48,6 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public Rect rect = new Rect(0f, 0f, 1f, 1f);
-        public float depth;
-        public Color backgroundColor;
 
         public static Camera main
         {

@@ -15,7 +15,6 @@ public class LeanTween : MonoBehaviour
         if (tweenEmpty != null)
             return;
         tweenEmpty = new GameObject("~LeanTween");
-        tweenEmpty.hideFlags = HideFlags.HideAndDontSave;
         tweenEmpty.AddComponent<LeanTween>();
         DontDestroyOnLoad(tweenEmpty);
     }

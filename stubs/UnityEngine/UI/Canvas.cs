@@ -19,7 +19,6 @@ namespace UnityEngine
         public bool pixelPerfect;
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public float planeDistance = 100f;
     }
 
     public sealed class CanvasGroup : Behaviour

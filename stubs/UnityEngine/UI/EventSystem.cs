@@ -52,11 +52,6 @@ namespace UnityEngine.EventSystems
         {
             return Pointers.Over && Pointers.Over.activeInHierarchy && Pointers.Over.transform is RectTransform;
         }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return IsPointerOverGameObject();
-        }
     }
 
     public enum EventTriggerType

@@ -8,7 +8,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Color m_Color = Color.white;
         [SerializeField] private Material m_Material;
-        public bool raycastTarget = true;
 
         public virtual Color color
         {
@@ -55,14 +54,6 @@ namespace UnityEngine.UI
                 yield return null;
             }
             r.SetAlpha(to);
-        }
-
-        public void SetAllDirty()
-        {
-        }
-
-        public virtual void SetVerticesDirty()
-        {
         }
 
         internal bool Visible
@@ -124,7 +115,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Sprite m_Sprite;
         public bool preserveAspect;
-        public float fillAmount = 1f;
 
         public Sprite sprite
         {
