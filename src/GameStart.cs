@@ -14,8 +14,6 @@ using UnityEngine.UI;
 /// </summary>
 public static class GameStart
 {
-	private static bool _started;
-
 	public static void Main(string[] args)
 	{
 		Begin();
@@ -26,24 +24,17 @@ public static class GameStart
 	}
 
 	/// <summary>
-	/// Makes the GameManager (unless one lives on) and loads the first scene.
+	/// Makes the GameManager and loads the first scene.
 	/// </summary>
-	public static void Begin()
+	private static void Begin()
 	{
 		// The save file goes to the user's documents folder, which a Windows host always has.
 		Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents"));
 		SceneManager.BuildScenes = UIConsts.SCENE_NAMES;
-		if (!_started)
-		{
-			SceneManager.sceneLoaded += OnSceneLoaded;
-			_started = true;
-		}
-		if (Singleton<GameManager>.Instance == null)
-		{
-			GameObject manager = new GameObject("GameManager");
-			UnityEngine.Object.DontDestroyOnLoad(manager);
-			manager.AddComponent<GameManager>();
-		}
+		SceneManager.sceneLoaded += OnSceneLoaded;
+		GameObject manager = new GameObject("GameManager");
+		UnityEngine.Object.DontDestroyOnLoad(manager);
+		manager.AddComponent<GameManager>();
 		SceneManager.LoadScene(UIConsts.SCENE_NAMES[(int)UIConsts.SCENE_ID.STARTSCENE]);
 		EngineLoop.Frame();
 	}
