@@ -33,7 +33,7 @@ namespace Game.Tests
                 u.RoyalCommendation = 1;
             }))
             {
-                string output = OnMap(run, "screen BlacksmithBubblePrefab(Clone)", "click BlacksmithBubblePrefab(Clone)", "wait 2", "screen SlotsContainer", "click BlacksmithSlot#5", "wait 1", "screen BlacksmithPopup",
+                string output = OnMap(run, "screen BlacksmithBubblePrefab(Clone)", "click BlacksmithBubblePrefab(Clone)", "wait 2", "screen SlotsContainer", "click BlacksmithSlot#4", "wait 1", "screen BlacksmithPopup",
                     "click BlacksmithSlot#1", "wait 1", "click ButtonCraft", "wait 2", "screen blacksmith", "wait 4", "screen blacksmith",
                     "click ButtonClose", "wait 2", "screen BlacksmithBubblePrefab(Clone)");
                 Assert.Contains("SlotsContainer\n  BlacksmithSlot image StateSprites0\n    Icon image AveilableIcons1\n    BlacksmithNewText \"NEW\"\n"

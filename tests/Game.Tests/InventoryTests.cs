@@ -24,7 +24,7 @@ namespace Game.Tests
             }))
             {
                 string output = OnMap(run, "click ButtonInventory", "wait 1", "screen inventory", "hover InventorySlot#2", "wait 1", "screen SlotsContainer",
-                    "leave InventorySlot#2", "hover InventorySlot#4", "wait 1", "screen SlotsContainer");
+                    "leave InventorySlot#2", "wait 1", "screen SlotsContainer");
                 Assert.Contains("SCommodations\n      Text \"3\"\n    SStars\n      Text \"7\"\n    SBadges\n      Text \"1\"\n    SSilverKeys\n      Text \"2\"\n"
                     + "    SGoldKeys\n      Text \"1\"\n    SPhoenixFeathers\n      Text \"6\"\n    STokens\n      Text \"4\"\n", output);
                 Assert.Contains("  SlotsContainer\n    InventorySlot\n      Icon image coal.png\n      Text \"2\"\n    InventorySlot\n      Icon image rope.png\n      Text \"3\"\n"

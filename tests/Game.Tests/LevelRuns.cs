@@ -4,7 +4,7 @@ using System.Linq;
 namespace Game.Tests
 {
     /// <summary>
-    /// Alice's levels played from her map: level 4 won with its first swap, level 8 lost with it.
+    /// Alice's levels played from her map: level 4 won with its first swap; level 8 has one move and the horse's bonus.
     /// </summary>
     public static class LevelRuns
     {

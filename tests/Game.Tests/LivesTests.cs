@@ -58,9 +58,11 @@ namespace Game.Tests
         [Fact]
         public void ALostLevelCostsALifeAndStartsTheCountdown()
         {
-            using (GameRun run = LevelRuns.Before(8, u => { }))
+            // A horse in normal state gives no extra moves, so level 8's one move is lost with the swap.
+            using (GameRun run = LevelRuns.Before(8, u => u.HorseFoodTimer = MapConsts.HORSE_FOOD_MAX_TIME * 0.6f))
             {
-                string output = Saves.OnMap(run, LevelRuns.Play(8, "wait 4", "click ExitButton", "wait 5", "screen HeartDock"));
+                string output = Saves.OnMap(run, LevelRuns.Play(8, "wait 4", "screen resurrect_window", "click ExitButton", "wait 5", "screen HeartDock"));
+                Assert.Contains("ExitButton [button]", GameRun.Screens(output)[1]);
                 Assert.Matches("HeartDock\n  PlusButton \\[button\\]\n  CountText \"4\"\n  DescriptionText \"29:[0-5][0-9]\"", output.Substring(output.LastIndexOf("> screen")));
             }
         }

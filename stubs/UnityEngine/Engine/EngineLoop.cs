@@ -334,6 +334,14 @@ namespace UnityEngine
             string[] parts = line.Split(new[] { ' ' }, 2);
             string verb = parts[0];
             string arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            string target = verb == "type" || verb == "drag" ? arg.Split(' ')[0] : arg;
+            if ((verb == "click" || verb == "hover" || verb == "leave" || verb == "type" || verb == "drag")
+                && FindNamed(target, ScreenText.Shows) == null && FindNamed(target) != null)
+            {
+                Console.WriteLine(verb + ": " + target + " is not shown");
+                Frame();
+                return;
+            }
             switch (verb)
             {
                 case "click":
@@ -343,13 +351,13 @@ namespace UnityEngine
                     break;
                 case "type":
                     string[] typed = arg.Split(new[] { ' ' }, 2);
-                    GameObject field = FindNamed(typed[0]);
+                    GameObject field = FindNamed(typed[0], ScreenText.Shows);
                     if (field == null || !Pointers.Type(field, typed.Length > 1 ? typed[1] : string.Empty))
                         Console.WriteLine("type: no input field " + typed[0]);
                     break;
                 case "drag":
                     string[] dragged = arg.Split(' ');
-                    GameObject bar = FindNamed(dragged[0]);
+                    GameObject bar = FindNamed(dragged[0], ScreenText.Shows);
                     if (bar == null || dragged.Length < 2 || !Pointers.Drag(bar, float.Parse(dragged[1], CultureInfo.InvariantCulture)))
                         Console.WriteLine("drag: no scrollbar or slider " + dragged[0]);
                     break;
@@ -403,7 +411,7 @@ namespace UnityEngine
 
         private static void Pointer(string verb, string name)
         {
-            GameObject target = FindNamed(name);
+            GameObject target = FindNamed(name, ScreenText.Shows);
             if (target == null)
             {
                 if (verb != "click" || !CallMethod(name))
@@ -437,8 +445,8 @@ namespace UnityEngine
         }
 
         /// <summary>An active object named so, or whose path ends so; the last made wins, as it lies on top.
-        /// "NAME#N" takes the N-th of them (from 1) in hierarchy order.</summary>
-        internal static GameObject FindNamed(string name)
+        /// "NAME#N" takes the N-th of them (from 1) in hierarchy order. A filter keeps only the objects it accepts.</summary>
+        internal static GameObject FindNamed(string name, Func<GameObject, bool> filter = null)
         {
             int hash = name.LastIndexOf('#');
             int nth = hash > 0 && int.TryParse(name.Substring(hash + 1), out int n) ? n : 0;
@@ -449,7 +457,7 @@ namespace UnityEngine
             {
                 foreach (GameObject go in GameObject.Descendants(root))
                 {
-                    if (go.activeInHierarchy && (go.name == name || IsPath(PathOf(go), name)))
+                    if (go.activeInHierarchy && (go.name == name || IsPath(PathOf(go), name)) && (filter == null || filter(go)))
                     {
                         found = go;
                         if (--nth == 0)

@@ -18,6 +18,17 @@ namespace UnityEngine
             return sb.ToString();
         }
 
+        /// <summary>Whether `screen` shows the object: it and its parents are not hidden, and it or something under it shows.</summary>
+        internal static bool Shows(GameObject go)
+        {
+            for (Transform t = go.transform.parent; t != null; t = t.parent)
+            {
+                if (Hidden(t.gameObject))
+                    return false;
+            }
+            return Write(go, 0, new StringBuilder());
+        }
+
         /// <summary>Writes the object if it or something under it shows; returns whether it did.</summary>
         private static bool Write(GameObject go, int depth, StringBuilder sb)
         {
