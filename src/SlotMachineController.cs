@@ -185,7 +185,8 @@ public class SlotMachineController : MonoBehaviour {
 			if(i == 1 )
 				winPositions[i] = UnityEngine.Random.Range(0.0f, 1.0f) < 0.4f ? winPositions[i-1] : UnityEngine.Random.Range(0, 5);
 			// The integer Range excludes its upper bound, so each reel lands on index 0 to 4.
-			winPositions[i] = UnityEngine.Random.Range(0, 5);
+			else
+				winPositions[i] = UnityEngine.Random.Range(0, 5);
 
 			slotController.winPosition = winPositions[i];
             slotController.StartTween();
@@ -375,7 +376,7 @@ public class SlotMachineController : MonoBehaviour {
                     break;
                 }
                 case (int)icons.PhoenixFeather: {
-                    StartCoroutine(ShowRewardPopup(GameData.RewardType.RT_PhoenixeFeather, "" + (1 * multiplier)));
+                    StartCoroutine(ShowRewardPopup(GameData.RewardType.RT_CraftItem, "PhoenixFeather " + (1 * multiplier)));
                     GameManager.Instance.Settings.User.Feathers += 1 * multiplier;
                     break;
                 }

@@ -233,24 +233,66 @@ namespace Game.Tests
             Assert.Contains(held() - before, new[] { 2, 50, 1 });
         }
 
-        /// <summary>
-        /// A slot machine whose reels stopped on these icons, run until its reward shows; the random
-        /// numbers then start again as in a fresh process, for the other tests made in this one.
-        /// </summary>
-        private static void Stop(params int[] icons)
+        [Fact]
+        public void ThreeFeathersShowAFeatherAsTheReward()
         {
-            GameObject form = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/UI/UIPages/slot_machine"));
+            Assert.Equal("1 phoenix feather", Stop(1, 1, 1));
+        }
+
+        [Fact]
+        public void TheSecondReelCopiesTheFirstFourTimesInTen()
+        {
+            GameObject form;
+            SlotMachineController machine = Machine(out form);
+            int same = 0;
+            for (int i = 0; i < 200; i++)
+            {
+                machine.StartTween();
+                int[] reels = (int[])WinPositions.GetValue(machine);
+                same += reels[0] == reels[1] ? 1 : 0;
+            }
+            Close(form);
+            // 0.4 + 0.6 / 5 of the spins: about 104 of 200; without the copy about 40.
+            Assert.InRange(same, 80, 130);
+        }
+
+        private static readonly FieldInfo WinPositions = typeof(SlotMachineController).GetField("winPositions", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        private static SlotMachineController Machine(out GameObject form)
+        {
+            InProcess.Manager();
+            form = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("prefabs/UI/UIPages/slot_machine"));
             EngineLoop.Frame();
-            SlotMachineController machine = form.transform.Find("SlotMachineObj/SlotMachine").GetComponent<SlotMachineController>();
-            typeof(SlotMachineController).GetField("winPositions", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(machine, icons);
+            return form.transform.Find("SlotMachineObj/SlotMachine").GetComponent<SlotMachineController>();
+        }
+
+        /// <summary>
+        /// The random numbers then start again as in a fresh process, for the other tests made in this one.
+        /// </summary>
+        private static void Close(GameObject form)
+        {
+            UnityEngine.Object.Destroy(form);
+            EngineLoop.Frame();
+            UnityEngine.Random.InitState(0);
+        }
+
+        /// <summary>
+        /// A slot machine whose reels stopped on these icons, run until its reward shows; the reward's
+        /// name as shown.
+        /// </summary>
+        private static string Stop(params int[] icons)
+        {
+            GameObject form;
+            SlotMachineController machine = Machine(out form);
+            WinPositions.SetValue(machine, icons);
             machine.OnStopSpin();
             for (int i = 0; i < 90; i++)
             {
                 EngineLoop.Frame();
             }
-            UnityEngine.Object.Destroy(form);
-            EngineLoop.Frame();
-            UnityEngine.Random.InitState(0);
+            string shown = machine.AAfterQuestPopup.transform.Find("AfterQuestWindowInnerData(Clone)/BonusNameText").GetComponent<UnityEngine.UI.Text>().text;
+            Close(form);
+            return shown;
         }
     }
 }
