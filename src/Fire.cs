@@ -135,7 +135,7 @@ public class Fire : PowerUpsBase
                     if ((x == 0) || (y == 0))
                     {
                         Cell tc = board.GetCell(pos + new BoardPos(x, y));
-                        int id = tc.GetUniqueId();
+                        int id = tc ? tc.GetUniqueId() : -1;
                         if (CouldBurnCell(tc, chipType) && !aCellUniqueIds.Contains(id))
                         {
                             aCell.Add(tc);
@@ -240,6 +240,8 @@ public class Fire : PowerUpsBase
     /// </summary>
     static bool CouldBurnCell(Cell cell, int dropedChipType)
     {
+        if (cell == null)
+            return false;
         bool couldBurn = !cell.Locked && (cell.TileType == TileType.TT_Crate || cell.IsIce());
 
         if (dropedChipType >= 0)

@@ -8,7 +8,7 @@ namespace Game.Tests
     /// <summary>
     /// The power-ups' board rules in-process, on a small board: each row a string of cells split by
     /// spaces, "1" to "5" a chip, "C" a crate, a chip with "i" under ice, with "h" in a chain. The map
-    /// has a ring of cells without tiles around it, as levels have (fire looks at every neighbour).
+    /// has a ring of cells without tiles around it, as some levels have.
     /// </summary>
     public class PowerUpRulesTests
     {
@@ -48,6 +48,24 @@ namespace Game.Tests
         {
             MatchBoard board = Board(Rows);
             Assert.Equal(burnt, Names(Fire.GetCells(GameData.PowerUpType.Fire, board, Pos(x, y))));
+        }
+
+        [Theory]
+        [InlineData(1, 3, 0, new[] { "3,0", "4,0" })] // level 1's top row, beside a chip of its colour
+        [InlineData(11, 6, 5, new[] { "6,5" })]       // level 11's ice
+        public void FireBurnsOnTheBoardsEdgeAndOnIce(int level, int x, int y, string[] burnt)
+        {
+            MatchBoard board = InProcess.Board(UnityEngine.Resources.Load<UnityEngine.TextAsset>("Levels/level_" + level).text, LevelType.Normal, new StatisticStrategy());
+            BoardPos pos = new BoardPos(x, y);
+            Assert.Equal(burnt, Fire.GetCells(GameData.PowerUpType.Fire, board, pos).Select(c => c.BoardPos.x + "," + c.BoardPos.y).OrderBy(s => s));
+            int burning = 0;
+            EventController.MethodContainer count = e => burning += (int)e.Data["points"] == MatchConsts.POINTS_FOR_POWERUP_PER_PIECE ? 1 : 0;
+            EventManager.OnAddScorePoints += count;
+            board.PowerUpWorker.AddParalelAction(PowerUpsBase.Create(GameData.PowerUpType.Fire, pos, board));
+            InProcess.Run(board, 2f);
+            EventManager.OnAddScorePoints -= count;
+            Assert.Equal(burnt.Length, burning);
+            Assert.False(board.GetCell(pos).IsIce());
         }
 
         [Fact]

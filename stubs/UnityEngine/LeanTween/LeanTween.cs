@@ -43,11 +43,13 @@ public class LeanTween : MonoBehaviour
         Tweens.Remove(tween);
     }
 
+    // A missing object gets no tween (as in the plug-in): the descriptor is never stepped.
     private static LTDescr Push(GameObject gameObject, float time)
     {
         Init();
-        var tween = new LTDescr(gameObject.transform, time);
-        Tweens.Add(tween);
+        var tween = new LTDescr(gameObject != null ? gameObject.transform : null, time);
+        if (gameObject != null)
+            Tweens.Add(tween);
         return tween;
     }
 
