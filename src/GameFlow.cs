@@ -244,7 +244,7 @@ public class GameFlow
 
 	/// <summary>
 	/// A form the scene lacks is made now as a dynamic one and opened on the next frame, after its
-	/// Start.
+	/// Start, from inactive as a scene's form is, so that its OnEnable sees what its OpenForm sets.
 	/// </summary>
 	private void OpenForm(UIConsts.FORM_ID id, EventData e)
 	{
@@ -274,6 +274,7 @@ public class GameFlow
 		yield return null;
 		if (form != null)
 		{
+			form.gameObject.SetActive(false);
 			ShowForm(id, form, e);
 		}
 	}

@@ -143,7 +143,9 @@ namespace Game.Tests
                 string sameDay = Saves.OnMap(run, OpenDailyRewards.Concat(new[] { "screen SlotsContainer" }).ToArray());
                 Assert.DoesNotContain("ButtonSlot", After(sameDay, "screen SlotsContainer"));
                 Saves.EditUser(run, u => u.lastLoginDate = DateTime.Now.AddDays(-1));
-                string nextDay = Saves.OnMap(run, OpenDailyRewards.Concat(new[] { "screen SlotsContainer" }).ToArray());
+                string nextDay = Saves.OnMap(run, OpenDailyRewards.Take(2).Append("screen RemainingTokens").Concat(OpenDailyRewards.Skip(2)).Append("screen SlotsContainer").ToArray());
+                // The new day's slot token shows at the machine's first opening.
+                Assert.Contains("RemainingTokens [button, off]\n  TokenCount \"1\"", nextDay);
                 Assert.Contains("DailyRewardsSlot_1\n    IconCheck image Check\n", nextDay);
                 Assert.Contains("DailyRewardsSlot_2\n    ButtonSlot [button]\n", nextDay);
                 Assert.Equal(gold + 3, Saves.User(run).GetGoldCount());
