@@ -227,7 +227,7 @@ public class NewUserWindowUIController : BaseUIController
 
     /// <summary>
     /// Hide runs first; the cursor choice is read before ChangeUser so the preview settings carry
-    /// over to the new user.
+    /// over to the new user, and the current user gets the saved cursor settings back.
     /// </summary>
     private void NewUserButtonOkOnClick()
     {
@@ -235,6 +235,8 @@ public class NewUserWindowUIController : BaseUIController
         string username = AInputField.text;
         string tmpCursorName = GameManager.Instance.Settings.User.CustomCursorName;
         bool tmpCustomCursor = GameManager.Instance.Settings.User.CustomCursor;
+        GameManager.Instance.Settings.SetCustomCursorName(_prevUserCursorName);
+        GameManager.Instance.Settings.SetCustomCursor(_prevUserCursor);
         GameManager.Instance.Settings.AddUser(username);
         GameManager.Instance.Settings.ChangeUser(username);
         GameManager.Instance.Settings.SetCustomCursorName(tmpCursorName);

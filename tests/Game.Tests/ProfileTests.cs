@@ -54,7 +54,9 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                string output = run.Play(With("click UserButtonOnClick", "wait 1", "click ButtonAddNew", "wait 1",
+                // Alice's cursor 1 stays hers when Bob is made.
+                string output = run.Play(With("click ButtonOptions", "wait 1", "click CustomCursorSelector_1", "click ButtonClose", "wait 1",
+                    "click UserButtonOnClick", "wait 1", "click ButtonAddNew", "wait 1",
                     "type InputField Bob", "click NewUserButtonOk", "wait 1", "click RelaxedButtonNo", "wait 1",
                     "screen user_selection_window", "click Item_0", "click ButtonClose", "wait 1", "screen main_menu",
                     "click UserButtonOnClick", "wait 1", "click Item_1", "click ButtonDelete", "wait 1", "screen confirm_window",
@@ -65,6 +67,7 @@ namespace Game.Tests
                 string after = output.Substring(output.LastIndexOf("> screen user_selection_window"));
                 Assert.Contains("Item_0 [button, off]\n    Text \"Alice\"", after);
                 Assert.DoesNotContain("Bob", after);
+                Assert.Equal("custom_cursor_1", Saves.User(run).CustomCursorName);
             }
         }
 
