@@ -52,6 +52,7 @@ public class ChallengeStatisticWindowController : BaseUIController
 		TokenRedCross.alpha = 0.0f;
 
 		var badge = BadgeBack.transform.Find ("Badge").GetComponent<Image>();
+		badge.CrossFadeAlpha(1.0f, 0.0f, false);
 		MatchHelperTools.FadeInCanvasGroup(won ? GreenCheck : RedCross, 0.3f).setDelay(1.0f);
 		// If the badge was already earned, the token shows as won but the reward icon is dimmed to
 		// 0.5, and no new token is granted.

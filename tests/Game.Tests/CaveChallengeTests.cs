@@ -141,6 +141,34 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void AWonReplayAfterALostChallengeShowsItsBadge()
+        {
+            using (GameRun run = Saves.UserWithSave(u =>
+            {
+                Won(u, 8, 2);
+                u.UpgradesProgress["Bridge"] = 1;
+                u.MapGatesProgress[0] = 2;
+            }))
+            {
+                // Level 9 is cleared in its fewest two moves at best: after one move it is left (and
+                // saved), and its saved moves raised by one, so that the second move loses.
+                string[] toLevel = { "click PointsBaseTransform/9", "wait 1", "click PlayWindowPlayButton", "wait 10" };
+                Saves.OnMap(run, toLevel.Concat(Swap(543, 353, 543, 415))
+                    .Concat(new[] { "wait 2", "click ButtonMenu", "wait 1", "click ButtonQuit", "wait 1", "click confirm_window/ButtonYes", "wait 5" }).ToArray());
+                Saves.EditUser(run, u => u.SavedLevelData.BoardData.MovesUsed++);
+                string output = Saves.OnMap(run, toLevel.Concat(Swap(543, 353, 543, 291))
+                    .Concat(new[] { "wait 5", "screen challenge_statistic_window", "click ChallengeStatisticRestartButton", "wait 10" })
+                    .Concat(Swap(543, 353, 543, 415)).Concat(new[] { "wait 2" }).Concat(Swap(543, 353, 543, 291))
+                    .Concat(new[] { "wait 5", "screen challenge_statistic_window" }).ToArray());
+
+                string[] windows = output.Split("> screen challenge_statistic_window").Skip(1).ToArray();
+                Assert.Contains("MovesCross image cross", windows[0]);
+                Assert.Contains("MovesCheck image check", windows[1]);
+                Assert.Contains("BadgeBack\n      Badge image badge_challenge", windows[1]);
+            }
+        }
+
         /// <summary>
         /// A cave board three cells wide: rows 0 to 2 chips, row 3 the top ground, row 4 the last; the
         /// view starts on row 5. The i-th cell cleared is (i, row), by the game's GetTileAction.
