@@ -14,8 +14,20 @@ namespace Game.Tests
     {
         public readonly string Home = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-        public GameRun()
+        /// <summary>
+        /// The setting that makes a run play the Unity editor, where the level list, the scripted play
+        /// report and the statistics' send button show.
+        /// </summary>
+        public const string Editor = "UNITY_EDITOR=1";
+
+        private readonly string[] _settings;
+
+        /// <summary>
+        /// SETTINGS ("UNITY_EDITOR=1") are environment variables of each run.
+        /// </summary>
+        public GameRun(params string[] settings)
         {
+            _settings = settings;
             Directory.CreateDirectory(Home);
         }
 
@@ -30,6 +42,10 @@ namespace Game.Tests
                 UseShellExecute = false,
             };
             start.Environment["HOME"] = Home;
+            foreach (string setting in _settings)
+            {
+                start.Environment[setting.Split('=')[0]] = setting.Substring(setting.IndexOf('=') + 1);
+            }
             using (Process p = Process.Start(start))
             {
                 string output = p.StandardOutput.ReadToEnd();

@@ -75,7 +75,7 @@ namespace Game.Tests
         [Fact]
         public void ClearingTheGoalTilesLeadsThroughTheFinishWindowToTheStatisticsAndBackToTheMap()
         {
-            using (var run = new GameRun())
+            using (var run = new GameRun(GameRun.Editor))
             {
                 string output = run.Play(Level(4).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
                 {
@@ -99,7 +99,7 @@ namespace Game.Tests
         [Fact]
         public void OutOfMovesTheResurrectWindowRetriesTheLevelOrLeavesIt()
         {
-            using (var run = new GameRun())
+            using (var run = new GameRun(GameRun.Editor))
             {
                 string output = run.Play(Level(8).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
                 {
@@ -119,7 +119,7 @@ namespace Game.Tests
         [Fact]
         public void ABoardWithoutMovesIsReshuffled()
         {
-            using (var run = new GameRun())
+            using (var run = new GameRun(GameRun.Editor))
             {
                 List<string> screens = GameRun.Screens(run.Play(Level(10).Concat(new[] { "screen Map", "wait 5", "screen Map" }).ToArray()));
 
@@ -131,7 +131,7 @@ namespace Game.Tests
         [Fact]
         public void QuickRestartReloadsTheLevel()
         {
-            using (var run = new GameRun())
+            using (var run = new GameRun(GameRun.Editor))
             {
                 string output = run.Play(Level(4).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
                 {
@@ -168,7 +168,7 @@ namespace Game.Tests
 
         /// <summary>
         /// A new player, the map, and level 1 (the one open) through its point and play window, or
-        /// another level through the level list; level 1 then shows its first tutorial.
+        /// another level through level 1's level list (GameRun.Editor); level 1 then shows its first tutorial.
         /// </summary>
         private static IEnumerable<string> Level(int level)
         {
@@ -177,7 +177,7 @@ namespace Game.Tests
             {
                 return start.Concat(new[] { "click PointsBaseTransform/1", "wait 1", "click PlayWindowPlayButton", "wait 7", "click tutor/ButtonOk", "wait 1" });
             }
-            return start.Concat(new[] { "click ButtonSelectLevelOnClick", "wait 3", "click LevelBtn_" + level, "wait 5" });
+            return start.Concat(Saves.ToLevelList).Concat(new[] { "click LevelBtn_" + level, "wait 5" });
         }
 
         /// <summary>

@@ -71,8 +71,9 @@ namespace Game.Tests
 
             Assert.Equal(Start, Board(screens[0]));
             Assert.Contains("PowerUpTornado [button, off]", screens[1]);
+            // The one left is the ice: the crate and the chain are blown away.
             Assert.Single(Regex.Matches(screens[2], "Blockers sprite"));
-            Assert.Equal(Start.Select(r => Regex.Replace(r, "[IH]", string.Empty)), Board(screens[2]).Select(r => Regex.Replace(r, "[IH]", string.Empty)));
+            Assert.Equal("I5", Cell(Board(screens[2]), 5, 4));
         }
 
         [Fact]
@@ -112,10 +113,10 @@ namespace Game.Tests
         [Fact]
         public void OwnedBootsResurrectALevelOutOfMovesAndPlayGoesOn()
         {
-            // Level 8 has one move; after the resurrect, row 0 holds a swap that lines up three 1s.
-            string output = Play(u => Owns(u, 1), new[] { "wait 5", "click ButtonPlay", "wait 6", "click ButtonSelectLevelOnClick", "wait 3", "click LevelBtn_8", "wait 5" }
+            // Level 8 has one move; after the resurrect, a swap in column 5 lines up three 4s in row 5.
+            string output = Play(u => Owns(u, 1), Saves.ToMap.Concat(Saves.ToLevelList).Concat(new[] { "click LevelBtn_8", "wait 5" })
                 .Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[] { "wait 4", "screen resurrect_window", "click ResurrectButtonOnClick", "wait 3", "screen UICanvas" })
-                .Concat(Saves.Swap(1, 0, 2, 0)).Concat(new[] { "wait 3", "screen MovesCounter" }));
+                .Concat(Saves.Swap(5, 4, 5, 5)).Concat(new[] { "wait 3", "screen MovesCounter" }));
             List<string> screens = GameRun.Screens(output);
 
             Assert.Contains("You are out of moves!!!!!", output);
@@ -187,7 +188,7 @@ namespace Game.Tests
             }
         }
 
-        private static readonly string[] ToLevel11 = { "wait 5", "click ButtonPlay", "wait 6", "click ButtonSelectLevelOnClick", "wait 3", "click LevelBtn_11", "wait 5" };
+        private static readonly string[] ToLevel11 = Saves.ToMap.Concat(Saves.ToLevelList).Concat(new[] { "click LevelBtn_11", "wait 5" }).ToArray();
 
         /// <summary>
         /// Every power-up unlocked, COUNT of each.
@@ -209,7 +210,7 @@ namespace Game.Tests
         /// </summary>
         private static GameRun User(Action<UserData> edit)
         {
-            var run = new GameRun();
+            var run = new GameRun(GameRun.Editor);
             run.Play("wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 1");
             Saves.EditUser(run, edit);
             return run;

@@ -14,12 +14,18 @@ namespace Game.Tests
         public static readonly string[] ToMap = { "wait 5", "click ButtonPlay", "wait 6" };
 
         /// <summary>
+        /// From the map, in a run with GameRun.Editor: level 1 entered (which turns the editor's cheats
+        /// on) and its menu's ButtonSelectLevel opening the level list.
+        /// </summary>
+        public static readonly string[] ToLevelList = { "click PointsBaseTransform/1", "wait 1", "click PlayWindowPlayButton", "wait 1", "click ButtonSelectLevel", "wait 3" };
+
+        /// <summary>
         /// Alice with her horse chosen and tutorials off, so the map opens without the intro and
         /// tutorials.
         /// </summary>
-        public static GameRun UserWithSave(Action<UserData> edit)
+        public static GameRun UserWithSave(Action<UserData> edit, params string[] settings)
         {
-            var run = new GameRun();
+            var run = new GameRun(settings);
             run.Play("wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 1");
             EditUser(run, u =>
             {

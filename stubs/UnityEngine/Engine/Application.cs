@@ -12,9 +12,10 @@ namespace UnityEngine
 
     public static class Application
     {
+        /// <summary>The run plays the Unity editor when the environment variable UNITY_EDITOR is 1.</summary>
         public static bool isEditor
         {
-            get { return false; }
+            get { return Environment.GetEnvironmentVariable("UNITY_EDITOR") == "1"; }
         }
 
         public static RuntimePlatform platform
