@@ -39,7 +39,7 @@ public class ScriptedPlayStrategy : IBoardStrategy
                     if ((chest != null) && (!chest.IsOpened))
                     {
                         // Gold chests need gold keys and every other chest type needs silver keys.
-                        GameData.ItemType requiredKeyType = (chest.Type == TreasureChestType.Gold) ? GameData.ItemType.GoldKey : GameData.ItemType.SilverKey;
+                        GameData.ItemType requiredKeyType = (chest.Type == TreasureChestType.Gold) ? GameData.ItemType.gold_treasure_chest_key : GameData.ItemType.silver_treasure_chest_key;
                         if (Singleton<GameManager>.Instance.Player.GetItemsCount(requiredKeyType) > 0)
                         {
                             _board.SetBoardValue(BoardValueType.BVT_CollectItem, (int)cell.HiddenItem, 0f, cell.BoardPos);
