@@ -15,9 +15,9 @@ namespace Game.Tests
         public static readonly string[] Match = { "mouse down 481 260", "mouse up 481 260", "mouse down 543 260", "mouse up 543 260" };
 
         /// <summary>
-        /// Alice with the levels before the given one won, each with a badge.
+        /// Alice with the levels before the given one won, each with a badge; SETTINGS as GameRun's.
         /// </summary>
-        public static GameRun Before(int level, Action<UserData> edit)
+        public static GameRun Before(int level, Action<UserData> edit, params string[] settings)
         {
             return Saves.UserWithSave(u =>
             {
@@ -30,7 +30,7 @@ namespace Game.Tests
                 u.MapGatesProgress[0] = 2;
                 u.UpgradesProgress["Bridge"] = 1;
                 edit(u);
-            });
+            }, settings);
         }
 
         /// <summary>

@@ -29,6 +29,8 @@ namespace Game.Tests
 
                 Assert.Equal(Pieces, Board(screens[0]));
                 Assert.Contains("CounterText \"20\"", screens[0]);
+                // A player's run (no editor setting) offers no level list.
+                Assert.DoesNotContain("ButtonSelectLevel", screens[0]);
                 Assert.Equal(Pieces, Board(screens[1]));
                 Assert.Contains("CounterText \"20\"", screens[1]);
 

@@ -1,6 +1,5 @@
+using System.Collections.Generic;
 using System.Linq;
-using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -8,35 +7,31 @@ namespace Game.Tests
     public class ScriptPlayTests
     {
         /// <summary>
-        /// The main menu shows its scripted-play button only in the editor, so the test opens the
-        /// report form as that button would; the run is stopped before level 6, a cave level.
+        /// In the editor, once a level has been entered, the main menu's scripted-play button opens the
+        /// report; its start button plays the levels one after another, a row for each normal level, and
+        /// level 17's chests take the keys found there. The run is closed after a few levels.
         /// </summary>
         [Fact]
-        public void TheScriptPlayReportPlaysLevelsOneAfterAnotherInScriptedModeWritingARowForEach()
+        public void TheScriptPlayReportPlaysLevelsOneAfterAnotherAndSpendsTheKeysItCounts()
         {
-            GameManager manager = InProcess.Manager();
-            GameObject form = (GameObject)Object.Instantiate(Resources.Load<GameObject>("prefabs/UI/UIPages/script_play_report"));
-            ScriptPlayReportController report = form.AddComponent<ScriptPlayReportController>();
-            EngineLoop.Frame();
-            report.OpenForm(new EventData("OnOpenFormNeededEvent"));
-            report.ScriptPlayReportStartPlayButtonOnClick();
-            bool scripted = manager.ScriptedPlayMode;
-            for (int level = 1; level <= 5; level++)
+            using (GameRun run = Saves.UserWithSave(u => { }, GameRun.Editor))
             {
-                EngineLoop.Frame();
+                List<string> screens = GameRun.Screens(Saves.OnMap(run, "click PointsBaseTransform/1", "wait 1", "click PlayWindowPlayButton", "wait 1",
+                    "click ButtonMenu", "wait 1", "click ButtonQuit", "wait 1", "click confirm_window/ButtonYes", "wait 5", "click MapButtonHome", "wait 3",
+                    "screen main_menu", "click ButtonScriptPlayGame", "wait 1", "screen script_play_report", "click ScriptPlayReportStartPlayButton", "wait 0.7",
+                    "screen script_play_report", "click ScriptPlayReportButtonClose", "wait 1", "screen UICanvas"));
+
+                Assert.Contains("ButtonScriptPlayGame [button]", screens[0]);
+                Assert.Contains("TextReport \"---- press \"Start play\" to start analyzing gameplay\"", screens[1]);
+                Assert.Contains("ScriptPlayReportStartPlayButton [button, off]", screens[2]);
+                Assert.Contains("TextReport \"Started analyzing gameplay. Please wait...\\n| Level 1 | Feathers | S.Tokens | T.Tickets | S.Keys | G.Keys | Artefacts |----------\\n"
+                    + "   001             1                 0               0             0           0            0/42\\n   002 ", screens[2]);
+                Assert.Contains("\\n   015 ", screens[2]);
+                Assert.DoesNotContain("\\n   006 ", screens[2]);
+                Assert.Contains("\\n   017             1                 0               0             0           0            0/42\\n", screens[2]);
+                Assert.DoesNotContain("script_play_report", screens[3]);
+                Assert.Contains("main_menu", screens[3]);
             }
-            string text = form.transform.Find("ScriptPlayReportText").GetComponent<ScriptPlayTextHolder>().TextReport.text;
-            string progress = form.transform.Find("ScriptPlayReportFon/TextProgress").GetComponent<Text>().text;
-            form.SetActive(false);
-            Object.Destroy(form);
-            EngineLoop.Frame();
-            manager.ScriptedPlayMode = false;
-            manager.Player.SetDefaults();
-            Assert.True(scripted);
-            Assert.StartsWith("Started analyzing gameplay. Please wait...\n| Level 1 | Feathers | S.Tokens | T.Tickets | S.Keys | G.Keys | Artefacts |----------\n"
-                + "   001             1                 0               0             0           0            0/42\n   002 ", text);
-            Assert.Equal(new[] { "001", "002", "003", "004", "005" }, text.Split('\n').Skip(2).Where(r => r.Length > 0).Select(r => r.Substring(3, 3)));
-            Assert.Equal("6/200", progress);
         }
     }
 }

@@ -1,8 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -10,57 +11,42 @@ namespace Game.Tests
     public class StatisticTests
     {
         /// <summary>
-        /// Posts the session the way the statistic window's send button does, with the server setting
-        /// given; returns whether the send was reported ok.
+        /// Level 4 won in the editor, the statistic window's send button pressed: what the window shows
+        /// before and after, and what the run printed.
         /// </summary>
-        private static bool Post(string server)
+        private static List<string> WinAndSend(string server)
         {
-            bool? ok = null;
-            EventController.MethodContainer onOk = e => ok = true;
-            EventController.MethodContainer onFail = e => ok = false;
-            EventManager.OnStatisticSendOk += onOk;
-            EventManager.OnStatisticSendFail += onFail;
-            Environment.SetEnvironmentVariable(ServerStatistic.SERVER_SETTING, server);
-            try
+            using (GameRun run = LevelRuns.Before(4, u => { }, GameRun.Editor, ServerStatistic.SERVER_SETTING + "=" + server))
             {
-                InProcess.Manager().ServerStatistic.PostSessionToServer();
+                return GameRun.Screens(Saves.OnMap(run, LevelRuns.Play(4, LevelRuns.Finish.Concat(new[]
+                {
+                    "wait 6", "screen statistic_window", "click StatisticWindowSendServerButton", "wait 1", "screen StatisticWindowSendServerButton"
+                }).ToArray())));
             }
-            finally
-            {
-                Environment.SetEnvironmentVariable(ServerStatistic.SERVER_SETTING, null);
-                EventManager.OnStatisticSendOk -= onOk;
-                EventManager.OnStatisticSendFail -= onFail;
-            }
-            return ok.Value;
         }
 
         [Fact]
-        public void ALevelsSessionDataGoesToTheStatisticsServerSetInTheSettings()
+        public void TheStatisticWindowSendsTheLevelsSessionToTheServerSetInTheSettings()
         {
-            GameManager manager = InProcess.Manager();
-            manager.Player.CurrentLevelNumber = 1;
-            X_UniTMX.Map level = null;
-            MapLoader loader = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Map"))).AddComponent<MapLoader>();
-            loader.LoadMap("level_1", m => level = m);
-            new MatchBoard().Init(level, null, LevelType.Normal);
-            UnityEngine.Object.Destroy(loader.gameObject);
-            manager.ServerStatistic.SetSessionData("scores", "1200");
             using (var server = new StatisticsServerRun())
             {
-                Assert.True(Post(server.Address));
-                Assert.Contains("POST /\n  levelname=level_1\n  levelnumber=1\n  iswin=0\n  scores=1200\n", server.Stop());
+                List<string> screens = WinAndSend(server.Address);
+
+                Assert.Contains("StatisticWindowSendServerButton [button]\n    Text \"Send statistics\"", screens[1]);
+                Assert.Contains("StatisticWindowSendServerButton [button, off]\n  Text \"Statistics sent\"", screens[2]);
+                Assert.Matches("^POST /\n  levelname=level_4\n  levelnumber=4\n  iswin=1\n  user=Alice\n(  \\w+=\\d+\n)+  scores=\\d+\n", server.Stop());
             }
         }
 
         [Fact]
-        public void WithoutAServerSetOrWithNoneListeningTheSendFails()
+        public void WithNoServerListeningTheSendFailsAndMayBeTriedAgain()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             string closed = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
             probe.Stop();
-            Assert.False(Post(null));
-            Assert.False(Post(closed));
+
+            Assert.Contains("StatisticWindowSendServerButton [button]\n  Text \"Sending failed\"", WinAndSend(closed)[2]);
         }
     }
 
