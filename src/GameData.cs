@@ -25,6 +25,8 @@ public class GameData
         Stone,
         no_item,
         GoldBar,
+        GoldKey,
+        SilverKey,
         gold_treasure_chest_key,
         silver_treasure_chest_key,
         PhoenixFeather,
