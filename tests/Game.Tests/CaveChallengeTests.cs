@@ -94,7 +94,7 @@ namespace Game.Tests
             }))
             {
                 // The level's data as the win of level 8 preloads it.
-                string file = Path.Combine(run.Home, "Documents", "SilverTale", "save.die");
+                string file = Saves.SaveFile(run);
                 var saved = (StandaloneSavedData)BinarySaver.Load(file);
                 saved.LevelsInfo[9] = new MatchLevelInfo { LevelNumber = 9, LevelType = LevelType.Challenge, FewestMoves = 2 };
                 BinarySaver.Save(saved, file);

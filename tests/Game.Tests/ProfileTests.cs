@@ -82,7 +82,7 @@ namespace Game.Tests
                 Assert.Contains("ScrollBar_Music scrollbar 0.25", output);
                 Assert.Contains("Text \"Alice\"", output);
                 Assert.Contains("[button, off]\n    Text \"Bob\"", output);
-                Assert.True(File.Exists(Path.Combine(run.Home, "Documents", "SilverTale", "save.die")));
+                Assert.True(File.Exists(Saves.SaveFile(run)));
                 Assert.Contains("SettingsVersion\t85", File.ReadAllText(Path.Combine(run.Home, ".config", "unity3d", "playerprefs.txt")));
             }
         }

@@ -32,12 +32,20 @@ namespace Game.Tests
 
         public static UserData EditUser(GameRun run, Action<UserData> edit)
         {
-            string file = Path.Combine(run.Home, "Documents", "SilverTale", "save.die");
+            string file = SaveFile(run);
             var saved = (StandaloneSavedData)BinarySaver.Load(file);
             UserData user = saved.Users[saved.CurrentUser];
             edit(user);
             BinarySaver.Save(saved, file);
             return user;
+        }
+
+        /// <summary>
+        /// The game's save file, in its folder under the run's Documents.
+        /// </summary>
+        public static string SaveFile(GameRun run)
+        {
+            return Directory.GetFiles(Path.Combine(run.Home, "Documents"), "save.die", SearchOption.AllDirectories).Single();
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace Game.Tests
                 Assert.Contains("Do you really want to leave the game?", output);
                 Assert.Contains("screen: nothing named exit_game_window", output);
                 Assert.DoesNotContain("> screen main_menu", output);
-                Assert.True(File.Exists(Path.Combine(run.Home, "Documents", "SilverTale", "save.die")));
+                Assert.True(File.Exists(Saves.SaveFile(run)));
             }
         }
     }
