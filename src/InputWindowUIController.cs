@@ -76,6 +76,7 @@ public class InputWindowUIController : BaseUIController
             settings.AddHorse(settings.User.HorseType);
             settings.Save(false);
             GameManager.Instance.EventManager.CallOnHorseAddedEvent(new EventData("OnHorseAddedEvent"));
+            Camera.main.transform.GetComponent<MapScript>().DialogsViewer.ShowQuestDialog("ForgedInTheFire");
         }
     }
 

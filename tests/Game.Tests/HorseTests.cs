@@ -33,9 +33,9 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                // The map's intro, its dialogue and the first quest's card lead to the horse selection.
+                // The map's intro and its dialogue lead to the horse selection.
                 string output = run.Play("wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 2", "click RelaxedButtonYes", "wait 1",
-                    "click ButtonPlay", "wait 6", "screen map_main_menu", "wait 8", "mouse down 500 400", "mouse up 500 400", "wait 3", "click ButtonHorse_2", "wait 1",
+                    "click ButtonPlay", "wait 6", "screen map_main_menu", "wait 8", "click ButtonHorse_2", "wait 1",
                     "type InputField Star", "click ButtonOk", "wait 1", "screen HorseAvatarDock", "screen HorseFoodMeterDock", "screen HorseStaminaMeterDock",
                     "click Button_0OnClick", "wait 1", "screen horse_state");
                 // No horse docks before the horse is chosen.

@@ -21,8 +21,8 @@ namespace Game.Tests
                 string output = run.Play("wait 5", "click ToRightOnClick", "click CustomCursorSelector_1", "wait 1",
                     "type InputField Alice", "screen new_user_window", "click NewUserButtonOkForce", "wait 2",
                     "screen relaxed_mode", "click RelaxedButtonYes", "wait 1", "screen main_menu",
-                    // The map's intro, its dialogue and the first quest's card lead to the horse selection.
-                    "click ButtonPlay", "wait 14", "mouse down 500 400", "mouse up 500 400", "wait 3", "screen horse_selection",
+                    // The map's intro and its dialogue lead to the horse selection.
+                    "click ButtonPlay", "wait 14", "screen horse_selection",
                     "click ButtonHorse_1", "wait 1", "type InputField Star", "screen input_window", "click ButtonOk", "wait 1",
                     "screen input_window");
                 Assert.Contains("ImageA image Sprites1", output);

@@ -37,18 +37,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheFirstMapVisitPlaysTheIntroAndItsDialogueThenOpensTheHorseSelection()
+        public void TheFirstMapVisitPlaysTheIntroAndItsDialogueThenTheHorseSelectionThenTheFirstQuestsDialogueAndTheArrowAtPoint1()
         {
             using (var run = new GameRun())
             {
                 string output = run.Play("wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 2", "click RelaxedButtonYes", "wait 1",
-                    "click ButtonPlay", "wait 5", "screen intro(Clone)", "wait 5.5", "screen DialogsViewer(Clone)", "wait 4", "screen QuestName",
-                    Click[0], Click[1], "wait 3", "screen horse_selection", "screen QuestBubblePrefab(Clone)");
+                    "click ButtonPlay", "wait 5", "screen intro(Clone)", "wait 5.5", "screen DialogsViewer(Clone)", "wait 4", "screen horse_selection",
+                    "click ButtonHorse_0", "wait 1", "type InputField Star", "click ButtonOk", "wait 1.5", "screen DialogsViewer(Clone)", "wait 5",
+                    "screen QuestName", Click[0], Click[1], "wait 3", "screen PointsBaseTransform/1", "screen QuestBubblePrefab(Clone)");
                 Assert.Contains("intro(Clone)\n  AText \"Long ago the kingdom", output);
                 Assert.Contains("DialogsViewer(Clone)\n  Back image dialogue_bg_1\n  LeftSpeakers0\n    Killian\n      Portrait image Killian_Main\n"
                     + "      BubblePlace\n        big\n          m_Text \"Welcome, traveller!", output);
-                Assert.Contains("QuestName \"Forged in the Fire\"", output);
                 Assert.Contains("horse_selection\n  ButtonHorse_0 [button]", output);
+                Assert.Contains("Killian\n      Portrait image Killian_Main\n      BubblePlace\n        big\n"
+                    + "          m_Text \"Since the storm my forge has gone cold.\"", output);
+                Assert.Contains("QuestName \"Forged in the Fire\"", output);
+                Assert.Contains("1\n  Back sprite StateSprites1 at (219, 151)\n  arrow\n    Image sprite arrow", output);
                 Assert.Contains("QuestBubblePrefab(Clone)\n  Back sprite", output);
                 Assert.DoesNotContain("Exception", output);
             }
