@@ -65,6 +65,29 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void TheBlacksmithTheArtefactsTheHeartDockAndThePlayButtonShowNamesAndHintsNotKeys()
+        {
+            using (GameRun run = Smith(u =>
+            {
+                u.CraftItemsProgress[GameData.CraftItemType.Dynamite] = new SerVect2i(5, -1);
+                WonUpTo(u, 2);
+                u.AddArtefactItem(GameData.ItemType.Relic6);
+                u.Lives = 0;
+                u.LivesStartCounterTime = DateTime.Now.Ticks;
+            }))
+            {
+                string output = OnMap(run, "click BlacksmithBubblePrefab(Clone)", "wait 2", "click BlacksmithSlot#3", "wait 1", "screen BlacksmithPopup",
+                    "click ButtonClose", "wait 2", "click ArtifactsBubblePrefab(Clone)", "wait 1", "hover ArtefactRequiredSlot(Clone)#7", "wait 1", "screen SetRelics",
+                    "click ButtonClose", "wait 1", "hover HeartDock", "wait 1", "screen HeartDock", "leave HeartDock",
+                    "click PointsBaseTransform/1", "wait 1", "hover PlayWindowPlayButton", "wait 1", "screen PlayWindowPlayButton");
+                Assert.Contains("Text_Name \"Dynamite\"\n  Text_Description \"Blasting sticks that some quests ask for.\"", output);
+                Assert.Contains("ItemImage image Relic6.png\n    FBShareButton [button]\n    PopupPrefab(Clone)\n      AText \"Carved totem\"", output);
+                Assert.Contains("HeartDockPopupVertical(Clone)\n    AText \"A new life comes every 30 minutes.", output);
+                Assert.Contains("PopupPrefab(Clone)\n    AText \"No lives left: wait for the next one, or refill them at the heart.\"", output);
+            }
+        }
+
         [Theory]
         [InlineData(1, 10, 1, "[button]", null)]
         [InlineData(0, 10, 5, "[button, off]", "You lack some materials.")]

@@ -111,9 +111,9 @@ namespace Game.Tests
                         "wait 5", "screen challenge_statistic_window", "click challenge_statistic_window/ButtonYes", "wait 5", "screen PointsBaseTransform/9"
                     }).ToArray());
 
-                string level = "challenge_play_window\n  ChallengePlayWindowFon\n    LevelText \"Level 9\"\n"
+                string level = "challenge_play_window\n  PlayWindowPlayButton [button]\n    Text \"Play\"\n  ChallengePlayWindowFon\n    LevelText \"Level 9\"\n"
                     + "    LevelDescriptionText \"A challenge level: clear every piece in as few moves as you can.\"\n"
-                    + "    FewestMovesText \"Fewest moves: 2\"\n  PlayWindowPlayButton [button]\n    Text \"Play\"";
+                    + "    FewestMovesText \"Fewest moves: 2\"";
                 Assert.Contains(level, After(output, "screen challenge_play_window"));
                 Assert.Contains(level, After(output, "click confirm_window/ButtonNo"));
                 Assert.Contains("RightSpeakers0\n    Amadeus\n      Portrait image Amadeus_Main\n      BubblePlace\n        big\n"

@@ -103,8 +103,8 @@ namespace Game.Tests
                 Assert.Equal(2, found.Count);
                 string[] screens = output.Split("> screen UICanvas").Skip(1).ToArray();
                 Assert.Contains("artifact_collected\n", screens[0]);
-                Assert.Contains("AArtifactNameText \"" + found[0] + "\"", screens[0]);
-                Assert.Contains("AArtifactNameText \"" + found[1] + "\"", screens[1]);
+                Assert.Contains("AArtifactNameText \"" + Localer.GetText(found[0].ToString()) + "\"", screens[0]);
+                Assert.Contains("AArtifactNameText \"" + Localer.GetText(found[1].ToString()) + "\"", screens[1]);
                 Assert.Contains("ACompletionText \"Collected: ", screens[1]);
                 Assert.Contains("artefacts_window\n", screens[2]);
                 Assert.Contains("ItemImage image " + found[1] + ".png", screens[2]);

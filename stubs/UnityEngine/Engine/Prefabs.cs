@@ -13,7 +13,8 @@ namespace UnityEngine
         /// the root; "Component#2" a second one of that type), "path: Component.member = value" also
         /// sets its field or property: a text ("\n" a line break), a number, true/false, an enum
         /// member, a vector, a colour (r g b a), a list or an array as values split by spaces, an asset
-        /// or prefab by its Resources path, an object of this prefab by "./path" ("./" the root).
+        /// or prefab by its Resources path, an object of this prefab by "./path" ("./" the root), no
+        /// object by "None", as a reference left empty in Unity's inspector.
         /// "path: GameObject.active = false" makes that object start inactive.
         /// "path: EventTrigger.PointerEnter = METHOD" gives the trigger an entry of that type that
         /// sends METHOD to its object, as a persistent call to GameObject.SendMessage does.
@@ -102,6 +103,8 @@ namespace UnityEngine
                 return value.Replace("\\n", "\n");
             if (type.IsEnum)
                 return Enum.Parse(type, value);
+            if (typeof(Object).IsAssignableFrom(type) && value == "None")
+                return null;
             if (typeof(Object).IsAssignableFrom(type) && value.StartsWith("./"))
             {
                 GameObject inPrefab = owner.transform.root.Find(value.Substring(2)).gameObject;
