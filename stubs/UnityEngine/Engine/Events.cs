@@ -14,6 +14,9 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> Listeners = new List<Delegate>();
 
+        /// <summary>Set by a prefab's file: persistent calls, each sending its message to its object, as a persistent call to GameObject.SendMessage does; they run before the listeners.</summary>
+        internal readonly List<KeyValuePair<GameObject, string>> Persistent = new List<KeyValuePair<GameObject, string>>();
+
         public void RemoveAllListeners()
         {
             Listeners.Clear();
@@ -21,6 +24,8 @@ namespace UnityEngine.Events
 
         protected void Call(params object[] args)
         {
+            foreach (KeyValuePair<GameObject, string> call in Persistent.ToArray())
+                call.Key.SendMessage(call.Value);
             foreach (Delegate d in Listeners.ToArray())
             {
                 try

@@ -239,8 +239,13 @@ namespace UnityEngine
         {
             if (value is Object o)
                 return map.TryGetValue(o, out Object mapped) ? mapped : value;
-            if (value is Events.UnityEventBase)
-                return Activator.CreateInstance(value.GetType());
+            if (value is Events.UnityEventBase unityEvent)
+            {
+                var copy = (Events.UnityEventBase)Activator.CreateInstance(value.GetType());
+                foreach (KeyValuePair<GameObject, string> call in unityEvent.Persistent)
+                    copy.Persistent.Add(new KeyValuePair<GameObject, string>((GameObject)Remap(call.Key, map), call.Value));
+                return copy;
+            }
             if (value is Array array)
             {
                 Array copy = (Array)array.Clone();

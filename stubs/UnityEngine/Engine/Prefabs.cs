@@ -17,6 +17,8 @@ namespace UnityEngine
         /// "path: GameObject.active = false" makes that object start inactive.
         /// "path: EventTrigger.PointerEnter = METHOD" gives the trigger an entry of that type that
         /// sends METHOD to its object, as a persistent call to GameObject.SendMessage does.
+        /// "path: Button.onClick = ./TARGET METHOD" gives a UnityEvent member a persistent call that sends
+        /// METHOD to the object TARGET of this prefab.
         /// </summary>
         internal static GameObject Load(string name, string[] lines)
         {
@@ -51,6 +53,11 @@ namespace UnityEngine
                     c = go.AddComponent(type);
                 if (parts.Length > 1 && c is EventSystems.EventTrigger trigger && Enum.TryParse(parts[1], out EventSystems.EventTriggerType id))
                     trigger.triggers.Add(new EventSystems.EventTrigger.Entry { eventID = id, Message = value });
+                else if (parts.Length > 1 && EventNamed(c, parts[1]) is Events.UnityEventBase unityEvent)
+                {
+                    string[] call = value.Split(' ');
+                    unityEvent.Persistent.Add(new System.Collections.Generic.KeyValuePair<GameObject, string>((GameObject)Parse(typeof(GameObject), call[0], c), call[1]));
+                }
                 else if (parts.Length > 1)
                     Set(c, parts[1], value);
             }
@@ -79,6 +86,17 @@ namespace UnityEngine
                     return Types[name] = found;
             }
             throw new ArgumentException("prefab: no component named " + name);
+        }
+
+        /// <summary>The UnityEvent that the member names, or null where it names another kind of member.</summary>
+        private static Events.UnityEventBase EventNamed(Component c, string member)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            PropertyInfo p = c.GetType().GetProperty(member, flags);
+            if (p != null)
+                return typeof(Events.UnityEventBase).IsAssignableFrom(p.PropertyType) ? (Events.UnityEventBase)p.GetValue(c) : null;
+            FieldInfo f = c.GetType().GetField(member, flags);
+            return f != null && typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) ? (Events.UnityEventBase)f.GetValue(c) : null;
         }
 
         private static void Set(Component c, string member, string value)

@@ -60,12 +60,33 @@ namespace UnityEngine
             Vector3 s = go.transform.localScale;
             if (Mathf.Abs(s.x) <= 0.01f || Mathf.Abs(s.y) <= 0.01f)
                 return true;
-            if (go.transform is RectTransform)
+            if (go.transform is RectTransform r)
             {
                 Vector3 p = go.transform.position - go.transform.root.position;
-                return Mathf.Abs(p.x) >= Screen.width || Mathf.Abs(p.y) >= Screen.height;
+                if (Mathf.Abs(p.x) >= Screen.width || Mathf.Abs(p.y) >= Screen.height)
+                    return true;
+                for (Transform t = r.parent; t != null; t = t.parent)
+                {
+                    if (t is RectTransform mask && t.gameObject._components.OfType<UI.RectMask2D>().Any(m => m.enabled) && Outside(r, mask))
+                        return true;
+                }
             }
             return false;
+        }
+
+        /// <summary>Whether the element lies wholly outside the mask's rect.</summary>
+        private static bool Outside(RectTransform r, RectTransform mask)
+        {
+            Rect a = WorldRect(r);
+            Rect b = WorldRect(mask);
+            return a.xMax <= b.x || a.x >= b.xMax || a.yMax <= b.y || a.y >= b.yMax;
+        }
+
+        private static Rect WorldRect(RectTransform r)
+        {
+            Vector3 s = r.lossyScale;
+            Rect local = r.rect;
+            return new Rect(r.position.x + local.x * s.x, r.position.y + local.y * s.y, local.width * s.x, local.height * s.y);
         }
     }
 }
