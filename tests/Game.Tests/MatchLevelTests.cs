@@ -135,7 +135,7 @@ namespace Game.Tests
             {
                 string output = run.Play(Level(4).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
                 {
-                    "wait 2", "click ButtonMenu", "wait 1", "click options_window/ButtonRestartOnClick", "wait 1",
+                    "wait 2", "click ButtonMenu", "wait 1", "click ButtonRestart", "wait 1",
                     "click confirm_window/ButtonYes", "wait 4", "screen Map", "screen MovesCounter"
                 }).ToArray());
                 List<string> screens = GameRun.Screens(output);
@@ -143,6 +143,25 @@ namespace Game.Tests
                 Assert.Contains("RESTARTING....", output);
                 Assert.Equal(Pieces, Board(screens[0]));
                 Assert.Contains("CounterText \"15\"", screens[1]);
+            }
+        }
+
+        [Fact]
+        public void InALevelTheModeButtonAsksFirstThenRestartsTheLevelInTheOtherMode()
+        {
+            using (var run = new GameRun())
+            {
+                string output = run.Play(Level(4).Concat(new[]
+                {
+                    "screen MovesCounter", "click ButtonMenu", "wait 1", "click ModeButton", "wait 1", "screen confirm_window",
+                    "click confirm_window/ButtonYes", "wait 4", "screen MovesCounter"
+                }).ToArray());
+                List<string> screens = GameRun.Screens(output);
+
+                Assert.Contains("CounterText \"15\"", screens[0]);
+                Assert.Contains("Text \"Switch the relaxed mode? The level starts over.\"", screens[1]);
+                Assert.Contains("RESTARTING....", output);
+                Assert.Contains("CounterText \"20\"", screens[2]);
             }
         }
 

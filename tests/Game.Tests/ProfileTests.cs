@@ -18,7 +18,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                string output = run.Play("wait 5", "click ToRightOnClick", "click CustomCursorSelector_1", "wait 1",
+                string output = run.Play("wait 5", "click ToRight", "click CustomCursorSelector_1", "wait 1",
                     "type InputField Alice", "screen new_user_window", "click NewUserButtonOkForce", "wait 2",
                     "screen relaxed_mode", "click RelaxedButtonYes", "wait 1", "screen main_menu",
                     // The map's intro, its dialogue and the first quest's card lead to the horse selection.
@@ -36,16 +36,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnEmptyDefaultOrTakenNameIsRefused()
+        public void AnEmptyDefaultOrTakenNameIsRefusedAndCancelGoesBackToTheList()
         {
             using (var run = new GameRun())
             {
                 string output = run.Play(new[] { "wait 5", "type InputField", "click NewUserButtonOkForce", "type InputField default",
-                    "click NewUserButtonOkForce" }.Concat(With("click UserButtonOnClick", "wait 1", "click ButtonAddNew", "wait 1",
-                    "type InputField Alice", "screen new_user_window")).ToArray());
+                    "click NewUserButtonOkForce" }.Concat(With("click UserButton", "wait 1", "click ButtonAddNew", "wait 1",
+                    "type InputField Alice", "screen new_user_window", "click NewUserButtonCancel", "wait 1", "screen UICanvas")).ToArray());
                 Assert.Equal(2, output.Split("click: NewUserButtonOkForce is not interactable").Length - 1);
                 Assert.Contains("NotAvailableText \"This name is already taken.\"", output);
                 Assert.Contains("NewUserButtonOk [button, off]", output);
+                string after = output.Substring(output.LastIndexOf("> screen UICanvas"));
+                Assert.Contains("user_selection_window\n", after);
+                Assert.DoesNotContain("new_user_window", after);
             }
         }
 
@@ -54,10 +57,10 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                string output = run.Play(With("click UserButtonOnClick", "wait 1", "click ButtonAddNew", "wait 1",
+                string output = run.Play(With("click UserButton", "wait 1", "click ButtonAddNew", "wait 1",
                     "type InputField Bob", "click NewUserButtonOk", "wait 1", "click RelaxedButtonNo", "wait 1",
                     "screen user_selection_window", "click Item_0", "click ButtonClose", "wait 1", "screen main_menu",
-                    "click UserButtonOnClick", "wait 1", "click Item_1", "click ButtonDelete", "wait 1", "screen confirm_window",
+                    "click UserButton", "wait 1", "click Item_1", "click ButtonDelete", "wait 1", "screen confirm_window",
                     "click ButtonYes", "wait 1", "screen user_selection_window"));
                 Assert.Contains("Item_0 [button]\n    Text \"Alice\"\n  Item_1 [button, off]\n    Text \"Bob\"", output);
                 Assert.Contains("Text \"Welcome, Alice!\"", output);
@@ -73,11 +76,11 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                run.Play(With("click UserButtonOnClick", "wait 1", "click ButtonAddNew", "wait 1", "type InputField Bob",
+                run.Play(With("click UserButton", "wait 1", "click ButtonAddNew", "wait 1", "type InputField Bob",
                     "click NewUserButtonOk", "wait 1", "click RelaxedButtonNo", "wait 1", "click ButtonClose", "wait 1",
                     "click ButtonOptions", "wait 1", "drag ScrollBar_Music 0.25", "click ButtonClose", "wait 1"));
                 string output = run.Play("wait 5", "screen main_menu", "click ButtonOptions", "wait 1", "screen ScrollBar_Music",
-                    "click ButtonClose", "wait 1", "click UserButtonOnClick", "wait 1", "screen user_selection_window");
+                    "click ButtonClose", "wait 1", "click UserButton", "wait 1", "screen user_selection_window");
                 Assert.Contains("Text \"Welcome, Bob!\"", output);
                 Assert.Contains("ScrollBar_Music scrollbar 0.25", output);
                 Assert.Contains("Text \"Alice\"", output);
@@ -88,29 +91,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OptionsChangesSurviveARestartHelpAndCreditsOpenAndResetStartsOver()
+        public void OptionsChangesSurviveARestartAndHelpAndCreditsOpen()
         {
             using (var run = new GameRun())
             {
                 run.Play(With("click ButtonOptions", "wait 1", "drag ScrollBar_Music 0.25", "drag ScrollBar_Sound 0.5",
                     "drag ScrollBar_Voice 0.75", "click CheckBox_Fullscreen", "click CheckBox_Tutorials", "click CheckBox_AutoDialogs",
-                    "click CustomCursorSelector_2", "click ButtonClose", "wait 1"));
+                    "click CustomCursorSelector_2", "click ModeButton", "click ButtonClose", "wait 1"));
                 string output = run.Play("wait 5", "click ButtonOptions", "wait 1", "screen options_window", "click ButtonHelp",
                     "wait 1", "screen help", "click ButtonClose", "wait 1", "click ButtonCredits", "wait 3", "screen credits",
-                    "wait 5", "screen main_menu", "wait 5", "screen main_menu", "click ButtonResetSettingsOnClick", "wait 2",
-                    "screen new_user_window");
+                    "wait 5", "screen main_menu", "wait 5", "screen main_menu");
                 Assert.Contains("ScrollBar_Music scrollbar 0.25\n  ScrollBar_Sound scrollbar 0.50\n  ScrollBar_Voice scrollbar 0.75\n"
                     + "  CheckBox_Fullscreen [ ]", output);
                 Assert.Contains("CheckBox_AutoDialogs [ ]\n    Label \"Auto dialogues\"\n  CheckBox_Tutorials [ ]", output);
                 Assert.Contains("CheckBox_CustomCursor [x]", output);
                 Assert.Contains("CustomCursorSelector_2\n    CursorSelected image custom_cursor_2", output);
+                // Alice took the relaxed mode when she was made; the mode button turned it off.
+                Assert.Contains("CheckBox_Mode [ ]", output);
                 Assert.Contains("Pages0\n    Text \"Swap two neighbouring pieces", output);
                 Assert.Contains("AText \"Credits\\n", output);
                 // The text takes 10 s to scroll through; then the credits go back to the main menu.
                 Assert.Contains("screen: nothing named main_menu", output);
                 Assert.Contains("Text \"Welcome, Alice!\"", output);
-                Assert.Contains("Placeholder \"Enter your name\"", output);
-                Assert.Contains("Placeholder \"Enter your name\"", run.Play("wait 5", "screen new_user_window"));
             }
         }
 
