@@ -111,7 +111,7 @@ namespace Game.Tests
                         "wait 5", "screen challenge_statistic_window", "click challenge_statistic_window/ButtonYes", "wait 5", "screen PointsBaseTransform/9"
                     }).ToArray());
 
-                string level = "challenge_play_window\n  ChallengePlayWindowFon\n    LevelText \"Level 9\"\n"
+                string level = "challenge_play_window\n  StatisticWindowCloseButton [button]\n  ChallengePlayWindowFon\n    LevelText \"Level 9\"\n"
                     + "    LevelDescriptionText \"A challenge level: clear every piece in as few moves as you can.\"\n"
                     + "    FewestMovesText \"Fewest moves: 2\"\n  PlayWindowPlayButton [button]\n    Text \"Play\"";
                 Assert.Contains(level, After(output, "screen challenge_play_window"));

@@ -23,7 +23,7 @@ namespace Game.Tests
         {
             using (GameRun run = Saves.UserWithSave(u => { }))
             {
-                string[] leaderboard = { "click AvatarButtonOnClick", "wait 2", "screen leaderboard", "mouse down 10 10", "mouse up 10 10", "wait 1" };
+                string[] leaderboard = { "click AvatarButton", "wait 2", "screen leaderboard", "mouse down 10 10", "mouse up 10 10", "wait 1" };
                 string output = Saves.OnMap(run, new[] { "click PointsBaseTransform/1", "wait 1", "click PlayWindowPlayButton", "wait 7", "screen AvatarDock" }
                     .Concat(leaderboard).Concat(LevelRuns.Match).Concat(new[] { "wait 3", "screen AvatarDock" }).Concat(leaderboard).ToArray());
                 string before = output.Substring(0, output.IndexOf("> mouse down 481"));

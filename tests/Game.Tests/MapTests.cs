@@ -84,11 +84,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APointOpensItsPlayWindowAndPlayStartsTheLevel()
+        public void APointOpensItsPlayWindowWhichClosesOrStartsTheLevel()
         {
             using (GameRun run = UserWithSave(u => { }))
             {
-                string output = OnMap(run, "click PointsBaseTransform/1", "wait 1", "screen play_window", "click PlayWindowPlayButton", "wait 3", "screen match_3_main_menu");
+                string output = OnMap(run, "click PointsBaseTransform/1", "wait 1", "click StatisticWindowCloseButton", "wait 1", "screen UICanvas",
+                    "click PointsBaseTransform/1", "wait 1", "screen play_window", "click PlayWindowPlayButton", "wait 3", "screen match_3_main_menu");
+                Assert.DoesNotContain("play_window", GameRun.Screens(output)[0]);
                 Assert.Contains("ValueText_3 \"5\"", output);
                 Assert.Contains("LevelText \"Level 1\"", output);
                 Assert.Contains("Score \"30 pts\"", output);

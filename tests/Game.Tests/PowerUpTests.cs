@@ -23,7 +23,7 @@ namespace Game.Tests
         [Fact]
         public void ABombClearsTheThreeByThreeCellsAroundTheCellItIsPutOn()
         {
-            string output = OnLevel11(u => Owns(u, 3), Use("PowerUpBombOnClick", 1, 1).Concat(new[] { "wait 0.5", "screen Map", "screen PowerUpsDock", "wait 3", "screen Map" }));
+            string output = OnLevel11(u => Owns(u, 3), Use("PowerUpBomb", 1, 1).Concat(new[] { "wait 0.5", "screen Map", "screen PowerUpsDock", "wait 3", "screen Map" }));
             List<string> screens = GameRun.Screens(output);
             string[] board = Board(screens[0]);
 
@@ -38,7 +38,7 @@ namespace Game.Tests
         [Fact]
         public void FireBurnsTheTouchingChipsOfItsColourOneStepAtATime()
         {
-            var commands = Use("PowerUpFireOnClick", 0, 0).Concat(new[] { "wait 0.3", "screen Map" }).ToList();
+            var commands = Use("PowerUpFire", 0, 0).Concat(new[] { "wait 0.3", "screen Map" }).ToList();
             for (int step = 1; step < 6; step++)
             {
                 commands.AddRange(new[] { "wait 0.4", "screen Map" });
@@ -58,7 +58,7 @@ namespace Game.Tests
         [Fact]
         public void LightningStrikesEveryChipOfTheTypeItIsPutOn()
         {
-            string[] board = Board(GameRun.Screens(OnLevel11(u => Owns(u, 3), Use("PowerUpLightingOnClick", 3, 0).Concat(new[] { "wait 0.7", "screen Map" })))[0]);
+            string[] board = Board(GameRun.Screens(OnLevel11(u => Owns(u, 3), Use("PowerUpLighting", 3, 0).Concat(new[] { "wait 0.7", "screen Map" })))[0]);
 
             // Every 3 is struck, the rest stays.
             Assert.Equal(Start.Select(r => r.Replace('3', '.')), board);
@@ -67,7 +67,7 @@ namespace Game.Tests
         [Fact]
         public void ATornadoBlowsAwayTwoOfTheThreeCratesIceAndChains()
         {
-            List<string> screens = GameRun.Screens(OnLevel11(u => Owns(u, 3), new[] { "click PowerUpTornadoOnClick", "wait 1", "screen Map", "screen PowerUpsDock", "wait 4", "screen Map" }));
+            List<string> screens = GameRun.Screens(OnLevel11(u => Owns(u, 3), new[] { "click PowerUpTornado", "wait 1", "screen Map", "screen PowerUpsDock", "wait 4", "screen Map" }));
 
             Assert.Equal(Start, Board(screens[0]));
             Assert.Contains("PowerUpTornado [button, off]", screens[1]);
@@ -81,7 +81,7 @@ namespace Game.Tests
             // Upgrade level 2: 3 + 2 blows, one a tapped chip; the chips above a smashed one fall.
             var commands = new List<string>
             {
-                "hover PowerUpMorningstar", "wait 1", "screen PowerUpMorningstar", "leave PowerUpMorningstar", "click PowerUpMorningstarOnClick", "wait 0.5", "screen MovesCounter"
+                "hover PowerUpMorningstar", "wait 1", "screen PowerUpMorningstar", "leave PowerUpMorningstar", "click PowerUpMorningstar", "wait 0.5", "screen MovesCounter"
             };
             commands.AddRange(Tap(4, 7).Concat(new[] { "wait 1", "screen Map", "screen MovesCounter" }));
             foreach (int x in new[] { 3, 2, 1, 5 })
@@ -102,7 +102,7 @@ namespace Game.Tests
         [Fact]
         public void BootsGiveTwentyMoreMoves()
         {
-            List<string> screens = GameRun.Screens(OnLevel11(u => Owns(u, 3), new[] { "screen MovesCounter", "click PowerUpJumpOnClick", "wait 1", "screen MovesCounter", "screen PowerUpsDock" }));
+            List<string> screens = GameRun.Screens(OnLevel11(u => Owns(u, 3), new[] { "screen MovesCounter", "click PowerUpJump", "wait 1", "screen MovesCounter", "screen PowerUpsDock" }));
 
             Assert.Contains("CounterText \"3\"", screens[0]);
             Assert.Contains("CounterText \"23\"", screens[1]);
@@ -114,7 +114,7 @@ namespace Game.Tests
         {
             // Level 8 has one move; after the resurrect, row 0 holds a swap that lines up three 1s.
             string output = Play(u => Owns(u, 1), new[] { "wait 5", "click ButtonPlay", "wait 6", "click ButtonSelectLevelOnClick", "wait 3", "click LevelBtn_8", "wait 5" }
-                .Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[] { "wait 4", "screen resurrect_window", "click ResurrectButtonOnClick", "wait 3", "screen UICanvas" })
+                .Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[] { "wait 4", "screen resurrect_window", "click ResurrectButton", "wait 3", "screen UICanvas" })
                 .Concat(Saves.Swap(1, 0, 2, 0)).Concat(new[] { "wait 3", "screen MovesCounter" }));
             List<string> screens = GameRun.Screens(output);
 
@@ -132,12 +132,14 @@ namespace Game.Tests
         {
             // Lightning may not strike a crate: put on it, nothing happens and it stays taken; the
             // right button gives it back.
-            List<string> screens = GameRun.Screens(OnLevel11(u => Owns(u, 3), Use("PowerUpLightingOnClick", 0, 1)
+            List<string> screens = GameRun.Screens(OnLevel11(u => Owns(u, 3), Use("PowerUpLighting", 0, 1)
                 .Concat(new[] { "wait 1", "screen Map", "screen PowerUpsDock", "mouse rdown 357 508", "mouse rup 357 508", "wait 0.5", "screen PowerUpsDock" })));
 
             Assert.Equal(Start, Board(screens[0]));
-            Assert.Contains("PowerUpLighting [button, off]\n  PowerUpLightingCounter\n    LabelCount \"2\"", screens[1]);
-            Assert.Contains("PowerUpLighting [button]\n  PowerUpLightingCounter\n    LabelCount \"3\"", screens[2]);
+            Assert.Contains("PowerUpLighting [button, off]", screens[1]);
+            Assert.Contains("PowerUpLightingCounter\n    LabelCount \"2\"", screens[1]);
+            Assert.Contains("PowerUpLighting [button]", screens[2]);
+            Assert.Contains("PowerUpLightingCounter\n    LabelCount \"3\"", screens[2]);
         }
 
         [Fact]
@@ -147,14 +149,15 @@ namespace Game.Tests
             {
                 List<string> screens = GameRun.Screens(run.Play(ToLevel11.Concat(new[]
                 {
-                    "screen PowerUpsDock", "click PowerUpBombAddOnClick", "wait 1", "screen powerup_buy", "click PowerupBuyButtonOnClick", "wait 1",
-                    "click PowerupBuyButtonOnClick", "wait 1", "screen PowerUpsDock", "click PowerupBuyButtonOnClick", "wait 2", "screen UICanvas"
+                    "screen PowerUpsDock", "click PowerUpBombAdd", "wait 1", "screen powerup_buy", "click PowerupBuyButton", "wait 1",
+                    "click PowerupBuyButton", "wait 1", "screen PowerUpsDock", "click PowerupBuyButton", "wait 2", "screen UICanvas"
                 }).ToArray()));
 
                 Assert.Contains("PowerUpBombAdd [button]", screens[0]);
                 Assert.DoesNotContain("PowerUpBomb [button]", screens[0]);
                 Assert.Contains("NameText \"Bomb\"\n    DescriptionText \"Blows up the chips around the cell it is put on.\"\n    CostText \"10\"", screens[1]);
-                Assert.Contains("PowerUpBomb [button]\n  PowerUpBombCounter\n    LabelCount \"2\"", screens[2]);
+                Assert.Contains("PowerUpBomb [button]", screens[2]);
+                Assert.Contains("PowerUpBombCounter\n    LabelCount \"2\"", screens[2]);
                 Assert.DoesNotContain("powerup_buy", screens[3]);
                 Assert.Contains("  shop\n", screens[3]);
                 Assert.Contains("ItemsSlotsContainer_0", screens[3]);
@@ -166,23 +169,26 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFullMeterGivesAFreePowerUpToTheSlotClicked()
+        public void OnlyAFullMeterShowsTheButtonThatGivesAFreePowerUpToTheSlotClicked()
         {
             // The meter stands one short of full; a line of three 4s (the power-up chips) fills it.
             using (GameRun run = User(u => { Owns(u, 3); u.BluePotionsMeter = PowerupMetter.MAX_FILLER_VALUE - 1; }))
             {
                 List<string> screens = GameRun.Screens(run.Play(ToLevel11.Concat(new[] { "screen PowerupMetter" }).Concat(Saves.Swap(5, 6, 5, 7)).Concat(new[]
                 {
-                    "wait 4", "screen PowerupMetter", "click OnFreePowerUpButtonClicked", "wait 1", "screen PowerUpsDock",
-                    "click PowerUpFireOnClick", "wait 1", "screen PowerUpsDock", "screen PowerupMetter"
+                    "wait 4", "screen PowerupMetter", "click ButtonComponent", "wait 1", "screen PowerUpsDock",
+                    "click PowerUpFire", "wait 1", "screen PowerUpsDock", "screen PowerupMetter"
                 }).ToArray()));
 
                 Assert.DoesNotContain("arrow", screens[0]);
+                Assert.DoesNotContain("ButtonComponent [button]", screens[0]);
+                Assert.Contains("ButtonComponent [button]", screens[1]);
                 Assert.Contains("arrow_tutor_B image free_powerup_arrow", screens[1]);
                 Assert.Contains("arrow_PowerUpFire image free_powerup_arrow", screens[2]);
                 Assert.Contains("PowerUpFireCounter\n    LabelCount \"4\"", screens[3]);
                 Assert.DoesNotContain("arrow", screens[3]);
                 Assert.DoesNotContain("arrow", screens[4]);
+                Assert.DoesNotContain("ButtonComponent [button]", screens[4]);
                 Assert.Equal(0, Saves.EditUser(run, u => { }).BluePotionsMeter);
             }
         }
