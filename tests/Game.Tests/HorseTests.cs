@@ -37,10 +37,10 @@ namespace Game.Tests
                 string output = run.Play("wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 2", "click RelaxedButtonYes", "wait 1",
                     "click ButtonPlay", "wait 6", "screen map_main_menu", "wait 8", "mouse down 500 400", "mouse up 500 400", "wait 3", "click ButtonHorse_2", "wait 1",
                     "type InputField Star", "click ButtonOk", "wait 1", "screen HorseAvatarDock", "screen HorseFoodMeterDock", "screen HorseStaminaMeterDock",
-                    "click Button_0OnClick", "wait 1", "screen horse_state");
+                    "click Button_0", "wait 1", "screen horse_state");
                 // No horse docks before the horse is chosen.
                 Assert.Contains("map_main_menu\n  MapButtonHome [button]\n  ButtonInventory [button]\n  HeartDock", output);
-                Assert.Contains("NameText \"Star\"\n  StateText \"Healthy\"\n  Base\n    ImageCurrent image HealthySprites2", output);
+                Assert.Contains("NameText \"Star\"\n  StateText \"Healthy\"\n  Base\n    Button_0 [button]\n    ImageCurrent image HealthySprites2", output);
                 Assert.Equal(15, Sticks(output, "HorseFoodMeterDock"));
                 Assert.Equal(15, Sticks(output, "HorseStaminaMeterDock"));
                 Assert.Contains("Text \"Star is healthy.\\nMoves in each level: +10.\\nFeed your horse", output);

@@ -12,7 +12,7 @@ namespace Game.Tests
     /// </summary>
     public class RewardsTests
     {
-        private static readonly string[] OpenDailyRewards = { "click SlotMachineBubble(Clone)", "wait 1", "click OnDailyRewardsClick", "wait 1" };
+        private static readonly string[] OpenDailyRewards = { "click SlotMachineBubble(Clone)", "wait 1", "click btnDailyRewards", "wait 1" };
 
         private static string After(string output, string command)
         {
@@ -181,9 +181,9 @@ namespace Game.Tests
             }))
             {
                 string output = Saves.OnMap(run, "screen SlotMachineBubble(Clone)", "click SlotMachineBubble(Clone)", "wait 1", "screen SlotMachine",
-                    "click SpinKnobDown", "wait 1.5", "screen SlotMachine", "wait 8", "screen AfterQuestPopup(Clone)",
+                    "click knobeUp", "wait 1.5", "screen SlotMachine", "wait 8", "screen AfterQuestPopup(Clone)",
                     "mouse down 500 300", "mouse up 500 300", "wait 1", "screen SlotMachine",
-                    "click OnBuyMoreButtonClick", "wait 1", "click ButtonBuy", "wait 1", "click ButtonCloseOnClick", "wait 1.5", "screen SlotMachine");
+                    "click RemainingTokens", "wait 1", "click ButtonBuy", "wait 1", "click ButtonClose", "wait 1.5", "screen SlotMachine");
                 Assert.Contains("SlotMachineBubble(Clone)\n  NewText sprite NewText", output);
                 string[] machine = output.Split("> screen SlotMachine\n").Skip(1).ToArray();
                 Assert.Contains("knobeUp [button]", machine[0]);

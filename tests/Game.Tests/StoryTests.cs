@@ -72,8 +72,8 @@ namespace Game.Tests
         [Fact]
         public void WithoutAutoDialoguesASpeechWaitsForAClick()
         {
-            string output = BridgeDialogue(false, "wait 4", "screen big", "click NextButtonOnClick", "wait 2", "screen big");
-            int next = output.IndexOf("> click NextButtonOnClick");
+            string output = BridgeDialogue(false, "wait 4", "screen big", "click NextButton", "wait 2", "screen big");
+            int next = output.IndexOf("> click NextButton");
             Assert.Contains("m_Text \"The storm swept our bridge away.\"", output.Substring(0, next));
             Assert.Contains("m_Text \"I will forge the ironwork", output.Substring(next));
         }
