@@ -151,7 +151,7 @@ namespace Game.Tests
         [Fact]
         public void InALevelTheModeButtonAsksFirstThenRestartsTheLevelInTheOtherMode()
         {
-            using (var run = new GameRun())
+            using (var run = new GameRun(GameRun.Editor))
             {
                 string output = run.Play(Level(4).Concat(new[]
                 {
