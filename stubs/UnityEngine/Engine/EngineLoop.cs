@@ -414,7 +414,10 @@ namespace UnityEngine
             GameObject target = FindNamed(name, ScreenText.Shows);
             if (target == null)
             {
-                if (verb != "click" || !CallMethod(name))
+                GameObject wired = verb == "click" ? WiredButton(name) : null;
+                if (wired != null)
+                    Console.WriteLine("click: " + name + " is reached by clicking " + wired.name);
+                else if (verb != "click" || !CallMethod(name))
                     Console.WriteLine(verb + ": nothing named " + name);
                 return;
             }
@@ -477,6 +480,13 @@ namespace UnityEngine
         {
             Transform p = go.transform.parent;
             return p == null ? go.name : PathOf(p.gameObject) + "/" + go.name;
+        }
+
+        /// <summary>A button of the scene that a prefab's file wires to the method: the method is reached through it alone.</summary>
+        private static GameObject WiredButton(string method)
+        {
+            return Objects.FirstOrDefault(go => !go._destroyed
+                && go._components.OfType<UI.Button>().Any(b => b.onClick.Persistent.Any(call => call.Value == method)));
         }
 
         /// <summary>Stands for a button that a prefab wires to a method: calls the public method on the active component that
