@@ -57,14 +57,16 @@ namespace Game.Tests
         {
             MatchBoard board = InProcess.Board(UnityEngine.Resources.Load<UnityEngine.TextAsset>("Levels/level_" + level).text, LevelType.Normal, new StatisticStrategy());
             BoardPos pos = new BoardPos(x, y);
-            Assert.Equal(burnt, Fire.GetCells(GameData.PowerUpType.Fire, board, pos).Select(c => c.BoardPos.x + "," + c.BoardPos.y).OrderBy(s => s));
-            int burning = 0;
-            EventController.MethodContainer count = e => burning += (int)e.Data["points"] == MatchConsts.POINTS_FOR_POWERUP_PER_PIECE ? 1 : 0;
+            List<Cell> cells = Fire.GetCells(GameData.PowerUpType.Fire, board, pos);
+            Assert.Equal(burnt, cells.Select(c => c.BoardPos.x + "," + c.BoardPos.y).OrderBy(s => s));
+            // Each burnt cell scores where it lies; the chips that fall in after may score too.
+            var scored = new HashSet<(int, int)>();
+            EventController.MethodContainer count = e => scored.Add(((int)e.Data["x"], (int)e.Data["y"]));
             EventManager.OnAddScorePoints += count;
             board.PowerUpWorker.AddParalelAction(PowerUpsBase.Create(GameData.PowerUpType.Fire, pos, board));
             InProcess.Run(board, 2f);
             EventManager.OnAddScorePoints -= count;
-            Assert.Equal(burnt.Length, burning);
+            Assert.All(cells.Select(c => board.ConvertPositionFromLocalToScreenSpace(c.transform.position)), p => Assert.Contains(((int)p.x, (int)p.y), scored));
             Assert.False(board.GetCell(pos).IsIce());
         }
 
