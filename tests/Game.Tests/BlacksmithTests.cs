@@ -103,7 +103,7 @@ namespace Game.Tests
             }))
             {
                 string output = OnMap(run, "click BlacksmithBubblePrefab(Clone)", "wait 2", "click BlacksmithSlot#1", "wait 1", "hover ButtonCraft", "wait 1", "screen ButtonCraft");
-                string shown = output.Substring(output.LastIndexOf("> screen ButtonCraft"));
+                string shown = GameRun.After(output, "screen ButtonCraft");
                 Assert.StartsWith("> screen ButtonCraft\nButtonCraft " + button + "\n  Text \"Craft\"\n", shown);
                 if (hint == null)
                 {

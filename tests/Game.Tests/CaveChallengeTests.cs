@@ -14,16 +14,6 @@ namespace Game.Tests
     /// </summary>
     public class CaveChallengeTests
     {
-        private static void Won(UserData user, int last, int badged)
-        {
-            for (int i = 1; i <= last; i++)
-            {
-                user.MapPointsData[i.ToString()] = new MapPointData { Id = i.ToString(), State = (int)MapPointState.MPS_COMPLETED, Stars = 2, Badge = i <= badged, AnimationShowed = true, NormalModeEnded = true };
-            }
-            user.Stars = 2 * last;
-            user.Badges = badged;
-        }
-
         /// <summary>
         /// A swap of two cells, given as screen pixels.
         /// </summary>
@@ -32,17 +22,12 @@ namespace Game.Tests
             return new[] { "mouse down " + x1 + " " + y1, "mouse up " + x1 + " " + y1, "mouse down " + x2 + " " + y2, "mouse up " + x2 + " " + y2 };
         }
 
-        private static string After(string output, string command)
-        {
-            return output.Substring(output.IndexOf("> " + command));
-        }
-
         [Fact]
         public void DiggingTheCaveMovesTheViewDownToItsBottomAndItsStatisticPaysTheBadgeMilestone()
         {
             using (GameRun run = Saves.UserWithSave(u =>
             {
-                Won(u, 5, 2);
+                Saves.WonUpTo(u, 5, 2);
                 u.UpgradesProgress["Bridge"] = 1;
                 u.RelaxedMode = true;
             }))
@@ -65,14 +50,14 @@ namespace Game.Tests
                 // The first ground line dug takes the view down a row, the last one to the bottom.
                 Assert.Contains("> wait 3\n6\n> screen Cell_7_6\nCell_7_6\n  BaseTile sprite empty_0 at (791, 384)\n  Blockers sprite ground_0 at (791, 384)", output);
                 Assert.Contains("> wait 6\n7\n", output);
-                Assert.Contains("Cave_bottom(Clone)\n      Plant sprite hemlock_dew", After(output, "screen MatchManager"));
-                string end = After(output, "screen UICanvas");
+                Assert.Contains("Cave_bottom(Clone)\n      Plant sprite hemlock_dew", GameRun.After(output, "screen MatchManager"));
+                string end = GameRun.After(output, "screen UICanvas");
                 Assert.Contains("Level finished!!!!!", output);
                 Assert.Contains("    lantern_0(Clone) image lantern_0\n", end);
                 Assert.Contains("  cave_statistic_window\n    CaveStatisticWindowFon\n      Check image check\n      BadgeBack\n        Badge image badge_cave\n"
                     + "      LevelText \"Level 6\"\n    ButtonYes [button]\n    BadgeCompleteAnimation(Clone)\n      AText \"10\"", end);
                 Assert.Contains("CountText \"3\"\n  NeededText \"Next reward at 6 badges\"\n  RewardAmount \"20\"", end);
-                Assert.Contains("6\n  Back sprite RelaxedPointCave", After(output, "screen PointsBaseTransform/6"));
+                Assert.Contains("6\n  Back sprite RelaxedPointCave", GameRun.After(output, "screen PointsBaseTransform/6"));
 
                 UserData user = Saves.EditUser(run, u => { });
                 Assert.Equal(Consts.START_GOLD_COUNT + 10, user.GetGoldCount());
@@ -86,7 +71,7 @@ namespace Game.Tests
         {
             using (GameRun run = Saves.UserWithSave(u =>
             {
-                Won(u, 8, 2);
+                Saves.WonUpTo(u, 8, 2);
                 u.UpgradesProgress["Bridge"] = 1;
                 u.MapGatesProgress[0] = 2;
                 u.SavedLevel = 1;
@@ -114,8 +99,8 @@ namespace Game.Tests
                 string level = "challenge_play_window\n  PlayWindowPlayButton [button]\n    Text \"Play\"\n  StatisticWindowCloseButton [button]\n  ChallengePlayWindowFon\n    LevelText \"Level 9\"\n"
                     + "    LevelDescriptionText \"A challenge level: clear every piece in as few moves as you can.\"\n"
                     + "    FewestMovesText \"Fewest moves: 2\"";
-                Assert.Contains(level, After(output, "screen challenge_play_window"));
-                Assert.Contains(level, After(output, "click confirm_window/ButtonNo"));
+                Assert.Contains(level, GameRun.After(output, "screen challenge_play_window"));
+                Assert.Contains(level, GameRun.After(output, "click confirm_window/ButtonNo"));
                 Assert.Contains("RightSpeakers0\n    Amadeus\n      Portrait image Amadeus_Main\n      BubblePlace\n        big\n"
                     + "          m_Text \"No new pieces fall here", output);
                 string[] bubbles = output.Split("> screen Amadeus").Skip(1).ToArray();
@@ -129,7 +114,7 @@ namespace Game.Tests
                     + "    RewardIcon image slot_token\n    BadgeBack\n      Badge image badge_challenge\n    LevelText \"Level 9\"\n"
                     + "    FewestMovesText \"Fewest moves: \"\n    FewestMovesCounterText \"2\"\n    MovesUsedText \"Moves used: \"\n"
                     + "    MovesUsedCounterText \"2\"\n  ButtonYes [button]\n  BadgeCompleteAnimation(Clone)\n    AText \"10\"", output);
-                Assert.Contains("9\n  Back sprite StateSprites2", After(output, "screen PointsBaseTransform/9"));
+                Assert.Contains("9\n  Back sprite StateSprites2", GameRun.After(output, "screen PointsBaseTransform/9"));
 
                 UserData user = Saves.EditUser(run, u => { });
                 Assert.Equal(1, user.HorseType);
@@ -146,7 +131,7 @@ namespace Game.Tests
         {
             using (GameRun run = Saves.UserWithSave(u =>
             {
-                Won(u, 8, 2);
+                Saves.WonUpTo(u, 8, 2);
                 u.UpgradesProgress["Bridge"] = 1;
                 u.MapGatesProgress[0] = 2;
             }))
@@ -225,7 +210,7 @@ namespace Game.Tests
             InProcess.Manager();
             UserData user = InProcess.Settings().User;
             user.MapPointsData.Clear();
-            Won(user, 10, badged);
+            Saves.WonUpTo(user, 10, badged);
             user.MapPointsData["9"].Badge = false;
             user.MapPointsData["9"].State = (int)MapPointState.MPS_ACTIVE;
             user.BadgesStage = stage;

@@ -63,6 +63,14 @@ namespace Game.Tests
             return output.Split("> screen").Skip(1).ToList();
         }
 
+        /// <summary>
+        /// The output from the last run of the command on.
+        /// </summary>
+        public static string After(string output, string command)
+        {
+            return output.Substring(output.LastIndexOf("> " + command));
+        }
+
         public void Dispose()
         {
             try

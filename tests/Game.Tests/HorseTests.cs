@@ -13,7 +13,7 @@ namespace Game.Tests
         /// </summary>
         private static int Sticks(string output, string meter)
         {
-            string shown = output.Substring(output.LastIndexOf("> screen " + meter));
+            string shown = GameRun.After(output, "screen " + meter);
             int end = shown.IndexOf("\n> ", 1);
             return Regex.Matches(end < 0 ? shown : shown.Substring(0, end), "image (Red|Orange|Yellow|Green)Stick").Count;
         }
@@ -98,7 +98,7 @@ namespace Game.Tests
                     "click HorseFeatherPopup(Clone)/FeatherButton", "wait 1", "screen map_main_menu", "screen shop");
                 Assert.Contains("StateText \"Dying\"", output);
                 Assert.Contains("Text \"Revive your horse with a phoenix feather.\"", output);
-                Assert.Contains(state, output.Substring(output.LastIndexOf("> screen map_main_menu")));
+                Assert.Contains(state, GameRun.After(output, "screen map_main_menu"));
                 Assert.Equal(feathers == 1, output.Contains("PhoenixFeatherEffect\n"));
                 Assert.Equal(feathers == 0, output.Contains("ShopTabButton_2 [button, off]"));
             }
@@ -123,7 +123,7 @@ namespace Game.Tests
                 string output = Saves.OnMap(run, LevelRuns.Play(4, LevelRuns.Finish.Concat(new[] { "wait 6", "click statistic_window/ButtonYes", "wait 5", "screen HorseAvatarDock" }).ToArray()));
                 // Level 4's 15 moves and 10 for a healthy horse.
                 Assert.Contains("CounterText \"25\"", output);
-                Assert.Contains("StateText \"Normal\"", output.Substring(output.LastIndexOf("> screen")));
+                Assert.Contains("StateText \"Normal\"", GameRun.After(output, "screen"));
             }
         }
     }

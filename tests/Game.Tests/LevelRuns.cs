@@ -1,10 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// Alice's levels played from her map: level 4 won with its first swap; level 8 has one move and the horse's bonus.
+    /// Alice's levels played from her map: level 4 won with its first swap; level 8 has one move and the horse's bonus;
+    /// and a new player's way into a level from the start.
     /// </summary>
     public static class LevelRuns
     {
@@ -21,12 +23,7 @@ namespace Game.Tests
         {
             return Saves.UserWithSave(u =>
             {
-                for (int i = 1; i < level; i++)
-                {
-                    u.MapPointsData[i.ToString()] = new MapPointData { Id = i.ToString(), State = (int)MapPointState.MPS_COMPLETED, Stars = 2, Badge = true, AnimationShowed = true, NormalModeEnded = true };
-                }
-                u.Stars = 2 * (level - 1);
-                u.Badges = level - 1;
+                Saves.WonUpTo(u, level - 1, level - 1);
                 u.MapGatesProgress[0] = 2;
                 u.UpgradesProgress["Bridge"] = 1;
                 edit(u);
@@ -46,5 +43,19 @@ namespace Game.Tests
         /// Level 4's finish: its animation and window, then the statistics, which count for some seconds.
         /// </summary>
         public static readonly string[] Finish = { "wait 6", "click FinishButton", "wait 2", "click FinishLevelButton" };
+
+        /// <summary>
+        /// A new player, the map, and level 1 (the one open) through its point and play window, or
+        /// another level through level 1's level list (GameRun.Editor); level 1 then shows its first tutorial.
+        /// </summary>
+        public static IEnumerable<string> Level(int level)
+        {
+            string[] start = { "wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 2", "click ButtonPlay", "wait 5" };
+            if (level == 1)
+            {
+                return start.Concat(new[] { "click PointsBaseTransform/1", "wait 1", "click PlayWindowPlayButton", "wait 7", "click tutor/ButtonOk", "wait 1" });
+            }
+            return start.Concat(Saves.ToLevelList).Concat(new[] { "click LevelBtn_" + level, "wait 5" });
+        }
     }
 }

@@ -63,7 +63,7 @@ namespace Game.Tests
             {
                 string output = Saves.OnMap(run, LevelRuns.Play(8, "wait 4", "screen resurrect_window", "click ExitButton", "wait 5", "screen HeartDock"));
                 Assert.Contains("ExitButton [button]", GameRun.Screens(output)[1]);
-                Assert.Matches("HeartDock\n  PlusButton \\[button\\]\n  CountText \"4\"\n  DescriptionText \"29:[0-5][0-9]\"", output.Substring(output.LastIndexOf("> screen")));
+                Assert.Matches("HeartDock\n  PlusButton \\[button\\]\n  CountText \"4\"\n  DescriptionText \"29:[0-5][0-9]\"", GameRun.After(output, "screen"));
             }
         }
 

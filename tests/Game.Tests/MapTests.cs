@@ -26,7 +26,7 @@ namespace Game.Tests
                 Assert.Contains("ArtifactsBubblePrefab(Clone)\n  Back sprite StateSprites0", output);
                 Assert.Contains("map_main_menu\n    MapButtonHome [button]", output);
                 Assert.Contains("artefacts_window\n", output);
-                Assert.Contains("ButtonPlay [button]", output.Substring(output.LastIndexOf("> screen main_menu")));
+                Assert.Contains("ButtonPlay [button]", GameRun.After(output, "screen main_menu"));
                 Assert.DoesNotContain("Exception", output);
             }
         }
@@ -121,7 +121,7 @@ namespace Game.Tests
         [InlineData(false, "RelaxedPointNormal")]
         public void AfterAWinTheMapShowsItsStarsAndTheNextPointOpen(bool normalMode, string look)
         {
-            using (GameRun run = UserWithSave(u => WonUpTo(u, 1, normalMode)))
+            using (GameRun run = UserWithSave(u => WonUpTo(u, 1, normalMode: normalMode)))
             {
                 string output = OnMap(run, "screen PointsBaseTransform");
                 Assert.Contains("  1\n    Back sprite " + look + " at (219, 151)\n    Stars sprite StarsSprites2 at (219, 151)\n  2\n    Back sprite StateSprites1", output);

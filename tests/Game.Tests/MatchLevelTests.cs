@@ -23,7 +23,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                List<string> screens = GameRun.Screens(run.Play(Level(1).Concat(new[] { "screen" })
+                List<string> screens = GameRun.Screens(run.Play(LevelRuns.Level(1).Concat(new[] { "screen" })
                     .Concat(Saves.Swap(4, 2, 5, 2)).Concat(new[] { "wait 1", "screen" })
                     .Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[] { "wait 3", "screen" }).ToArray()));
 
@@ -59,7 +59,7 @@ namespace Game.Tests
                 { "1", new[] { 3, 0, 3, 1 } }, { "2", new[] { 1, 0, 1, 1 } }, { "3", new[] { 0, 4, 0, 5 } },
                 { "4", new[] { 5, 2, 6, 2 } }, { "5", new[] { 0, 0, 1, 0 } }
             };
-            string[] start = Level(1).ToArray();
+            string[] start = LevelRuns.Level(1).ToArray();
             string first;
             using (var run = new GameRun())
             {
@@ -79,7 +79,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(GameRun.Editor))
             {
-                string output = run.Play(Level(4).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
+                string output = run.Play(LevelRuns.Level(4).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
                 {
                     "wait 6", "screen FinishLevelAnim", "click tutor/ButtonOk", "wait 1", "click FinishButton", "wait 2",
                     "screen finishlevel_window", "click FinishLevelButton", "wait 5", "screen statistic_window",
@@ -103,7 +103,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(GameRun.Editor))
             {
-                string output = run.Play(Level(8).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
+                string output = run.Play(LevelRuns.Level(8).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
                 {
                     "wait 4", "screen resurrect_window", "click RetryButton", "wait 5", "screen match_3_main_menu"
                 }).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[] { "wait 4", "click ExitButton", "wait 5", "screen" }).ToArray());
@@ -123,7 +123,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(GameRun.Editor))
             {
-                List<string> screens = GameRun.Screens(run.Play(Level(10).Concat(new[] { "screen Map", "wait 5", "screen Map" }).ToArray()));
+                List<string> screens = GameRun.Screens(run.Play(LevelRuns.Level(10).Concat(new[] { "screen Map", "wait 5", "screen Map" }).ToArray()));
 
                 Assert.Equal("12345123", Board(screens[0])[0]);
                 Assert.NotEqual(Board(screens[0]), Board(screens[1]));
@@ -135,7 +135,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(GameRun.Editor))
             {
-                string output = run.Play(Level(4).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
+                string output = run.Play(LevelRuns.Level(4).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
                 {
                     "wait 2", "click ButtonMenu", "wait 1", "click ButtonRestart", "wait 1",
                     "click confirm_window/ButtonYes", "wait 4", "screen Map", "screen MovesCounter"
@@ -153,7 +153,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun(GameRun.Editor))
             {
-                string output = run.Play(Level(4).Concat(new[]
+                string output = run.Play(LevelRuns.Level(4).Concat(new[]
                 {
                     "screen MovesCounter", "click ButtonMenu", "wait 1", "click ModeButton", "wait 1", "screen confirm_window",
                     "click confirm_window/ButtonYes", "wait 4", "screen MovesCounter"
@@ -172,7 +172,7 @@ namespace Game.Tests
         {
             using (var run = new GameRun())
             {
-                List<string> left = GameRun.Screens(run.Play(Level(1).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
+                List<string> left = GameRun.Screens(run.Play(LevelRuns.Level(1).Concat(Saves.Swap(2, 5, 3, 5)).Concat(new[]
                     {
                         "wait 3", "screen", "click ButtonMenu", "wait 1", "click ButtonQuit", "wait 1",
                         "click confirm_window/ButtonYes", "wait 5"
@@ -185,20 +185,6 @@ namespace Game.Tests
                 Assert.Contains("CounterText \"19\"", resumed[1]);
                 Assert.Contains("PointsText \"30\"", resumed[1]);
             }
-        }
-
-        /// <summary>
-        /// A new player, the map, and level 1 (the one open) through its point and play window, or
-        /// another level through level 1's level list (GameRun.Editor); level 1 then shows its first tutorial.
-        /// </summary>
-        private static IEnumerable<string> Level(int level)
-        {
-            string[] start = { "wait 5", "type InputField Alice", "click NewUserButtonOkForce", "wait 2", "click ButtonPlay", "wait 5" };
-            if (level == 1)
-            {
-                return start.Concat(new[] { "click PointsBaseTransform/1", "wait 1", "click PlayWindowPlayButton", "wait 7", "click tutor/ButtonOk", "wait 1" });
-            }
-            return start.Concat(Saves.ToLevelList).Concat(new[] { "click LevelBtn_" + level, "wait 5" });
         }
 
         /// <summary>

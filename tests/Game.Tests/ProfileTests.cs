@@ -46,7 +46,7 @@ namespace Game.Tests
                 Assert.Equal(2, output.Split("click: NewUserButtonOkForce is not interactable").Length - 1);
                 Assert.Contains("NotAvailableText \"This name is already taken.\"", output);
                 Assert.Contains("NewUserButtonOk [button, off]", output);
-                string after = output.Substring(output.LastIndexOf("> screen UICanvas"));
+                string after = GameRun.After(output, "screen UICanvas");
                 Assert.Contains("user_selection_window\n", after);
                 Assert.DoesNotContain("new_user_window", after);
             }
@@ -67,7 +67,7 @@ namespace Game.Tests
                 Assert.Contains("Item_0 [button]\n    Text \"Alice\"\n  Item_1 [button, off]\n    Text \"Bob\"", output);
                 Assert.Contains("Text \"Welcome, Alice!\"", output);
                 Assert.Contains("Text \"Delete the player Bob?\"", output);
-                string after = output.Substring(output.LastIndexOf("> screen user_selection_window"));
+                string after = GameRun.After(output, "screen user_selection_window");
                 Assert.Contains("Item_0 [button, off]\n    Text \"Alice\"", after);
                 Assert.DoesNotContain("Bob", after);
                 Assert.Equal("custom_cursor_1", Saves.User(run).CustomCursorName);

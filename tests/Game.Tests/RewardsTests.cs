@@ -14,11 +14,6 @@ namespace Game.Tests
     {
         private static readonly string[] OpenDailyRewards = { "click SlotMachineBubble(Clone)", "wait 1", "click btnDailyRewards", "wait 1" };
 
-        private static string After(string output, string command)
-        {
-            return output.Substring(output.LastIndexOf("> " + command));
-        }
-
         private static void HoldSetHouse(UserData user, bool every)
         {
             foreach (GameData.ItemType item in new[] { GameData.ItemType.HouseWinderfall, GameData.ItemType.Relic1, GameData.ItemType.Relic2 })
@@ -55,7 +50,7 @@ namespace Game.Tests
                 Assert.Contains("ArtefactCompleteText \"Set complete!\"", output);
                 Assert.Contains("CheckmarkImage image Checkmark", output);
                 Assert.Contains("Text \"25 gold bars\"", output);
-                string shown = After(output, "screen artefacts_window");
+                string shown = GameRun.After(output, "screen artefacts_window");
                 Assert.Contains("NameTextGroup \"The Old House\"", shown);
                 Assert.Contains("SilhouetteImage image Slot_Relic4.png", shown);
                 Assert.Contains("RewardImage image RewardSprites2\n      Text \"2\"", shown);
@@ -119,13 +114,13 @@ namespace Game.Tests
             using (GameRun run = Saves.UserWithSave(u => u.UpgradesProgress["Casino"] = 1))
             {
                 string output = Saves.OnMap(run, OpenDailyRewards.Concat(new[] { "screen daily_rewards", "click DailyRewardsSlot_1/ButtonSlot", "wait 0.5", "screen DailyRewardsSlot_1", "screen SlotMachineBubble(Clone)" }).ToArray());
-                string table = After(output, "screen daily_rewards");
+                string table = GameRun.After(output, "screen daily_rewards");
                 Assert.Contains("DailyRewardsSlot_1\n      ButtonSlot [button]\n", table);
                 Assert.Contains("DailyRewardsSlot_30\n", table);
                 Assert.DoesNotContain("DailyRewardsSlot_2\n      ButtonSlot", table);
                 Assert.Contains("txtResetInfo \"29 days until a new table\"", table);
-                Assert.Contains("DailyRewardsSlot_1\n  IconCheck image Check\n", After(output, "screen DailyRewardsSlot_1"));
-                Assert.DoesNotContain("NewText", After(output, "screen SlotMachineBubble(Clone)"));
+                Assert.Contains("DailyRewardsSlot_1\n  IconCheck image Check\n", GameRun.After(output, "screen DailyRewardsSlot_1"));
+                Assert.DoesNotContain("NewText", GameRun.After(output, "screen SlotMachineBubble(Clone)"));
                 Assert.DoesNotContain("Exception", output);
                 Assert.Equal(1, Saves.User(run).DailyRewardsTable[0].Collected);
             }
@@ -141,7 +136,7 @@ namespace Game.Tests
                 Assert.Contains("click: nothing named DailyRewardsSlot_1/ButtonSlot", first);
                 Assert.Equal(gold + 3, Saves.User(run).GetGoldCount());
                 string sameDay = Saves.OnMap(run, OpenDailyRewards.Concat(new[] { "screen SlotsContainer" }).ToArray());
-                Assert.DoesNotContain("ButtonSlot", After(sameDay, "screen SlotsContainer"));
+                Assert.DoesNotContain("ButtonSlot", GameRun.After(sameDay, "screen SlotsContainer"));
                 Saves.EditUser(run, u => u.lastLoginDate = DateTime.Now.AddDays(-1));
                 string nextDay = Saves.OnMap(run, OpenDailyRewards.Take(2).Append("screen RemainingTokens").Concat(OpenDailyRewards.Skip(2)).Append("screen SlotsContainer").ToArray());
                 // The new day's slot token shows at the machine's first opening.
@@ -192,7 +187,7 @@ namespace Game.Tests
                 Assert.Contains("RemainingTokens [button, off]\n    TokenCount \"1\"", machine[0]);
                 Assert.Contains("knobeDown\n", machine[1]);
                 Assert.Contains("TokenCount \"Buy more\"", machine[1]);
-                Assert.Contains("BonusNameText", After(output, "screen AfterQuestPopup(Clone)"));
+                Assert.Contains("BonusNameText", GameRun.After(output, "screen AfterQuestPopup(Clone)"));
                 Assert.Contains("knobeUp [button, off]", machine[2]);
                 Assert.Contains("RemainingTokens [button]\n    TokenCount \"Buy more\"", machine[2]);
                 Assert.Contains("knobeUp [button]", machine[3]);

@@ -55,15 +55,16 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Levels 1 to last won with two stars each, as the saves of the wins hold them.
+        /// Levels 1 to last won with two stars each, and the first BADGED of them with a badge, as the saves of the wins hold them.
         /// </summary>
-        public static void WonUpTo(UserData user, int last, bool normalMode = true)
+        public static void WonUpTo(UserData user, int last, int badged = 0, bool normalMode = true)
         {
             for (int i = 1; i <= last; i++)
             {
-                user.MapPointsData[i.ToString()] = new MapPointData { Id = i.ToString(), State = (int)MapPointState.MPS_COMPLETED, Stars = 2, AnimationShowed = true, NormalModeEnded = normalMode };
+                user.MapPointsData[i.ToString()] = new MapPointData { Id = i.ToString(), State = (int)MapPointState.MPS_COMPLETED, Stars = 2, Badge = i <= badged, AnimationShowed = true, NormalModeEnded = normalMode };
             }
             user.Stars = 2 * last;
+            user.Badges = badged;
         }
 
         /// <summary>

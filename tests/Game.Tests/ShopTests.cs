@@ -10,11 +10,6 @@ namespace Game.Tests
             user.AddGoldWithoutMessage(gold - user.GetGoldCount());
         }
 
-        private static string After(string output, string command)
-        {
-            return output.Substring(output.LastIndexOf("> " + command));
-        }
-
         [Fact]
         public void TheShopSellsGoldForStoneAndWoodAndFeathersForGoldAndScrollsOneSlotAtATime()
         {
@@ -34,8 +29,8 @@ namespace Game.Tests
                 Assert.Contains("ButtonBuy [button, off]\n          Text \"Buy\"\n        AmountImage\n          AmountText \"x50\"", output);
                 Assert.Contains("Buy_Item Gold    10    0", output);
                 Assert.Contains("CountText \"110\"", output);
-                Assert.Contains("CountText \"90\"", After(output, "click ButtonBuy#2"));
-                string tab3 = After(output, "click ShopTabButton_3");
+                Assert.Contains("CountText \"90\"", GameRun.After(output, "click ButtonBuy#2"));
+                string tab3 = GameRun.After(output, "click ShopTabButton_3");
                 Assert.Contains("screen ButtonScrollLeft\nscreen: nothing named ButtonScrollLeft\n> screen ButtonScrollRight\nButtonScrollRight [button]\n> click ButtonScrollRight\n> wait 1\n> screen ButtonScrollLeft\nButtonScrollLeft [button]\n> screen ButtonScrollRight\nButtonScrollRight [button]\n", tab3);
                 Assert.EndsWith("> screen ButtonScrollRight\nscreen: nothing named ButtonScrollRight\n", tab3.Substring(0, tab3.IndexOf("TrySaveGameToDisk")));
                 Assert.DoesNotContain("Exception", output);
@@ -62,7 +57,7 @@ namespace Game.Tests
             {
                 string output = OnMap(run, "click PlusButton", "wait 1", "screen ButtonBuy#1", "click ShopTabButton_2", "wait 1", "screen ButtonBuy#1");
                 Assert.Contains("> screen ButtonBuy#1\nButtonBuy " + chest + "\n", output);
-                Assert.Contains("> screen ButtonBuy#1\nButtonBuy " + feathers + "\n", After(output, "click ShopTabButton_2"));
+                Assert.Contains("> screen ButtonBuy#1\nButtonBuy " + feathers + "\n", GameRun.After(output, "click ShopTabButton_2"));
             }
         }
 
@@ -80,8 +75,8 @@ namespace Game.Tests
             {
                 string output = OnMap(run, "click BlacksmithBubblePrefab(Clone)", "wait 2", "click ButtonTrade", "wait 1", "screen TradePopup", "click Button_0", "wait 1", "screen TradePopup", "screen GoldDock");
                 Assert.Contains("Groups0\n    Button_0 [button]\n  Groups1\n    Button_1 [button, off]\n  Groups2\n    Button_2 [button]\n  DownText \"10 of a resource for 1 gold bar\"", output);
-                Assert.Contains("Groups0\n    Button_0 [button, off]", After(output, "click Button_0"));
-                Assert.Contains("CountText \"101\"", After(output, "click Button_0"));
+                Assert.Contains("Groups0\n    Button_0 [button, off]", GameRun.After(output, "click Button_0"));
+                Assert.Contains("CountText \"101\"", GameRun.After(output, "click Button_0"));
                 UserData user = EditUser(run, u => { });
                 Assert.Equal(5, user.Resources[ResourceType.Food]);
                 Assert.Equal(Consts.START_GOLD_COUNT + 1, user.GetGoldCount());

@@ -107,7 +107,7 @@ namespace Game.Tests
                 Assert.Contains("AText \"The king gives you his crown for all you have done.\"", output);
                 Assert.Contains("AText \"And the villages will tell of you for a long time.\"", output);
                 Assert.Contains("Text \"The kingdom is saved! Can you win every badge as well?\"\n  ButtonYes [button]\n    Text \"OK\"", output);
-                Assert.DoesNotContain("outro", output.Substring(output.LastIndexOf("> screen UICanvas")));
+                Assert.DoesNotContain("outro", GameRun.After(output, "screen UICanvas"));
                 Assert.DoesNotContain("outro", Saves.OnMap(run, "wait 2", "screen UICanvas"));
             }
         }

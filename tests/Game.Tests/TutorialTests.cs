@@ -6,26 +6,9 @@ namespace Game.Tests
 {
     public class TutorialTests
     {
-        /// <summary>
-        /// Levels 1 to 9 won: the map then asks for tutorials 17, 18, 19 and 29.
-        /// </summary>
-        private static void WonUpTo9(UserData user)
-        {
-            for (int i = 1; i <= 9; i++)
-            {
-                user.MapPointsData[i.ToString()] = new MapPointData { Id = i.ToString(), State = (int)MapPointState.MPS_COMPLETED, Stars = 2, AnimationShowed = true, NormalModeEnded = true };
-            }
-            user.Stars = 18;
-        }
-
         private static string[] Play(int point)
         {
             return new[] { "click PointsBaseTransform/" + point, "wait 1", "click PlayWindowPlayButton", "wait 1" };
-        }
-
-        private static UserData SeenAfter(GameRun run)
-        {
-            return Saves.EditUser(run, u => { });
         }
 
         [Fact]
@@ -34,7 +17,8 @@ namespace Game.Tests
             using (GameRun run = Saves.UserWithSave(u =>
             {
                 u.Tutorials = true;
-                WonUpTo9(u);
+                // Levels 1 to 9 won: the map then asks for tutorials 17, 18, 19 and 29.
+                Saves.WonUpTo(u, 9);
                 u.SetTutorialShowed("17");
                 u.SetTutorialShowed("18");
             }))
@@ -43,8 +27,8 @@ namespace Game.Tests
                 Assert.Contains("tutor\n  ButtonOk [button]\n    Text \"OK\"\n  Tutor\n    tutor_19\n      Text \"A gate bars the road.", output);
                 Assert.Contains("    tutor_29\n      Text \"Things you find go into your inventory: click the bag to look inside.\"", output);
                 Assert.Contains("screen: nothing named tutor", output);
-                Assert.Contains("  arrow\n    Image image arrow", output.Substring(output.LastIndexOf("> screen map_main_menu")));
-                Assert.Equal(new[] { "17", "18", "19", "29" }, SeenAfter(run).TutorialsShowed.OrderBy(s => s));
+                Assert.Contains("  arrow\n    Image image arrow", GameRun.After(output, "screen map_main_menu"));
+                Assert.Equal(new[] { "17", "18", "19", "29" }, Saves.User(run).TutorialsShowed.OrderBy(s => s));
                 Assert.DoesNotContain("Exception", output);
             }
         }
@@ -79,11 +63,11 @@ namespace Game.Tests
         [Fact]
         public void WithTutorialsOffNoneShowsButEachIsMarkedSeen()
         {
-            using (GameRun run = Saves.UserWithSave(WonUpTo9))
+            using (GameRun run = Saves.UserWithSave(u => Saves.WonUpTo(u, 9)))
             {
                 string output = Saves.OnMap(run, "screen tutor");
                 Assert.Contains("screen: nothing named tutor", output);
-                Assert.Equal(new[] { "17", "18", "19", "29" }, SeenAfter(run).TutorialsShowed.OrderBy(s => s));
+                Assert.Equal(new[] { "17", "18", "19", "29" }, Saves.User(run).TutorialsShowed.OrderBy(s => s));
             }
         }
     }
