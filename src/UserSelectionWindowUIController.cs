@@ -164,6 +164,7 @@ public class UserSelectionWindowUIController : BaseUIController
             item.transform.localScale = Vector3.one;
 
             item.name = "Item_" + i;
+            item.GetComponent<UIButton>().AllowInteractableAfterAntiClick = false;
 
             _scrollItems.Add(item);
         }

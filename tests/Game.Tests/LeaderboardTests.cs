@@ -38,16 +38,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheStatisticsRowsMoveThePlayerUpAsHerPointsCount()
+        public void TheStatisticsRowsMoveThePlayerUpAsHerPointsCountAndTheDockThenCallsHerNumberOne()
         {
             using (GameRun run = LevelRuns.Before(4, u => { }))
             {
-                string output = Saves.OnMap(run, LevelRuns.Play(4, LevelRuns.Finish.Concat(new[] { "wait 2", "screen LeaderBoardList", "wait 4", "screen LeaderBoardList" }).ToArray()));
+                string output = Saves.OnMap(run, LevelRuns.Play(4, LevelRuns.Finish.Concat(new[]
+                {
+                    "wait 2", "screen LeaderBoardList", "wait 4", "screen LeaderBoardList", "click statistic_window/ButtonYes", "wait 5",
+                    "click PointsBaseTransform/4", "wait 1", "click PlayWindowPlayButton", "wait 7", "screen AvatarDock"
+                }).ToArray()));
                 int last = output.LastIndexOf("> screen LeaderBoardList");
                 Assert.Equal("1 Jon 315, 2 Ida 285, 3 Hugo 255, 4 Greta 225, 10 Ann 45, 11 Alice 30", Rows(output.Substring(0, last)));
                 // Each row keeps its rival and takes the new place; the player's row moves to the top.
                 Assert.Equal("2 Jon 315, 3 Ida 285, 4 Hugo 255, 5 Greta 225, 11 Ann 45, 1 Alice 510", Rows(output));
                 Assert.Matches("Item_0\n    Avatar image \\w+\n    NameText \"Alice\"", output.Substring(last));
+                Assert.Contains("AvatarDock\n  NameText \"You are\"\n  ScoreText \"number one!\"", GameRun.After(output, "screen AvatarDock"));
             }
         }
 

@@ -123,10 +123,15 @@ namespace Game.Tests
         {
             using (var run = new GameRun(GameRun.Editor))
             {
-                List<string> screens = GameRun.Screens(run.Play(LevelRuns.Level(10).Concat(new[] { "screen Map", "wait 5", "screen Map" }).ToArray()));
+                List<string> screens = GameRun.Screens(run.Play(LevelRuns.Level(10).Concat(new[]
+                {
+                    "screen Map", "wait 2.5", "screen reshuffle_text_animation", "wait 3", "screen Map", "screen reshuffle_text_animation"
+                }).ToArray()));
 
                 Assert.Equal("12345123", Board(screens[0])[0]);
-                Assert.NotEqual(Board(screens[0]), Board(screens[1]));
+                Assert.Contains("Text \"No moves left! Reshuffling...\"", screens[1]);
+                Assert.NotEqual(Board(screens[0]), Board(screens[2]));
+                Assert.Contains("nothing named reshuffle_text_animation", screens[3]);
             }
         }
 

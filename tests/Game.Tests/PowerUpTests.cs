@@ -151,7 +151,10 @@ namespace Game.Tests
                 List<string> screens = GameRun.Screens(run.Play(ToLevel11.Concat(new[]
                 {
                     "screen PowerUpsDock", "click PowerUpBombAdd", "wait 1", "screen powerup_buy", "click PowerupBuyButton", "wait 1",
-                    "click PowerupBuyButton", "wait 1", "screen PowerUpsDock", "click PowerupBuyButton", "wait 2", "screen UICanvas"
+                    "click PowerupBuyButton", "wait 1", "screen PowerUpsDock", "click ButtonClose", "wait 1"
+                }).Concat(Saves.Swap(5, 6, 5, 7)).Concat(new[]
+                {
+                    "wait 4", "screen UICanvas", "click PowerUpFireAdd", "wait 1", "click PowerupBuyButton", "wait 2", "screen UICanvas"
                 }).ToArray()));
 
                 Assert.Contains("PowerUpBombAdd [button]", screens[0]);
@@ -159,10 +162,13 @@ namespace Game.Tests
                 Assert.Contains("NameText \"Bomb\"\n    DescriptionText \"Blows up the chips around the cell it is put on.\"\n    CostText \"10\"", screens[1]);
                 Assert.Contains("PowerUpBomb [button]", screens[2]);
                 Assert.Contains("PowerUpBombCounter\n    LabelCount \"2\"", screens[2]);
+                // Closed by its button, the window lets the board take the next swap.
                 Assert.DoesNotContain("powerup_buy", screens[3]);
-                Assert.Contains("  shop\n", screens[3]);
-                Assert.Contains("ItemsSlotsContainer_0", screens[3]);
-                Assert.Contains("ShopTabButton_1 [button, off]", screens[3]);
+                Assert.Contains("CounterText \"2\"", screens[3]);
+                Assert.DoesNotContain("powerup_buy", screens[4]);
+                Assert.Contains("  shop\n", screens[4]);
+                Assert.Contains("ItemsSlotsContainer_0", screens[4]);
+                Assert.Contains("ShopTabButton_1 [button, off]", screens[4]);
                 UserData user = Saves.EditUser(run, u => { });
                 Assert.Equal(5, user.GetGoldCount());
                 Assert.Equal(2, user.PowerUpCounter[GameData.PowerUpType.Bomb]);

@@ -27,7 +27,7 @@ namespace Game.Tests
                     "screen input_window");
                 Assert.Contains("ImageA image Sprites1", output);
                 Assert.Contains("CustomCursorSelector_1\n    CursorSelected image custom_cursor_1", output);
-                Assert.Contains("RelaxedButtonYes [button]", output);
+                Assert.Contains("relaxed_mode\n  Text \"Play in relaxed mode?\\nRelaxed mode gives extra moves in every level.\"\n  RelaxedButtonYes [button]\n    Text \"Yes\"\n  RelaxedButtonNo [button]\n    Text \"No\"", output);
                 Assert.Contains("Text \"Welcome, Alice!\"", output);
                 Assert.Contains("ButtonHorse_1 [button]", output);
                 Assert.Contains("Text \"Name your horse\"", output);
@@ -61,10 +61,12 @@ namespace Game.Tests
                 string output = run.Play(With("click ButtonOptions", "wait 1", "click CustomCursorSelector_1", "click ButtonClose", "wait 1",
                     "click UserButton", "wait 1", "click ButtonAddNew", "wait 1",
                     "type InputField Bob", "click NewUserButtonOk", "wait 1", "click RelaxedButtonNo", "wait 1",
-                    "screen user_selection_window", "click Item_0", "click ButtonClose", "wait 1", "screen main_menu",
+                    "screen user_selection_window", "click Item_0", "wait 1", "screen user_selection_window", "click ButtonClose", "wait 1", "screen main_menu",
                     "click UserButton", "wait 1", "click Item_1", "click ButtonDelete", "wait 1", "screen confirm_window",
                     "click ButtonYes", "wait 1", "screen user_selection_window"));
                 Assert.Contains("Item_0 [button]\n    Text \"Alice\"\n  Item_1 [button, off]\n    Text \"Bob\"", output);
+                // The row clicked stays off after the button's anti-double-click time.
+                Assert.Contains("Item_0 [button, off]\n    Text \"Alice\"\n  Item_1 [button]\n    Text \"Bob\"", output);
                 Assert.Contains("Text \"Welcome, Alice!\"", output);
                 Assert.Contains("Text \"Delete the player Bob?\"", output);
                 string after = GameRun.After(output, "screen user_selection_window");
