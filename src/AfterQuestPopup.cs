@@ -37,6 +37,7 @@ public class AfterQuestPopup : MonoBehaviour
     public void HidePopupForce()
     {
         _isShowing = false;
+        LeanTween.cancel(gameObject);
         transform.GetComponent<CanvasGroup>().alpha = 0f;
     }
 
