@@ -333,8 +333,8 @@ public class AfterQuestWindowInnerData : MonoBehaviour
         rewardImage.sprite = rewardImg;
         rewardImage.SetNativeSize();
         // Large icons are capped at 120 units wide after taking native size. A reward with no icon
-        // leaves the sprite null, and reading its rect then throws.
-        if(rewardImage.sprite.rect.width > 120f)
+        // leaves the sprite null and is not capped.
+        if(rewardImage.sprite != null && rewardImage.sprite.rect.width > 120f)
         {
             rewardImage.transform.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 120f);
         }
