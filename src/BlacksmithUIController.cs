@@ -183,7 +183,7 @@ public class BlacksmithUIController : BaseUIController
 		_isCraftingNow = false;
 		
 		// Crafting the bomb during the tutorial leads on to the second tutorial dialog.
-		if(_craftedType == GameData.CraftItemType.Bomb)
+		if(_craftedType == GameData.CraftItemType.Bomb && _forceCraftBomb)
 		{
 			ShowDialog("KillianDialog_2");
 		}

@@ -35,7 +35,7 @@ namespace Game.Tests
             {
                 string output = OnMap(run, "screen BlacksmithBubblePrefab(Clone)", "click BlacksmithBubblePrefab(Clone)", "wait 2", "screen SlotsContainer", "click BlacksmithSlot#4", "wait 1", "screen BlacksmithPopup",
                     "click BlacksmithSlot#1", "wait 1", "click ButtonCraft", "wait 2", "screen blacksmith", "wait 4", "screen blacksmith",
-                    "click ButtonClose", "wait 2", "screen BlacksmithBubblePrefab(Clone)");
+                    "mouse down 500 300", "mouse up 500 300", "wait 2", "screen big", "click ButtonClose", "wait 2", "screen BlacksmithBubblePrefab(Clone)");
                 Assert.Contains("SlotsContainer\n  BlacksmithSlot image StateSprites0\n    Icon image AveilableIcons1\n    BlacksmithNewText \"NEW\"\n"
                     + "  BlacksmithSlot image StateSprites0\n    Icon image AveilableIcons2\n    BlacksmithNewText \"NEW\"\n"
                     + "  BlacksmithSlot\n    Icon image AveilableIcons3\n    SoldOutText \"Sold out\"\n"
@@ -53,6 +53,7 @@ namespace Game.Tests
                 Assert.DoesNotContain("AfterQuestPopup", crafting);
                 Assert.Contains("ButtonClose [button]", output.Substring(ended));
                 Assert.Contains("BonusDescriptionText \"The bomb power-up is yours.\"\n      BonusNameText \"Bomb\"", output.Substring(ended));
+                Assert.Contains("screen: nothing named big", output.Substring(ended));
                 Assert.Contains("> screen BlacksmithBubblePrefab(Clone)\nBlacksmithBubblePrefab(Clone)\n  NoIcon sprite BlacksmithNoIcon at (349, 170)\n  CommedationImage", output.Substring(ended));
                 Assert.DoesNotContain("Exception", output);
                 UserData user = EditUser(run, u => { });
