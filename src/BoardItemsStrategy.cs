@@ -275,7 +275,7 @@ public class BoardItemsStrategy : IBoardStrategy
                     Cell cell = board.GetCell(stringIndex, column);
                     // Ground cells already next to a hidden item are rejected, and crates qualify
                     // only when both cell type and tile type are crate.
-                    if (IsGroundCellForItem(board, cell) || (cell.CellType == CellType.CT_Crate && cell.TileType == TileType.TT_Crate))
+                    if (IsGroundCellForItem(board, cell) || (cell != null && cell.CellType == CellType.CT_Crate && cell.TileType == TileType.TT_Crate))
                     {
                         foreach (var batchData in _placingJobs)
                         {
@@ -744,11 +744,12 @@ public class BoardItemsStrategy : IBoardStrategy
             if (GameData.IsItemArtefact(itemName) && cell.CellType == CellType.CT_TreasureChest)
             {
                 // An artefact in a chest that the player already owns is credited as a random
-                // non-artefact gold chest item. Only itemName changes, so itemId still names the
-                // artefact below.
+                // non-artefact gold chest item. Both itemId and itemName name the substitute
+                // below.
                 if (Singleton<GameManager>.Instance.Settings.User.ArtefactItems.ContainsKey(itemId))
                 {
-                    itemName = GameData.GetStringFromInventoryItem(_itemToChangeArtefactInGTC[UnityEngine.Random.Range(0, _itemToChangeArtefactInGTC.Count)]);
+                    itemId = _itemToChangeArtefactInGTC[UnityEngine.Random.Range(0, _itemToChangeArtefactInGTC.Count)];
+                    itemName = GameData.GetStringFromInventoryItem(itemId);
                 }
             }
 
