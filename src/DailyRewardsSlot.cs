@@ -278,7 +278,7 @@ public class DailyRewardsSlot : MonoBehaviour
         GameObject le_potPopupPrefab = Resources.Load("Prefabs/UI/match_3_main_menu/ResourcePotPopup", typeof(GameObject)) as GameObject;
         GameObject le_potPopup = Instantiate(le_potPopupPrefab, Vector3.zero, Quaternion.identity) as GameObject;
         le_potPopup.transform.SetParent(transform, false);
-        le_potPopup.transform.localPosition = transform.position;
+        le_potPopup.transform.localPosition = Vector3.zero;
         le_potPopup.GetComponent<ResourcePotPopup>().StartAnimation(Icon.sprite.name, dailyReward.Amount);
         le_potPopup.GetComponent<ResourcePotPopup>().PotImage.sprite = Icon.sprite;
         le_potPopup.GetComponent<ResourcePotPopup>().PotImage.preserveAspect = true;
