@@ -238,6 +238,11 @@ public class DailyRewardsUIController : BaseUIController
 					int rewardIndex = GetRandomReward();
 					dailyReward.RewardType = availableRewards[rewardIndex];
 
+					if ( dailyReward.RewardType == GameData.DailyRewardType.DRT_PowerUp )
+					{
+						dailyReward.PowerUpType = availablePowerUps[UnityEngine.Random.Range(0, availablePowerUps.Count)];
+					}
+
 					dailyReward.Amount = CountRewardAmount(dailyReward.RewardType, dailyReward.DayNum);
 
 					_user.DailyRewardsTable[i] = dailyReward;
