@@ -168,7 +168,14 @@ public class DialogsViewer : MonoBehaviour
 			string dialogue = _dialoguesToShow[0];
 			_dialoguesToShow.RemoveAt(0);
 			
-			ShowDialog(dialogue);
+			if (!ShowDialog(dialogue))
+			{
+				if (_dialoguesToShow.Count == 0)
+				{
+					HideHaze();
+				}
+				TryShowNextDialogue();
+			}
 		}
 		else
 		{
@@ -259,10 +266,13 @@ public class DialogsViewer : MonoBehaviour
 	
 	public void ShowQuestDialog(string questId)
 	{
-		OnStartDialogs();
-		
 		string name = "before_" + questId;
-		ShowDialog(name);
+		if (!ShowDialog(name))
+		{
+			return;
+		}
+		
+		OnStartDialogs();
 		
 		// The first speech with a quest field is pointed at questId, so the popup shows the quest
 		// that started this dialogue.
@@ -692,10 +702,13 @@ public class DialogsViewer : MonoBehaviour
 	}
 	
 	private void ZoomInMap() {
-		// Zoom-out restores the size saved by the latest zoom-in, e.g. size 10 zooms to 8 and then
+		// Zoom-out restores the size saved by the first zoom-in of a chain, e.g. size 10 zooms to 8 and then
 		// back to 10.
-		_prevOrthographicSize = Camera.main.orthographicSize;
-		LeanTween.value(gameObject, _prevOrthographicSize, _prevOrthographicSize * 0.8f, SHOW_DIALOG_SPEED).setEase(ZOOMING_TWEEN).setOnUpdate((float val) => {
+		if (!_isShowing)
+		{
+			_prevOrthographicSize = Camera.main.orthographicSize;
+		}
+		LeanTween.value(gameObject, Camera.main.orthographicSize, _prevOrthographicSize * 0.8f, SHOW_DIALOG_SPEED).setEase(ZOOMING_TWEEN).setOnUpdate((float val) => {
 			Camera.main.orthographicSize = val;
 		});
 		
