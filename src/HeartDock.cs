@@ -165,12 +165,14 @@ public class HeartDock : MonoBehaviour
             pastTimeSpan = oldTimeSpan - pastTimeSpan;
 			_descriptionText.text = string.Format("{0:00}:{1:00}", pastTimeSpan.Minutes, pastTimeSpan.Seconds);
 
-		    // Under one second left counts as done; the life is granted and the period restarts
-		    // from now.
+		    // Under one second left counts as done; every life earned is granted and the start
+		    // time advances by the consumed periods, keeping any leftover partial period.
 		    if (pastTimeSpan.TotalSeconds < 1)
 		    {
-		        Singleton<GameManager>.Instance.Settings.User.Lives++;
-                Singleton<GameManager>.Instance.Settings.User.LivesStartCounterTime = DateTime.Now.Ticks;
+		        var user = Singleton<GameManager>.Instance.Settings.User;
+		        int newLives = Math.Max(1, (int)(oldTimeSpan - pastTimeSpan).TotalMinutes / MINUTES_FOR_NEW_LIFE);
+		        user.Lives = Mathf.Min(Consts.MAX_LIVES_COUNT, user.Lives + newLives);
+                user.LivesStartCounterTime += newLives * MINUTES_FOR_NEW_LIFE * TimeSpan.TicksPerMinute;
 
 		        // An event with no "sign" key is treated as a gain, which also recomputes whether
 		        // the timer keeps running.
