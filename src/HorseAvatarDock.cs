@@ -204,8 +204,10 @@ public class HorseAvatarDock : MonoBehaviour
 		NameText.text = Singleton<GameManager>.Instance.Settings.User.HorseName;
 		SetHorseStateForce(Singleton<GameManager>.Instance.Settings.User.HorseCurrentState);
 
-		// If the horse existed at Start, these handlers are already subscribed, so a later
-		// OnHorseAdded would make them run twice per event.
+		// If the horse existed at Start, these handlers are already subscribed, so they are
+		// removed first to keep a single subscription each.
+		EventManager.OnHorseStateChangedEvent -= OnHorseStateChange;
+		EventManager.OnHorseFeatherPopupEvent -= OnHorseFeatherPopup;
 		EventManager.OnHorseStateChangedEvent += OnHorseStateChange;
 		EventManager.OnHorseFeatherPopupEvent += OnHorseFeatherPopup;
 	}
