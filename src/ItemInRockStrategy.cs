@@ -143,7 +143,7 @@ public class ItemInRockStrategy : IBoardStrategy {
 
     private void ClearRuneStoneBridge(MatchBoard board, BoardPos boardPos, BoardPos offset) {
         Cell rightCell = board.GetCell(boardPos.x + offset.x, boardPos.y + offset.y);
-        Cell leftCell = board.GetCell(rightCell.BoardPos.x - 1, rightCell.BoardPos.y - 1);
+        Cell leftCell = rightCell != null ? board.GetCell(rightCell.BoardPos.x - 1, rightCell.BoardPos.y - 1) : null;
         bool isLeftStone = leftCell && leftCell.CellType == CellType.CT_ItemInRock;
         if (rightCell != null && rightCell.RuneBordersObjects != null && rightCell.RuneBordersObjects.Count > 0 && rightCell.CellType != CellType.CT_ItemInRock) {
             if (!isLeftStone) {
@@ -165,7 +165,7 @@ public class ItemInRockStrategy : IBoardStrategy {
     }
 
     private void CheckRunes(MatchBoard board) {
-        foreach (Cell rune in _itemsInRock) {
+        foreach (Cell rune in new List<Cell>(_itemsInRock)) {
             if (rune.CellType == CellType.CT_ItemInRock) {
                 bool result = false;
                 BoardPos runePos = rune.BoardPos;
@@ -185,8 +185,8 @@ public class ItemInRockStrategy : IBoardStrategy {
                 if (result == false) {
                     board.MatchBoardData.BadgeStatistic.ItemsInStonesCollected++;
                     board.MatchBoardData.AreaData[rune.AreaIndex].BadgeStatistic.ItemsInStonesCollected++;
-                    // Removal during foreach forces the break below, so only one rune is freed per
-                    // call and any others wait for the next check.
+                    // The loop runs over a copy, so removal here is safe and every freed rune is
+                    // handled in the same call.
                     _itemsInRock.Remove(rune);
                     _actionWorker.AddParalelAction(new ExecuteAction(() => {
                         RemoveRuneTile(board, rune);
@@ -195,7 +195,6 @@ public class ItemInRockStrategy : IBoardStrategy {
                     rune.CellType = CellType.CT_Normal;
                     rune.ChipType = 0;
                     rune.Enabled = true;
-                    break;
                 }
             }
         }
