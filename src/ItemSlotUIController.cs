@@ -80,7 +80,7 @@ public class ItemSlotUIController : MonoBehaviour
         }
         else if (_shopItemType >= ShopItemType.Star && _shopItemType <= ShopItemType.StarPack)
         {
-            _rewardType = ShopRewardType.Token;
+            _rewardType = ShopRewardType.Ticket;
         }
         // The indexer throws if the table has no entry for this type.
         ShopItemData shopItemData = Singleton<GameManager>.Instance.GameData.XMLshopItemsData[_shopItemType];

@@ -180,7 +180,7 @@ namespace Game.Tests
                 string output = Saves.OnMap(run, "screen SlotMachineBubble(Clone)", "click SlotMachineBubble(Clone)", "wait 1", "screen SlotMachine",
                     "click knobeUp", "wait 1.5", "screen SlotMachine", "wait 8", "screen AfterQuestPopup(Clone)",
                     "mouse down 500 300", "mouse up 500 300", "wait 1", "screen SlotMachine",
-                    "click RemainingTokens", "wait 1", "click ButtonBuy", "wait 1", "click ButtonClose", "wait 1.5", "screen SlotMachine");
+                    "click RemainingTokens", "wait 1", "click ButtonBuy#2", "wait 1", "click ButtonBuy", "wait 1", "click ButtonClose", "wait 1.5", "screen SlotMachine");
                 Assert.Contains("SlotMachineBubble(Clone)\n  NewText sprite NewText", output);
                 string[] machine = output.Split("> screen SlotMachine\n").Skip(1).ToArray();
                 Assert.Contains("knobeUp [button]", machine[0]);
@@ -191,9 +191,10 @@ namespace Game.Tests
                 Assert.Contains("knobeUp [button, off]", machine[2]);
                 Assert.Contains("RemainingTokens [button]\n    TokenCount \"Buy more\"", machine[2]);
                 Assert.Contains("knobeUp [button]", machine[3]);
-                Assert.Contains("TokenCount \"12\"", machine[3]);
+                Assert.Contains("TokenCount \"5\"", machine[3]);
                 Assert.DoesNotContain("Exception", output);
-                Assert.Equal(12, Saves.User(run).SlotTokens);
+                Assert.Equal(5, Saves.User(run).SlotTokens);
+                Assert.Equal(12, Saves.User(run).TradeTickets);
             }
         }
 
