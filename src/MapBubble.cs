@@ -212,7 +212,7 @@ public class MapBubble : MonoBehaviour
 				return;
 			}
 			
-			if (_mouseState == MouseState.Normal && !_disabled)
+			if ((_mouseState == MouseState.Normal || _mouseState == MouseState.Over) && !_disabled)
 			{
 				ToDown();
 			}
@@ -277,7 +277,7 @@ public class MapBubble : MonoBehaviour
 	{
 		_isOver = false;
 		
-		if (_mouseState == MouseState.Normal)
+		if (_mouseState == MouseState.Over)
 		{
 			ToNormal();
 		}
@@ -289,8 +289,8 @@ public class MapBubble : MonoBehaviour
 	
 	public bool IsMouseOver()
 	{
-		// Returns true for Normal and Down but false for Over.
-		return (_mouseState == MouseState.Normal || _mouseState == MouseState.Down);
+		// Returns true for Over and Down but false for Normal.
+		return (_mouseState == MouseState.Over || _mouseState == MouseState.Down);
 	}
 	
 	public virtual void HideBubbleForce()

@@ -177,7 +177,7 @@ namespace Game.Tests
                 u.SlotTokens = 1;
             }))
             {
-                string output = Saves.OnMap(run, "screen SlotMachineBubble(Clone)", "click SlotMachineBubble(Clone)", "wait 1", "screen SlotMachine",
+                string output = Saves.OnMap(run, "screen SlotMachineBubble(Clone)", "hover SlotMachineBubble(Clone)", "click SlotMachineBubble(Clone)", "wait 1", "screen SlotMachine",
                     "click knobeUp", "wait 1.5", "screen SlotMachine", "wait 8", "screen AfterQuestPopup(Clone)",
                     "mouse down 500 300", "mouse up 500 300", "wait 1", "screen SlotMachine",
                     "click RemainingTokens", "wait 1", "click ButtonBuy#2", "wait 1", "click ButtonBuy", "wait 1", "click ButtonClose", "wait 1.5", "screen SlotMachine");
