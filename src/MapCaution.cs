@@ -108,7 +108,7 @@ public class MapCaution : MonoBehaviour
 	{
 		_isOver = false;
 		
-		if (_mouseState == MouseState.Normal)
+		if (_mouseState == MouseState.Over)
 		{
 			ToNormal();
 		}
