@@ -95,6 +95,7 @@ public class MapScrollStrategy : IMapStrategy
 			return;
 
 		_mouseDown = true;
+		_lastPos = pos;
 		StopScroll(map);
 	}
 
@@ -105,8 +106,8 @@ public class MapScrollStrategy : IMapStrategy
 
 		if (_mouseDown)
 		{
-			// _lastPos starts at (100, 100), so the first move after creation can produce a large
-			// delta.
+			// _lastPos is set on press, so each drag's first delta is measured from the press
+			// position.
 			Vector2 delta = _lastPos - pos;
 			if (delta.magnitude > 0f)
 			{
