@@ -13,6 +13,7 @@ public class MatchCameraAutoSize : MonoBehaviour
 
     private GameObject _uiCanvas;
     private float _presetAspectRatio;
+    private bool _applyingSavedMode;
 
     void Start()
     {
@@ -29,7 +30,9 @@ public class MatchCameraAutoSize : MonoBehaviour
         _screenHeight = Screen.height;
 
         EventData eventData = new EventData("OnScreenResolutionChanged");
+        _applyingSavedMode = true;
         Singleton<GameManager>.Instance.EventManager.CallOnScreenResolutionChangedEvent(eventData);
+        _applyingSavedMode = false;
     }
 
     private void OnEnable()
@@ -68,7 +71,7 @@ public class MatchCameraAutoSize : MonoBehaviour
         _isFullScreen = true;
         // A request from the user keeps the saved preference; otherwise the current window mode is
         // adopted and saved.
-        if (eventData.Data.ContainsKey("fromuser"))
+        if (eventData.Data.ContainsKey("fromuser") || _applyingSavedMode)
         {
             _isFullScreen = userData.Fullscreen;
         }
