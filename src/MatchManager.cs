@@ -124,6 +124,7 @@ public class MatchManager : MonoBehaviour
     /// </summary>
     private void ReloadLevelAfterAnimation()
     {
+        _mapInitialized = false;
         _gameBoard.UnInit();
 
         _gameBoard = new MatchBoard();
