@@ -671,7 +671,7 @@ Debug.Log("PRESAVE");
 				int needed = IsEnoughItems(craftItem.RequiredItems[i].Id, craftItem.RequiredItems[i].Count);
 				if(needed > 0)
 				{
-					itemsNeeded[craftItem.RequiredItems[i].Id] = needed;
+					itemsNeeded[craftItem.RequiredItems[i].Id] = craftItem.RequiredItems[i].Count;
 				}
 			}
 		}
@@ -693,11 +693,11 @@ Debug.Log("PRESAVE");
 						{
 							if(!itemsNeeded.ContainsKey(dynamite.RequiredItems[i].Id))
 							{
-								itemsNeeded[dynamite.RequiredItems[i].Id] = needed;
+								itemsNeeded[dynamite.RequiredItems[i].Id] = dynamite.RequiredItems[i].Count;
 							}
 							else
 							{
-								itemsNeeded[dynamite.RequiredItems[i].Id] += needed;
+								itemsNeeded[dynamite.RequiredItems[i].Id] += dynamite.RequiredItems[i].Count;
 							}
 						}
 					}
@@ -757,11 +757,11 @@ Debug.Log("PRESAVE");
 					{
 						if(!itemsNeeded.ContainsKey(dynamite.RequiredItems[i].Id))
 						{
-							itemsNeeded[dynamite.RequiredItems[i].Id] = needed;
+							itemsNeeded[dynamite.RequiredItems[i].Id] = dynamite.RequiredItems[i].Count;
 						}
 						else
 						{
-							itemsNeeded[dynamite.RequiredItems[i].Id] += needed;
+							itemsNeeded[dynamite.RequiredItems[i].Id] += dynamite.RequiredItems[i].Count;
 						}
 					}
 				}
