@@ -53,13 +53,20 @@ public class PowerUpStrategy : IBoardStrategy
         }
 
         // Boosters that run without a click are queued at once at BoardPos.Zero, but only when
-        // CanRunBonus allows.
+        // CanRunBonus allows; otherwise one not held on the cursor is refunded here, and a held
+        // one by ReturnPowerUp.
         if (pd.RunWithoutClick)
         {
             PowerUpsBase p = PowerUpsBase.Create(pd.Type, BoardPos.Zero, _board);
             if (p != null && p.CanRunBonus())
             {
                 _board.PowerUpWorker.AddParalelAction(p);
+            }
+            else if (!pd.AttachIconToCursor)
+            {
+                GameManager.Instance.Player.PowerUpCounter[pd.Type]++;
+                EventData refundData = new EventData("OnPowerUpChangedEvent");
+                GameManager.Instance.EventManager.CallOnPowerUpChangedEvent(refundData);
             }
         }
     }
