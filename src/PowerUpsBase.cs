@@ -13,9 +13,10 @@ public class PowerUpsBase : ZAction
     public PowerUpsBase()
     {
         _timer = 0.0f;
-        // Every construction of any power-up replaces the shared list, so only power-ups
-        // registered after the newest construction are tracked by FinishRunPowerUps.
-        _powerUps = new List<PowerUpsBase>();
+        // The shared list is created once, so every registered power-up stays tracked by
+        // FinishRunPowerUps until its End removes it.
+        if (_powerUps == null)
+            _powerUps = new List<PowerUpsBase>();
     }
 
     public GameData.PowerUpType GetPowerUpType()
