@@ -50,6 +50,7 @@ public class PowerupBuyWindowUIController : BaseUIController
 		_resurrectPatch.SetActive(false);
 		_oneBoots = e.Data.ContainsKey("one_boots");
 		object value;
+		_fromScreen = null;
 		if (e.Data.TryGetValue("fromScreen", out value)) {
 			_fromScreen = (string)value;
 			// In the resurrect flow with a patch flag, only the patch is shown. The icon, texts
