@@ -32,6 +32,8 @@ public class QuestSlot : MonoBehaviour
 
 	protected bool _isOver;
 
+	protected bool _extraScaled;
+
 	public void InitSlot() {
 		transform.localScale = new Vector3( 1,1,1);
 		Icon = transform.Find("Icon").GetComponent<Image>();
@@ -69,11 +71,11 @@ public class QuestSlot : MonoBehaviour
 			result = true;
 		}
 		Popup.GetComponent<AutosizedPopup> ().ScreenCoords = isScreenCoords;
-		if (isScreenCoords) {
-			// Multiplies, not assigns, so each refill in screen coordinates grows the offsets
-			// tenfold again.
+		if (isScreenCoords && !_extraScaled) {
+			// Offsets are scaled tenfold only once, on the first refill in screen coordinates.
 			Popup.GetComponent<AutosizedPopup> ().ExtraDX *= 10;
 			Popup.GetComponent<AutosizedPopup> ().ExtraDY *= 10;
+			_extraScaled = true;
 		}
 		HidePopupForce ();
 		ReInit ();
