@@ -22,7 +22,7 @@ public class ScoresData
             scores = 2000;
         }
 
-        float star2 = scores * 0.65f;
+        double star2 = scores * 0.65;
         star2 /= 10;
         StarPointsNeeded[0] = ((int)star2) * 10;
         float star3 = scores * 0.8f;
