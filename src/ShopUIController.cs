@@ -128,6 +128,7 @@ public class ShopUIController : BaseUIController
 		{
 			ScrollingItemsContainerForce(i, 0);
 		}
+		UpdateArrowButtons();
 		// Refreshes slot amounts at once, because gold may have changed while the shop was closed.
 		OnGoldCountChanged(null);
 		return true;
@@ -307,6 +308,7 @@ public class ShopUIController : BaseUIController
 		// Cancels any running slide so fast clicks start from the current position and do not
 		// fight.
 		LeanTween.cancel(_itemsSlotsContainers[_currentTab]);
+		int tab = _currentTab;
 		Vector3 from = _itemsSlotsContainers[_currentTab].GetComponent<RectTransform>().anchoredPosition3D;
 		Vector3 to = new Vector3(_itemSlotWidth * -_currentSlotsId[_currentTab], 0, 0);
 		LeanTween.value(_itemsSlotsContainers[_currentTab],
@@ -314,7 +316,7 @@ public class ShopUIController : BaseUIController
 		                to,
 		                UIConsts.SCROLL_TIME).setEase(UIConsts.SCROLL_EASE).setOnUpdate((Vector3 val) =>
 		                {
-			_itemsSlotsContainers[_currentTab].GetComponent<RectTransform>().anchoredPosition3D = val;
+			_itemsSlotsContainers[tab].GetComponent<RectTransform>().anchoredPosition3D = val;
 		}, null);
 		UpdateArrowButtons();
 	}
