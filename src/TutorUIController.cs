@@ -62,8 +62,12 @@ public class TutorUIController : BaseUIController
             {
                 return false;
             }
-            id = Queue[0];
-            Queue.RemoveAt(0);
+            do
+            {
+                id = Queue[0];
+                Queue.RemoveAt(0);
+            }
+            while (Queue.Count > 0 && GameManager.Instance.Settings.User.IsTutorialShowed(id));
         }
         // Already-seen ids are dropped here, including ones just taken from the queue.
         if (GameManager.Instance.Settings.User.IsTutorialShowed(id))
