@@ -114,16 +114,15 @@ public class MatchHelperTools : MonoBehaviour {
         return false;
     }
 
-    private static readonly System.Random chanceRandom = new System.Random();
+    private static readonly System.Random _chanceRandom = new System.Random();
 
     /// <summary>
     /// 25 gives 0.25. Because NextDouble is below 1, 0 or less never succeeds and 100 or more
     /// always does.
     /// </summary>
     public static bool GetChance(int percent) {
-        System.Random rand = chanceRandom;
         double probability = percent/ 100.0d;
-        return rand.NextDouble() < probability;
+        return _chanceRandom.NextDouble() < probability;
     }
 
 }
