@@ -842,11 +842,11 @@ public class BoardItemsStrategy : IBoardStrategy
                 bool moveUp = screenPos.y > MINIMUM_HEIGHT_TO_FLY_ITEM;
 
                 EventData evt = new EventData("OnItemCollectedShowAnimaion");
-                evt.Data["x"] = (object)screenPos.x;
-                evt.Data["y"] = (object)screenPos.y;
-                evt.Data["item"] = (object)itemId;
-                evt.Data["moveup"] = (object)moveUp;
-                evt.Data["count"] = (object)count;
+                evt.Data["x"] = screenPos.x;
+                evt.Data["y"] = screenPos.y;
+                evt.Data["item"] = itemId;
+                evt.Data["moveup"] = moveUp;
+                evt.Data["count"] = count;
                 Singleton<GameManager>.Instance.EventManager.CallOnItemCollectedShowAnimaion(evt);
 
                 yield return new WaitForSeconds(Match3MainMenuWindowUIController.COLLECT_ANIMATION_TIME);
@@ -892,10 +892,10 @@ public class BoardItemsStrategy : IBoardStrategy
     private void CollectInstaCharger(string itemName, Vector3 pos, int count)
     {
         EventData evt = new EventData("OnInstaChargeCollectedEvent");
-        evt.Data["x"] = (object)pos.x;
-        evt.Data["y"] = (object)pos.y;
-        evt.Data["itemName"] = (object)itemName;
-        evt.Data["count"] = (object)count;
+        evt.Data["x"] = pos.x;
+        evt.Data["y"] = pos.y;
+        evt.Data["itemName"] = itemName;
+        evt.Data["count"] = count;
         Singleton<GameManager>.Instance.EventManager.CallOnInstaChargeCollectedEvent(evt);
 
         GameData.ItemType instaItemType = GameData.GetInventoryItemFromString(itemName);
@@ -938,10 +938,10 @@ public class BoardItemsStrategy : IBoardStrategy
         _board.SetBoardValue(BoardValueType.BVT_ReceiveResource, (int)resType, val, BoardPos.Zero);
 
         EventData evt = new EventData("OnResourcePotCollectedEvent");
-        evt.Data["x"] = (object)pos.x;
-        evt.Data["y"] = (object)pos.y;
-        evt.Data["type"] = (object)itemName;
-        evt.Data["count"] = (object)val;
+        evt.Data["x"] = pos.x;
+        evt.Data["y"] = pos.y;
+        evt.Data["type"] = itemName;
+        evt.Data["count"] = val;
         Singleton<GameManager>.Instance.EventManager.CallOnResourcePotCollectedEvent(evt);
     }
 
@@ -949,9 +949,9 @@ public class BoardItemsStrategy : IBoardStrategy
     private void CollectGoldBar(string itemName, Vector3 pos, int count)
     {
         EventData evt = new EventData("OnGoldBarCollectedEvent");
-        evt.Data["x"] = (object)pos.x;
-        evt.Data["y"] = (object)pos.y;
-        evt.Data["itemName"] = (object)itemName;
+        evt.Data["x"] = pos.x;
+        evt.Data["y"] = pos.y;
+        evt.Data["itemName"] = itemName;
         Singleton<GameManager>.Instance.EventManager.CallOnGoldBarCollectedEvent(evt);
         LeanTween.delayedCall(UIConsts.EFFECTS_FLY_OBSTACLE_TWEEN_TIME,
             () =>
@@ -969,9 +969,9 @@ public class BoardItemsStrategy : IBoardStrategy
     private void CollectInventoryItem(string itemName, Vector3 pos)
     {
         EventData evt = new EventData("OnInvenoryItemCollectedEvent");
-        evt.Data["x"] = (object)pos.x;
-        evt.Data["y"] = (object)pos.y;
-        evt.Data["itemName"] = (object)itemName;
+        evt.Data["x"] = pos.x;
+        evt.Data["y"] = pos.y;
+        evt.Data["itemName"] = itemName;
         Singleton<GameManager>.Instance.EventManager.CallOnInvenoryItemCollectedEvent(evt);
     }
 
@@ -980,9 +980,9 @@ public class BoardItemsStrategy : IBoardStrategy
         Singleton<GameManager>.Instance.Player.ObstacleItems.Add(GameData.GetInventoryItemFromString(itemName));
 
         EventData evt = new EventData("OnObstacleItemCollectedEvent");
-        evt.Data["x"] = (object)pos.x;
-        evt.Data["y"] = (object)pos.y;
-        evt.Data["itemName"] = (object)itemName;
+        evt.Data["x"] = pos.x;
+        evt.Data["y"] = pos.y;
+        evt.Data["itemName"] = itemName;
         Singleton<GameManager>.Instance.EventManager.CallOnObstacleItemCollectedEvent(evt);
     }
 

@@ -52,7 +52,7 @@ public class GatesPopUpUIController : BasePopUpController
 		if(MouseOutside)
 		{
 			EventData ed = new EventData("OnHideObstaclePopupEvent");
-			ed.Data["tryhide"] = (object)true;
+			ed.Data["tryhide"] = true;
 			Singleton<GameManager>.Instance.EventManager.CallOnHideGatePopupEvent(ed);
 		}
 	}
