@@ -30,7 +30,7 @@ public class BlacksmithPopupSlot : MonoBehaviour
         LittlePopup.transform.SetAsLastSibling();
 		LittlePopup.GetComponent<AutosizedPopup>().HidePopupForce();
 		
-		((EventTrigger)transform.GetComponent<EventTrigger>()).enabled = false;
+		transform.GetComponent<EventTrigger>().enabled = false;
 		
 		_isOver = false;
 	}
@@ -41,7 +41,7 @@ public class BlacksmithPopupSlot : MonoBehaviour
 		
 		gameObject.SetActive(true);
 	
-		((EventTrigger)transform.GetComponent<EventTrigger>()).enabled = true;
+		transform.GetComponent<EventTrigger>().enabled = true;
 		
 		Icon.sprite = Singleton<GameManager>.Instance.AtlasFramesCache.CreateSpriteFromAtlas("art/items/items_atlas", atype.ToString() + ".png");
 		Icon.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(64f, 64f);
@@ -91,7 +91,7 @@ public class BlacksmithPopupSlot : MonoBehaviour
 	{
 		gameObject.SetActive(false);
 	
-		((EventTrigger)transform.GetComponent<EventTrigger>()).enabled = false;
+		transform.GetComponent<EventTrigger>().enabled = false;
 		
 		HidePopupForce();
 	}

@@ -191,7 +191,7 @@ public class MapMainMenuWindowUIController : BaseUIController
       0f ));
 
     Vector3 posNeeded = localToFixed( new Vector3(
-      (float)UIConsts.DESIGN_RESOLUTION.x - 50f,
+      UIConsts.DESIGN_RESOLUTION.x - 50f,
       50f,
       0f ));
 
@@ -309,8 +309,8 @@ public class MapMainMenuWindowUIController : BaseUIController
   {
     // Flips between top-left origin coordinates and centre-origin coordinates with Y pointing up.
     // With a width of W and height of H, (W-50, 50) becomes (W/2-50, H/2-50).
-    pos.x = ( (float)UIConsts.DESIGN_RESOLUTION.x / 2f - pos.x) * -1;
-    pos.y = (float)UIConsts.DESIGN_RESOLUTION.y / 2f - pos.y;
+    pos.x = ( UIConsts.DESIGN_RESOLUTION.x / 2f - pos.x) * -1;
+    pos.y = UIConsts.DESIGN_RESOLUTION.y / 2f - pos.y;
     return pos;
   }
 

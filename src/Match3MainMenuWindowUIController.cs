@@ -221,7 +221,7 @@ public class Match3MainMenuWindowUIController : BaseUIController
   void OnInvenoryItemCollectedEvent(EventData e)
   {
     Vector3 pos = localToFixed( new Vector3(
-      (float)UIConsts.DESIGN_RESOLUTION.x - 50,
+      UIConsts.DESIGN_RESOLUTION.x - 50,
       50f,
       0f ));
 
@@ -427,8 +427,8 @@ public class Match3MainMenuWindowUIController : BaseUIController
 
   private Vector3 localToFixed(Vector3 pos)
   {
-    pos.x = ( (float)UIConsts.DESIGN_RESOLUTION.x / 2f - pos.x) * -1;
-    pos.y = (float)UIConsts.DESIGN_RESOLUTION.y / 2f - pos.y;
+    pos.x = ( UIConsts.DESIGN_RESOLUTION.x / 2f - pos.x) * -1;
+    pos.y = UIConsts.DESIGN_RESOLUTION.y / 2f - pos.y;
     return pos;
   }
 
