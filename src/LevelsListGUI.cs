@@ -12,7 +12,7 @@ public class LevelsListGUI : MonoBehaviour {
 	private Vector2 margin = new Vector2 (2, 2);
 	private void Start () {
 		Font buildinFont = Resources.GetBuiltinResource (typeof(Font), "Arial.ttf") as Font;
-		for (int i = 1; i <= 200; ++i) {
+		for (int i = 1; i <= Consts.LEVELS_COUNT; ++i) {
 			GameObject buttonGameObject = new GameObject ();
 			buttonGameObject.name = "LevelBtn_" + i;
 			buttonGameObject.transform.parent = transform;

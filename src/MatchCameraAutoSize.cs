@@ -142,8 +142,8 @@ public class MatchCameraAutoSize : MonoBehaviour
 
     private void SetAutoSize()
     {
-        float referenceWidth = 1024;
-        float referenceHeight = 768;
+        float referenceWidth = UIConsts.DESIGN_RESOLUTION.x;
+        float referenceHeight = UIConsts.DESIGN_RESOLUTION.y;
 
         float referenceScale = referenceWidth / referenceHeight;
 

@@ -95,7 +95,7 @@ public class ScriptPlayReportController : BaseUIController
 
         // Each level loads the next one from its completion callback, so the run stops after level
         // 200.
-        if (Singleton<GameManager>.Instance.Player.CurrentLevelNumber < 200)
+        if (Singleton<GameManager>.Instance.Player.CurrentLevelNumber < Consts.LEVELS_COUNT)
         {
             Singleton<GameManager>.Instance.Player.CurrentLevelNumber++;
             StartCoroutine("PlayNextLevel");

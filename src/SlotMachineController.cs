@@ -310,8 +310,7 @@ public class SlotMachineController : MonoBehaviour {
 	        // extra-life case.
 	        int rewardType = UnityEngine.Random.Range(0, 4);
 
-	        //i consider that max lives count is 5
-	        if (GameManager.Instance.Settings.User.Lives >= 5) {
+	        if (GameManager.Instance.Settings.User.Lives >= Consts.MAX_LIVES_COUNT) {
 	            rewardType = UnityEngine.Random.Range(0, 3);
 	        }
             
