@@ -173,35 +173,35 @@ public class MatchBoard : ZActionWorker
 		EventData eventData = new EventData("OnChangeMovesEvent");
 		eventData.Data["start"] = true;
 		
-		int num = mapData.GetPropertyAsInt("moveslimit");
+		int moves = mapData.GetPropertyAsInt("moveslimit");
 		if (Singleton<GameManager>.Instance.Player.RelaxedMode)
 		{
 			if (levelType == LevelType.Classic)
 			{
 				// Classic relaxed mode adds extra moves for each area. For example, 3 areas give 3
 				// * RELAXED_MODE_EXTRA_MOVES extra moves.
-				num += Consts.RELAXED_MODE_EXTRA_MOVES * this.MatchBoardData.AreaData.Count;
+				moves += Consts.RELAXED_MODE_EXTRA_MOVES * this.MatchBoardData.AreaData.Count;
 			}
 			else if (levelType == LevelType.Cave)
 			{
-				num += Consts.RELAXED_MODE_CAVE_EXTRA_MOVES;
+				moves += Consts.RELAXED_MODE_CAVE_EXTRA_MOVES;
 			}
 		}
 		
-		eventData.Data["start_moves"] = num;
-		int num2 = 0;
+		eventData.Data["start_moves"] = moves;
+		int extraMoves = 0;
 		// Bonus moves are granted only on a fresh start. A saved level keeps its own counts, which
 		// are passed as loaded_moves and loaded_extramoves.
 		if (!Singleton<GameManager>.Instance.Player.IsCurrentLevelSaved())
 		{
-			num2 = this.GetExtraMoves(levelType);
-			this.MatchBoardData.ExtraMoveCount = num2;
+			extraMoves = this.GetExtraMoves(levelType);
+			this.MatchBoardData.ExtraMoveCount = extraMoves;
 		}
 		GameData.HorseState hs = Singleton<GameManager>.Instance.Settings.User.HorseCurrentState;
 		eventData.Data["horse_state"] = hs;
-		eventData.Data["extra_moves"] = num2;
+		eventData.Data["extra_moves"] = extraMoves;
 		eventData.Data["level_type"] = levelType;
-		this.MatchBoardData.MoveCount = num + num2;
+		this.MatchBoardData.MoveCount = moves + extraMoves;
 		if (levelType == LevelType.Challenge)
 		{
 			// Challenge levels ignore the move limit and bonuses. MoveCount stays at 1 and UseMove
@@ -305,12 +305,12 @@ public class MatchBoard : ZActionWorker
 
 	public void MatchOnCheat()
 	{
-		List<Cell> list = new List<Cell>();
+		List<Cell> matchableCells = new List<Cell>();
 		// Swaps the first two cells of the list, and only when more than two cells can match.
-		this.MatchCore.GetCanMatch(this, list, this.ActiveRect, false);
-		if (list.Count > 2)
+		this.MatchCore.GetCanMatch(this, matchableCells, this.ActiveRect, false);
+		if (matchableCells.Count > 2)
 		{
-			this.SwapCell(list[0], list[1]);
+			this.SwapCell(matchableCells[0], matchableCells[1]);
 		}
 	}
 
@@ -345,21 +345,21 @@ public class MatchBoard : ZActionWorker
         {
             BadgeStatistic badgeStatistic = this.MatchBoardData.ActiveAreaData.BadgeStatistic;
             badgeStatistic.CheckBadge();
-            // num counts the level tiles still uncleared across all areas. flag stays true only if
-            // every area already has its badge.
-            int num = 0;
-            bool flag = true;
+            // unclearedLevelTiles counts the level tiles still uncleared across all areas.
+            // allAreasHaveBadge stays true only if every area already has its badge.
+            int unclearedLevelTiles = 0;
+            bool allAreasHaveBadge = true;
 			foreach (KeyValuePair<int, FieldAreaData> current in this.MatchBoardData.AreaData)
 			{
 				if (!current.Value.BadgeStatistic.Badge)
 				{
-					flag = false;
+					allAreasHaveBadge = false;
 				}
-				num += current.Value.BadgeStatistic.TotalLevelTiles - current.Value.BadgeStatistic.ClearedLevelTiles;
+				unclearedLevelTiles += current.Value.BadgeStatistic.TotalLevelTiles - current.Value.BadgeStatistic.ClearedLevelTiles;
 			}
             // The board-cleared notice shows only when the game is not won everywhere and moves
             // remain. PreRefresh clears a newly earned badge, then Refresh runs after 2 s.
-            if (badgeStatistic.Badge && !this.MatchCore.IsFieldContainsPortalGems(this) && !flag && this.MatchBoardData.MoveCount > 0)
+            if (badgeStatistic.Badge && !this.MatchCore.IsFieldContainsPortalGems(this) && !allAreasHaveBadge && this.MatchBoardData.MoveCount > 0)
             {
                 EventData eventData = new EventData("OnShowLevelTilesClearedNotify");
                 eventData.Data["Type"] = ClearedTilesNotification.NotifyType.BoardCleared;
@@ -375,11 +375,11 @@ public class MatchBoard : ZActionWorker
                     this.MatchBoardData.ActiveAreaData.PlayedBoardClearedSound = true;
                 }
             }
-            else if (!badgeStatistic.ContainsLevelTile() && checkLevelTileOnly && !flag && this.MatchBoardData.MoveCount > 0)
+            else if (!badgeStatistic.ContainsLevelTile() && checkLevelTileOnly && !allAreasHaveBadge && this.MatchBoardData.MoveCount > 0)
             {
-                EventData eventData2 = new EventData("OnShowLevelTilesClearedNotify");
-                eventData2.Data["Type"] = ClearedTilesNotification.NotifyType.LevelTilesCleared;
-                Singleton<GameManager>.Instance.EventManager.CallOnShowLevelTilesClearedNotify(eventData2);
+                EventData tilesClearedData = new EventData("OnShowLevelTilesClearedNotify");
+                tilesClearedData.Data["Type"] = ClearedTilesNotification.NotifyType.LevelTilesCleared;
+                Singleton<GameManager>.Instance.EventManager.CallOnShowLevelTilesClearedNotify(tilesClearedData);
                 if (!this.MatchBoardData.ActiveAreaData.PlayedLevelTilesClearedSound)
                 {
                     MusicManager.playSound("all_red_tiles_cleared");
@@ -388,7 +388,7 @@ public class MatchBoard : ZActionWorker
             }
             // Runs only once per level. When 3 or fewer level tiles remain, every remaining level
             // tile gets a particle spawner.
-            if (checkLevelTileOnly && num <= 3 && this.MatchBoardData.LevelType == LevelType.Classic && !this.MatchBoardData.AddedLastLevelTilesHint)
+            if (checkLevelTileOnly && unclearedLevelTiles <= 3 && this.MatchBoardData.LevelType == LevelType.Classic && !this.MatchBoardData.AddedLastLevelTilesHint)
             {
                 this.MatchBoardData.AddedLastLevelTilesHint = true;
                 for (int i = 0; i < this.BoardSize.x; i++)
@@ -491,14 +491,14 @@ public class MatchBoard : ZActionWorker
 				int chipType = cell1.ChipType;
 				cell1.ChipType = cell2.ChipType;
 				cell2.ChipType = chipType;
-				List<Cell> list = new List<Cell>();
-				this.MatchCore.GetMachedCells(this, list, true);
+				List<Cell> matchedCells = new List<Cell>();
+				this.MatchCore.GetMachedCells(this, matchedCells, true);
 				chipType = cell1.ChipType;
 				cell1.ChipType = cell2.ChipType;
 				cell2.ChipType = chipType;
-				bool flag = list.Exists((Cell c) => c.GetUniqueId() == cell1.GetUniqueId()) || list.Exists((Cell c) => c.GetUniqueId() == cell2.GetUniqueId());
-				bool flag2 = cell1.IsGlowingChip() || cell2.IsGlowingChip();
-				if (flag2)
+				bool swappedCellMatches = matchedCells.Exists((Cell c) => c.GetUniqueId() == cell1.GetUniqueId()) || matchedCells.Exists((Cell c) => c.GetUniqueId() == cell2.GetUniqueId());
+				bool hasGlowingChip = cell1.IsGlowingChip() || cell2.IsGlowingChip();
+				if (hasGlowingChip)
 				{
 					if (cell1.IsGlowingChip())
 					{
@@ -512,7 +512,7 @@ public class MatchBoard : ZActionWorker
 				CCellSwapAction action;
 				// A swap that neither forms a match with either cell nor involves a glowing chip
 				// uses no move.
-				if ((list.Count == 0 || !flag) && !flag2)
+				if ((matchedCells.Count == 0 || !swappedCellMatches) && !hasGlowingChip)
 				{
 					action = new CCellSwapAction(this, cell1, cell2, true, true);
 				}
@@ -522,11 +522,11 @@ public class MatchBoard : ZActionWorker
 					this.UseMove();
 					action = new CCellSwapAction(this, cell1, cell2, false, true);
 					// Only swapped cells that are part of a match go into JustSwapedCells.
-					if (list.Contains(cell1))
+					if (matchedCells.Contains(cell1))
 					{
 						this.JustSwapedCells.Add(cell1);
 					}
-					if (list.Contains(cell2))
+					if (matchedCells.Contains(cell2))
 					{
 						this.JustSwapedCells.Add(cell2);
 					}
@@ -586,14 +586,14 @@ public class MatchBoard : ZActionWorker
         Singleton<GameManager>.Instance.EventManager.CallOnFreePowerUpClickedEvent(eventData);
         if (finishCommand == BoardValueType.BVT_AllLevelStuffCleared)
         {
-            EventData eventData2 = new EventData("OnShowGoalAchievedPopup");
-            eventData2.Data["HideButton"] = true;
-            Singleton<GameManager>.Instance.EventManager.CallOnShowGoalAchievedPopup(eventData2);
+            EventData goalAchievedData = new EventData("OnShowGoalAchievedPopup");
+            goalAchievedData.Data["HideButton"] = true;
+            Singleton<GameManager>.Instance.EventManager.CallOnShowGoalAchievedPopup(goalAchievedData);
         }
         this._finishBoardCommand = finishCommand;
-        bool flag = this.MatchCore.IsFieldContainsBombsOrAmphoras(this);
-        bool flag2 = this.BoardState == GameBoardState.GBS_BlowingAllBeforeFinish;
-        if (flag2 && !flag)
+        bool hasBombsOrAmphoras = this.MatchCore.IsFieldContainsBombsOrAmphoras(this);
+        bool alreadyBlowingAll = this.BoardState == GameBoardState.GBS_BlowingAllBeforeFinish;
+        if (alreadyBlowingAll && !hasBombsOrAmphoras)
         {
             this.PauseType = BoardPauseType.BPT_Input;
             if (finishCommand == BoardValueType.BVT_AllLevelStuffCleared)
@@ -611,7 +611,7 @@ public class MatchBoard : ZActionWorker
             this.BoardState = GameBoardState.GBS_BlowingAllBeforeFinish;
             Singleton<GameManager>.Instance.Player.LastLevelWinTrigger = true;
             this.PauseType = BoardPauseType.BPT_Input;
-            if (flag)
+            if (hasBombsOrAmphoras)
             {
                 this.MatchCore.BlowAllBombsBeforeFinish(this);
             }
@@ -650,25 +650,25 @@ public class MatchBoard : ZActionWorker
 
 	public void Reshuffle()
 	{
-		bool flag = false;
-		int num = 0;
+		bool tooFewMatches = false;
+		int attempts = 0;
 		Vector4 aRect;
 		// Regenerates up to 5 times until at least 2 cells can match. After the fifth try the last
 		// layout is kept anyway.
 		do
 		{
 			this.ReshuffleChips();
-			List<Cell> list = new List<Cell>();
+			List<Cell> matchableCells = new List<Cell>();
 			aRect = new Vector4();
 			aRect.x = this.ActiveRect.x;
 			aRect.y = this.ActiveRect.y;
 			aRect.w = this.ActiveRect.w;
 			aRect.z = this.ActiveRect.z;
-			this.MatchCore.GetCanMatch(this, list, aRect, false);
-			flag = list.Count < 2;
-			num++;
+			this.MatchCore.GetCanMatch(this, matchableCells, aRect, false);
+			tooFewMatches = matchableCells.Count < 2;
+			attempts++;
 		}
-		while (flag && num < 5);
+		while (tooFewMatches && attempts < 5);
 		// New-cell animations are added only after the final layout is chosen. Input is unpaused
 		// at the end.
 		for (int i = (int)this.ActiveRect.y; i < this.ActiveRect.w; i++)
@@ -717,16 +717,16 @@ public class MatchBoard : ZActionWorker
 
 	public void Refresh()
 	{
-		List<Cell> list = new List<Cell>();
+		List<Cell> matchedCells = new List<Cell>();
 		if (this.MatchCore != null)
 		{
-			this.MatchCore.CheckBoard(this, list);
+			this.MatchCore.CheckBoard(this, matchedCells);
 		}
 		// A found match starts another cascade step. End-of-level checks run only when nothing
 		// matched and no cell is falling.
-		if (list.Count > 0)
+		if (matchedCells.Count > 0)
 		{
-			this.OnMatch(this.RefreshType, this._lastSelCel, list);
+			this.OnMatch(this.RefreshType, this._lastSelCel, matchedCells);
 			if (this.RefreshType == global::RefreshType.RT_Humman)
 			{
 				this.MatchHandled = true;
@@ -799,19 +799,19 @@ public class MatchBoard : ZActionWorker
 			// A Challenge level is won once the active rectangle holds no chips at all.
 			if (this.MatchBoardData.LevelType == LevelType.Challenge)
 			{
-				bool flag = true;
-				for (int i = (int)this.ActiveRect.x; i < this.ActiveRect.z && flag; i++)
+				bool noChipsLeft = true;
+				for (int i = (int)this.ActiveRect.x; i < this.ActiveRect.z && noChipsLeft; i++)
 				{
-					for (int j = (int)this.ActiveRect.y; j < this.ActiveRect.w && flag; j++)
+					for (int j = (int)this.ActiveRect.y; j < this.ActiveRect.w && noChipsLeft; j++)
 					{
 						Cell cell = this.GetCell(i, j);
 						if (cell != null && cell.IsChip())
 						{
-							flag = false;
+							noChipsLeft = false;
 						}
 					}
 				}
-				if (flag)
+				if (noChipsLeft)
 				{
 					this.PauseType = BoardPauseType.BPT_Input;
 					this.BoardState = GameBoardState.GBS_Win;
@@ -869,8 +869,8 @@ public class MatchBoard : ZActionWorker
 					}
 					if (!this.MousePressed)
 					{
-						MouseEnterCellAction action2 = new MouseEnterCellAction(cellOnPoint);
-						this.AddParalelAction(action2);
+						MouseEnterCellAction enterAction = new MouseEnterCellAction(cellOnPoint);
+						this.AddParalelAction(enterAction);
 					}
 				}
 				this.SetBoardValue(BoardValueType.BVT_OnCellMouseEnter, 0, 0f, cellOnPoint.BoardPos);
@@ -934,12 +934,12 @@ public class MatchBoard : ZActionWorker
 	{
 		// Board space is 100 pixels per unit. The camera offset is removed and the result is
 		// shifted by half the design resolution, with y flipped.
-		Vector3 vector = localPos * 100f;
-		vector.x -= this.GetBoardPos().x;
-		vector.y -= this.GetBoardPos().y;
-		vector.x += UIConsts.DESIGN_RESOLUTION.x / 2f;
-		vector.y = Mathf.Abs(-UIConsts.DESIGN_RESOLUTION.y / 2f + vector.y);
-		return vector;
+		Vector3 screenPos = localPos * 100f;
+		screenPos.x -= this.GetBoardPos().x;
+		screenPos.y -= this.GetBoardPos().y;
+		screenPos.x += UIConsts.DESIGN_RESOLUTION.x / 2f;
+		screenPos.y = Mathf.Abs(-UIConsts.DESIGN_RESOLUTION.y / 2f + screenPos.y);
+		return screenPos;
 	}
 
 	public Vector3 GetBoardPos()
@@ -980,21 +980,21 @@ public class MatchBoard : ZActionWorker
 	{
 		// Removes the letterbox margins, maps the point to design resolution, adds the camera
 		// offset, then divides by cell size to get a column and row.
-		float num = (float)Camera.main.pixelWidth / UIConsts.DESIGN_RESOLUTION.x;
-		float num2 = (float)Camera.main.pixelHeight / UIConsts.DESIGN_RESOLUTION.y;
-		pos.x -= ((float)Screen.width - num * UIConsts.DESIGN_RESOLUTION.x) / 2f;
-		pos.y -= ((float)Screen.height - num2 * UIConsts.DESIGN_RESOLUTION.y) / 2f;
-		Vector3 vector = new Vector3(pos.x / (UIConsts.DESIGN_RESOLUTION.x * num), pos.y / (UIConsts.DESIGN_RESOLUTION.y * num2), 1f);
-		Vector3 a = new Vector3(vector.x * UIConsts.DESIGN_RESOLUTION.x, vector.y * UIConsts.DESIGN_RESOLUTION.y, 0f);
-		Vector3 vector2 = a + this.GetBoardPos() - new Vector3((float)MatchConsts.HALF_CELL_SIZE.x, (float)MatchConsts.HALF_CELL_SIZE.y, 0f);
-		vector2.y = UIConsts.DESIGN_RESOLUTION.y - vector2.y;
-		vector2 -= new Vector3(UIConsts.DESIGN_RESOLUTION.x, UIConsts.DESIGN_RESOLUTION.y, 0f) / 2f;
-		vector2.x = vector2.x / MatchConsts.CELL_SIZE.x;
-		vector2.y = vector2.y / MatchConsts.CELL_SIZE.y;
+		float scaleX = (float)Camera.main.pixelWidth / UIConsts.DESIGN_RESOLUTION.x;
+		float scaleY = (float)Camera.main.pixelHeight / UIConsts.DESIGN_RESOLUTION.y;
+		pos.x -= ((float)Screen.width - scaleX * UIConsts.DESIGN_RESOLUTION.x) / 2f;
+		pos.y -= ((float)Screen.height - scaleY * UIConsts.DESIGN_RESOLUTION.y) / 2f;
+		Vector3 viewportPos = new Vector3(pos.x / (UIConsts.DESIGN_RESOLUTION.x * scaleX), pos.y / (UIConsts.DESIGN_RESOLUTION.y * scaleY), 1f);
+		Vector3 designPos = new Vector3(viewportPos.x * UIConsts.DESIGN_RESOLUTION.x, viewportPos.y * UIConsts.DESIGN_RESOLUTION.y, 0f);
+		Vector3 cellPos = designPos + this.GetBoardPos() - new Vector3((float)MatchConsts.HALF_CELL_SIZE.x, (float)MatchConsts.HALF_CELL_SIZE.y, 0f);
+		cellPos.y = UIConsts.DESIGN_RESOLUTION.y - cellPos.y;
+		cellPos -= new Vector3(UIConsts.DESIGN_RESOLUTION.x, UIConsts.DESIGN_RESOLUTION.y, 0f) / 2f;
+		cellPos.x = cellPos.x / MatchConsts.CELL_SIZE.x;
+		cellPos.y = cellPos.y / MatchConsts.CELL_SIZE.y;
 		// The +1 and -1 offset moves the result from the half-cell-shifted origin to board
 		// indices. The (int) cast truncates toward zero.
-		vector2 += new Vector3(1f, -1f, 0f);
-		return this.GetCell((int)vector2.x, (int)vector2.y);
+		cellPos += new Vector3(1f, -1f, 0f);
+		return this.GetCell((int)cellPos.x, (int)cellPos.y);
 	}
 
 	public Cell GetSelectCell()
