@@ -411,7 +411,7 @@ public class MatchBoard : ZActionWorker
 		FieldAreaData activeAreaData = this.MatchBoardData.ActiveAreaData;
 		// The active rectangle is centre ± HALF_AREA_SIZE * ActiveRectExtender as (left, top,
 		// right, bottom). With the default extender of 1, it is exactly one area.
-		this.ActiveRect = new Vector4(activeAreaData.Center.x - (float)MatchConsts.HALF_AREA_SIZE.x * (float)this.ActiveRectExtender, activeAreaData.Center.y - (float)MatchConsts.HALF_AREA_SIZE.y * (float)this.ActiveRectExtender, activeAreaData.Center.x + (float)MatchConsts.HALF_AREA_SIZE.x * (float)this.ActiveRectExtender, activeAreaData.Center.y + (float)MatchConsts.HALF_AREA_SIZE.y * (float)this.ActiveRectExtender);
+		this.ActiveRect = new Vector4(activeAreaData.Center.x - MatchConsts.HALF_AREA_SIZE.x * this.ActiveRectExtender, activeAreaData.Center.y - MatchConsts.HALF_AREA_SIZE.y * this.ActiveRectExtender, activeAreaData.Center.x + MatchConsts.HALF_AREA_SIZE.x * this.ActiveRectExtender, activeAreaData.Center.y + MatchConsts.HALF_AREA_SIZE.y * this.ActiveRectExtender);
 	}
 
 	public void MoveCameraToArea(int area, bool animated = true, float moveTime = 1f)
@@ -980,13 +980,13 @@ public class MatchBoard : ZActionWorker
 	{
 		// Removes the letterbox margins, maps the point to design resolution, adds the camera
 		// offset, then divides by cell size to get a column and row.
-		float scaleX = (float)Camera.main.pixelWidth / UIConsts.DESIGN_RESOLUTION.x;
-		float scaleY = (float)Camera.main.pixelHeight / UIConsts.DESIGN_RESOLUTION.y;
-		pos.x -= ((float)Screen.width - scaleX * UIConsts.DESIGN_RESOLUTION.x) / 2f;
-		pos.y -= ((float)Screen.height - scaleY * UIConsts.DESIGN_RESOLUTION.y) / 2f;
+		float scaleX = Camera.main.pixelWidth / UIConsts.DESIGN_RESOLUTION.x;
+		float scaleY = Camera.main.pixelHeight / UIConsts.DESIGN_RESOLUTION.y;
+		pos.x -= (Screen.width - scaleX * UIConsts.DESIGN_RESOLUTION.x) / 2f;
+		pos.y -= (Screen.height - scaleY * UIConsts.DESIGN_RESOLUTION.y) / 2f;
 		Vector3 viewportPos = new Vector3(pos.x / (UIConsts.DESIGN_RESOLUTION.x * scaleX), pos.y / (UIConsts.DESIGN_RESOLUTION.y * scaleY), 1f);
 		Vector3 designPos = new Vector3(viewportPos.x * UIConsts.DESIGN_RESOLUTION.x, viewportPos.y * UIConsts.DESIGN_RESOLUTION.y, 0f);
-		Vector3 cellPos = designPos + this.GetBoardPos() - new Vector3((float)MatchConsts.HALF_CELL_SIZE.x, (float)MatchConsts.HALF_CELL_SIZE.y, 0f);
+		Vector3 cellPos = designPos + this.GetBoardPos() - new Vector3(MatchConsts.HALF_CELL_SIZE.x, MatchConsts.HALF_CELL_SIZE.y, 0f);
 		cellPos.y = UIConsts.DESIGN_RESOLUTION.y - cellPos.y;
 		cellPos -= new Vector3(UIConsts.DESIGN_RESOLUTION.x, UIConsts.DESIGN_RESOLUTION.y, 0f) / 2f;
 		cellPos.x = cellPos.x / MatchConsts.CELL_SIZE.x;
