@@ -472,7 +472,7 @@ public class MatchBoard : ZActionWorker
 		{
 			this.MatchBoardData.ActiveArea = 0;
 		}
-		this.MoveCameraToArea(this.MatchBoardData.ActiveArea, true, 1f);
+		this.MoveCameraToArea(this.MatchBoardData.ActiveArea, true, BOARD_MOVE_TIME);
 	}
 
 	public bool SwapCell(Cell cell1, Cell cell2)
