@@ -64,22 +64,22 @@ public class MapScript : MonoBehaviour
             // maxLevel + 2 becomes the current Zone and sets MaxPoint. For example, with maxLevel
             // 10, any zone whose PointA is 12 or less qualifies.
             if (Zones.Count > 0) {
-                List<MapZoneData> list = Singleton<GameManager>.Instance.GameData.XMLmapData.Zones;
+                List<MapZoneData> mapZones = Singleton<GameManager>.Instance.GameData.XMLmapData.Zones;
                 int maxLevel = Singleton<GameManager>.Instance.Settings.User.GetMaxLevel();
                 int add = 2;
-                for (int i = list.Count - 1; i >= 0; i--) {
-                    int pointA = list[i].PointA;
+                for (int i = mapZones.Count - 1; i >= 0; i--) {
+                    int pointA = mapZones[i].PointA;
                     if (pointA <= maxLevel + add) {
                         Zone = i;
-                        MaxPoint = list[i].PointB;
+                        MaxPoint = mapZones[i].PointB;
                         break;
                     }
                     // Only zones above the current one reach this point. Their children get z = y
                     // / 100, so higher sprites sit further back. A child at y = 250 gets z = 2.5.
-                    foreach (Transform transform in Zones[i].transform) {
-                        Vector3 localPosition = transform.localPosition;
+                    foreach (Transform child in Zones[i].transform) {
+                        Vector3 localPosition = child.localPosition;
                         localPosition.z = localPosition.y / 100f;
-                        transform.localPosition = localPosition;
+                        child.localPosition = localPosition;
                     }
                 }
                 // Zones 0 through Zone inclusive are destroyed and their slots set to null.
@@ -110,19 +110,19 @@ public class MapScript : MonoBehaviour
 
     public void OnQuestCompleted(EventData e)
     {
-        string value2 = (string)e.Data["quest"];
+        string questId = (string)e.Data["quest"];
         Debug.Log("OnCompleteQuest");
-        SetMapValue(MapValueType.MVT_QuestCompleted, 0, 0f, value2, default(Vector2));
+        SetMapValue(MapValueType.MVT_QuestCompleted, 0, 0f, questId, default(Vector2));
     }
 
     public void OnUpgradeUnlocked(EventData e)
     {
-        string value2 = (string)e.Data["upgrade"];
-        SetMapValue(MapValueType.MVT_UpgradeUnlocked, 0, 0f, value2, default(Vector2));
+        string upgradeId = (string)e.Data["upgrade"];
+        SetMapValue(MapValueType.MVT_UpgradeUnlocked, 0, 0f, upgradeId, default(Vector2));
         
         // Unlocking "Casino" queues tutorial "23", the same flag that keeps the slot machine
         // bubble visible in CreateSlotMachinePopup.
-        if (value2 == "Casino") {
+        if (upgradeId == "Casino") {
             Singleton<GameManager>.Instance.ShowTutorialDelayed("23", 3f, false);            
         }
     }
@@ -151,16 +151,16 @@ public class MapScript : MonoBehaviour
         _height = (float)Singleton<GameManager>.Instance.GameData.XMLmapData.Height;
         // The half-width of the view is taken as 4/3 of the orthographic size. With size 10 and a
         // map 100 wide, the camera x is kept between 13.33 and 86.67.
-        float num = 4f / 3f;
-        _minX = num * ACamera.orthographicSize;
-        _maxX = _width - num * ACamera.orthographicSize;
+        float aspect = 4f / 3f;
+        _minX = aspect * ACamera.orthographicSize;
+        _maxX = _width - aspect * ACamera.orthographicSize;
         _minY = ACamera.orthographicSize;
         _maxY = _height - ACamera.orthographicSize;
         // The saved camera position is clamped into the bounds just computed, so the bounds must
         // be set first.
-        Vector2 vector = ValidatePoint(new Vector2((float)Singleton<GameManager>.Instance.Settings.User.MapLastPosX, 
-                                                   (float)Singleton<GameManager>.Instance.Settings.User.MapLastPosY));
-        ACamera.transform.position = new Vector3(vector.x, vector.y, ACamera.transform.position.z);
+        Vector2 cameraPos = ValidatePoint(new Vector2((float)Singleton<GameManager>.Instance.Settings.User.MapLastPosX, 
+                                                      (float)Singleton<GameManager>.Instance.Settings.User.MapLastPosY));
+        ACamera.transform.position = new Vector3(cameraPos.x, cameraPos.y, ACamera.transform.position.z);
         
         CreateBlacksmithPopup();
         CreateArtifactsPopup();
@@ -196,9 +196,9 @@ public class MapScript : MonoBehaviour
         // The world position is recomputed every frame. Strategies are notified only when it
         // changes.
         _downScreenPos = Input.mousePosition;
-        Vector2 vector = ACamera.ScreenToWorldPoint(_downScreenPos);
-        if (vector != _downGamePos) {
-            OnMouseMove(vector);
+        Vector2 worldPos = ACamera.ScreenToWorldPoint(_downScreenPos);
+        if (worldPos != _downGamePos) {
+            OnMouseMove(worldPos);
         }
         // Presses are ignored while a window is open or the pointer is over UI. Releases below are
         // not gated, so a drag that began on the map always gets its release.
@@ -261,8 +261,8 @@ public class MapScript : MonoBehaviour
 
         Dictionary<string, MapBubble>.Enumerator enumerator = NewQuestBubbles.GetEnumerator();
         while (enumerator.MoveNext()) {
-            KeyValuePair<string, MapBubble> keyValuePair2 = enumerator.Current;
-            if (keyValuePair2.Value.IsMouseOver()) {
+            KeyValuePair<string, MapBubble> newQuestBubble = enumerator.Current;
+            if (newQuestBubble.Value.IsMouseOver()) {
                 return;
             }
         }
@@ -342,10 +342,10 @@ public class MapScript : MonoBehaviour
     private void CreateBlacksmithPopup()
     {
         // The bubble is created at the origin first and moved after InitBubble.
-        GameObject gameObject = Instantiate(BlacksmithBubblePrefab, new Vector3(0f, 0f, -4f), Quaternion.identity) as GameObject;
-        _blacksmithPopup = gameObject.GetComponent<MapBubble>();
+        GameObject bubbleObject = Instantiate(BlacksmithBubblePrefab, new Vector3(0f, 0f, -4f), Quaternion.identity) as GameObject;
+        _blacksmithPopup = bubbleObject.GetComponent<MapBubble>();
         _blacksmithPopup.InitBubble("blacksmith", true, true);
-        gameObject.transform.position = MapConsts.BLACKSMITH_POSITION;
+        bubbleObject.transform.position = MapConsts.BLACKSMITH_POSITION;
         _blacksmithPopup.OnClickBubble += OnBlacksmithClicked;
         if (Singleton<GameManager>.Instance.Settings.GetUpgradeProgress("Blacksmith") >= 0) {
             _blacksmithPopup.ShowBubbleForce();
@@ -359,20 +359,20 @@ public class MapScript : MonoBehaviour
         if (Singleton<GameManager>.Instance.Settings.User.GetMaxLevel() <= 1) {
             return;
         }
-        GameObject gameObject = Instantiate(ArtifactsBubblePrefab, new Vector3(0f, 0f, -4f), Quaternion.identity) as GameObject;        
-        _artifactsPopup = gameObject.GetComponent<MapBubble>();
+        GameObject bubbleObject = Instantiate(ArtifactsBubblePrefab, new Vector3(0f, 0f, -4f), Quaternion.identity) as GameObject;        
+        _artifactsPopup = bubbleObject.GetComponent<MapBubble>();
         _artifactsPopup.InitBubble("artifacts", true, true);
-        gameObject.transform.position = MapConsts.ARTIFACTS_POSITION;
+        bubbleObject.transform.position = MapConsts.ARTIFACTS_POSITION;
         _artifactsPopup.OnClickBubble += OnArtifactsClicked;
         _artifactsPopup.ShowBubbleForce();
     }
 
     private void CreateSlotMachinePopup()
     {
-        GameObject gameObject = Instantiate(SlotMachineBubblePrefab, new Vector3(0f, 0f, -4f), Quaternion.identity) as GameObject;
-        _smachinePopup = gameObject.GetComponent<MapBubble>();
+        GameObject bubbleObject = Instantiate(SlotMachineBubblePrefab, new Vector3(0f, 0f, -4f), Quaternion.identity) as GameObject;
+        _smachinePopup = bubbleObject.GetComponent<MapBubble>();
         _smachinePopup.InitBubble("slot_machine", true, true);
-        gameObject.transform.position = MapConsts.SLOT_MACHINE_POSITION;
+        bubbleObject.transform.position = MapConsts.SLOT_MACHINE_POSITION;
         _smachinePopup.OnClickBubble += OnSlotMachineClicked;
         _smachinePopup.ShowBubbleForce();
         // The bubble is shown above and then shown or hidden here. It stays visible once Casino is
@@ -536,15 +536,15 @@ public class MapScript : MonoBehaviour
     public void TryRemoveArrowFromPoint()
     {
         // Expects a map point keyed "1" to be present in Points.
-        Transform transform = Points["1"].transform.Find("arrow");
-        if (transform == null) {
+        Transform arrow = Points["1"].transform.Find("arrow");
+        if (arrow == null) {
             return;
         }
-        ArrowScript component = transform.transform.GetComponent<ArrowScript>();
-        component.HideArrow();
+        ArrowScript arrowScript = arrow.transform.GetComponent<ArrowScript>();
+        arrowScript.HideArrow();
         // The 0.6 s delay lets the hide animation play before the object is removed. The other
         // arrows use the same delay.
-        Destroy(transform.gameObject, 0.6f);
+        Destroy(arrow.gameObject, 0.6f);
     }
 
     public void CallBlacksmithWindow()
@@ -677,8 +677,8 @@ public class MapScript : MonoBehaviour
         if (Zones[zone] == null) {
             return;
         }
-        GameObject gameObject = Zones[zone].transform.Find(aname).gameObject;
-        LeanTween.alpha(gameObject, 0f, 0.5f);
+        GameObject cloud = Zones[zone].transform.Find(aname).gameObject;
+        LeanTween.alpha(cloud, 0f, 0.5f);
     }
 
     private void RemoveCloudForce(int zone, string aname)
@@ -686,11 +686,11 @@ public class MapScript : MonoBehaviour
         if (Zones[zone] == null) {
             return;
         }
-        GameObject gameObject = Zones[zone].transform.Find(aname).gameObject;
+        GameObject cloud = Zones[zone].transform.Find(aname).gameObject;
         // Destroy takes effect only at the end of the frame. Detaching the cloud first keeps a
         // later Find on the zone from returning it again.
-        gameObject.transform.SetParent(null);
-        Destroy(gameObject);
+        cloud.transform.SetParent(null);
+        Destroy(cloud);
     }
 
     public void UpdateGold()
