@@ -147,8 +147,8 @@ public class MapScript : MonoBehaviour
         // is then matched to it.
         ACamera.orthographicSize = ACamera.orthographicSize / SCALE_COEF;
         UICamera.orthographicSize = ACamera.orthographicSize;
-        _width = (float)Singleton<GameManager>.Instance.GameData.XMLmapData.Width;
-        _height = (float)Singleton<GameManager>.Instance.GameData.XMLmapData.Height;
+        _width = Singleton<GameManager>.Instance.GameData.XMLmapData.Width;
+        _height = Singleton<GameManager>.Instance.GameData.XMLmapData.Height;
         // The half-width of the view is taken as 4/3 of the orthographic size. With size 10 and a
         // map 100 wide, the camera x is kept between 13.33 and 86.67.
         float aspect = 4f / 3f;
@@ -158,8 +158,8 @@ public class MapScript : MonoBehaviour
         _maxY = _height - ACamera.orthographicSize;
         // The saved camera position is clamped into the bounds just computed, so the bounds must
         // be set first.
-        Vector2 cameraPos = ValidatePoint(new Vector2((float)Singleton<GameManager>.Instance.Settings.User.MapLastPosX, 
-                                                      (float)Singleton<GameManager>.Instance.Settings.User.MapLastPosY));
+        Vector2 cameraPos = ValidatePoint(new Vector2(Singleton<GameManager>.Instance.Settings.User.MapLastPosX, 
+                                                      Singleton<GameManager>.Instance.Settings.User.MapLastPosY));
         ACamera.transform.position = new Vector3(cameraPos.x, cameraPos.y, ACamera.transform.position.z);
         
         CreateBlacksmithPopup();
