@@ -101,7 +101,7 @@ public class ScoreDock : MonoBehaviour
 		
 		GameObject popup = null;
 		Text 	   text  = null;
-		GameObject t     = null;
+		GameObject textObject = null;
 		if (dontNeedAnim == false)
 		{
 			popup = Instantiate(_popupPrefab, transform.position, transform.rotation)
@@ -109,8 +109,8 @@ public class ScoreDock : MonoBehaviour
 			popup.transform.SetParent(transform.parent.transform.parent, false);
 			popup.transform.localPosition = pos;
 			
-			t    = popup.transform.Find("Text").gameObject;
-			text = t.GetComponent<Text>();
+			textObject = popup.transform.Find("Text").gameObject;
+			text = textObject.GetComponent<Text>();
 			if (txtPopup == string.Empty)
 			{
 				text.text    = string.Format("+{0}", points);
@@ -135,24 +135,24 @@ public class ScoreDock : MonoBehaviour
 		{			
 			LeanTween.moveLocal(popup, pos + POINTS_POPUP_ANIM_END_OFFSET, 1.0f)
 				.setEase(LeanTweenType.easeOutQuad);
-			GameObject p = Instantiate(_popupPrefabParticle, transform.position, transform.rotation)
+			GameObject particle = Instantiate(_popupPrefabParticle, transform.position, transform.rotation)
 				as GameObject;
-			p.transform.SetParent(gameObject.transform, false);				
+			particle.transform.SetParent(gameObject.transform, false);				
 			// The particle is parented to this dock, not to the popup's parent, so the position is
 			// shifted by this dock's local offset to land on the same spot.
 			pos += transform.localPosition * -1;
-			p.transform.localPosition = pos;
+			particle.transform.localPosition = pos;
 			
-			List<Vector3> points1 = Singleton<GameManager>.Instance.GameData.XMLSplineData[string.Format("chip_get_{0}", Random.Range(1, 4))];
-			MoveSplineAction act = new MoveSplineAction(p, points1, pos, Vector3.zero, 1f);
+			List<Vector3> splinePoints = Singleton<GameManager>.Instance.GameData.XMLSplineData[string.Format("chip_get_{0}", Random.Range(1, 4))];
+			MoveSplineAction act = new MoveSplineAction(particle, splinePoints, pos, Vector3.zero, 1f);
 			_worker.AddParalelAction(act);
 			
 			// Fade in over 0.2 s, hold, then fade out starting at 0.75 s; the popup itself is
 			// destroyed at 1.1 s, after both fades end.
-			LeanTween.textAlpha(t.GetComponent<RectTransform>(), 1f, 0.2f);
-			LeanTween.textAlpha(t.GetComponent<RectTransform>(), 0f, 0.2f).setDelay(0.75f);
+			LeanTween.textAlpha(textObject.GetComponent<RectTransform>(), 1f, 0.2f);
+			LeanTween.textAlpha(textObject.GetComponent<RectTransform>(), 0f, 0.2f).setDelay(0.75f);
 			Destroy(popup.gameObject, 1.1f);
-			Destroy(p.gameObject, 2.0f);
+			Destroy(particle.gameObject, 2.0f);
 		}
 	}
 
@@ -264,13 +264,13 @@ public class ScoreDock : MonoBehaviour
 		
 		// The localised template must contain "{0}"; it is replaced with each star's threshold.
 		string old = Localer.GetText("PointsNeeded");
-        int num = 0;
+        int pointsNeeded = 0;
         for (int i = 0; i < 3; i++)
         {
             PopupTrigger popupTrigger = transform.Find("SPP_" + i).GetComponent<PopupTrigger>();
             PopupTriggers.Add(popupTrigger);
-            num = Singleton<GameManager>.Instance.Player.MatchBoardData.Scores.StarPointsNeeded[i];
-			string hint = old.Replace("{0}", num.ToString());
+            pointsNeeded = Singleton<GameManager>.Instance.Player.MatchBoardData.Scores.StarPointsNeeded[i];
+			string hint = old.Replace("{0}", pointsNeeded.ToString());
 			popupTrigger.SetText(hint + " " + Localer.GetText("pts"));
 
 			popupTrigger.GetPopupScript().DirectionX = -1;
