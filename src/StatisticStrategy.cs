@@ -105,9 +105,9 @@ public class StatisticStrategy : IBoardStrategy
             CommitLevelResources();
             Debug.Log("You are out of moves!!!!!");
             board.BoardState = GameBoardState.GBS_Failed;
-            EventData data1 = new EventData("OnOpenFormNeededEvent");
-            data1.Data["form"] = UIConsts.FORM_ID.RESURRECT_WINDOW;
-            Singleton<GameManager>.Instance.EventManager.CallOnOpenFormNeededEvent(data1);
+            EventData data = new EventData("OnOpenFormNeededEvent");
+            data.Data["form"] = UIConsts.FORM_ID.RESURRECT_WINDOW;
+            Singleton<GameManager>.Instance.EventManager.CallOnOpenFormNeededEvent(data);
         }
         else if (type == BoardValueType.BVT_NoMoreMove)
         {
@@ -228,8 +228,8 @@ public class StatisticStrategy : IBoardStrategy
                     if (cell.BlockerGameObject != null)
                     {
                         // Assumes every BlockerGameObject carries a Blocker component.
-                        TileType tt = cell.BlockerGameObject.GetComponent<Blocker>().BlockerType;
-                        if (tt == TileType.TT_Crate || tt == TileType.TT_Dirt || tt == TileType.TT_TopDirt)
+                        TileType blockerType = cell.BlockerGameObject.GetComponent<Blocker>().BlockerType;
+                        if (blockerType == TileType.TT_Crate || blockerType == TileType.TT_Dirt || blockerType == TileType.TT_TopDirt)
                         {
                             board.MatchBoardData.BadgeStatistic.TotalCrates++;
                             board.MatchBoardData.AreaData[cell.AreaIndex].BadgeStatistic.TotalCrates++;
