@@ -796,20 +796,20 @@ public class ObstaclesStrategy : IBoardStrategy
 		{
 			if(cell.CellGameObject != null)
 			{
-				SpriteRenderer component = cell.CellGameObject.GetComponent<SpriteRenderer>();
-				if(component != null && component.sprite != null)
+				SpriteRenderer cellRenderer = cell.CellGameObject.GetComponent<SpriteRenderer>();
+				if(cellRenderer != null && cellRenderer.sprite != null)
 				{
 					// A copy of the old sprite stays on top and fades out, so the new art shows
 					// through without a jump.
 					GameObject cloneObj = new GameObject();
-					cloneObj.transform.position = component.transform.position;
-					cloneObj.transform.localScale = component.transform.localScale;
+					cloneObj.transform.position = cellRenderer.transform.position;
+					cloneObj.transform.localScale = cellRenderer.transform.localScale;
 					SpriteRenderer cloneRender = cloneObj.AddComponent<SpriteRenderer>();
-					cloneRender.sprite = component.sprite;
-					cloneRender.sortingLayerName = component.sortingLayerName;
-					cloneRender.sortingOrder = component.sortingOrder;
+					cloneRender.sprite = cellRenderer.sprite;
+					cloneRender.sortingLayerName = cellRenderer.sortingLayerName;
+					cloneRender.sortingOrder = cellRenderer.sortingOrder;
 					// setting obstacle new texture
-					component.sprite = Sprite.Create(this._openedObstaclesTextures[obstacle.Type], component.sprite.rect, new Vector2(0.5f, 0.5f), component.sprite.pixelsPerUnit);
+					cellRenderer.sprite = Sprite.Create(this._openedObstaclesTextures[obstacle.Type], cellRenderer.sprite.rect, new Vector2(0.5f, 0.5f), cellRenderer.sprite.pixelsPerUnit);
 					// destroying clone sprite
 					if(animated)
 					{
