@@ -536,7 +536,7 @@ public class ObstaclesStrategy : IBoardStrategy
 		else if(type == BoardValueType.BVT_UnlockPortalLockedArea)
 		{
 			// A zero boardPos asks for the animated reveal; any other position reveals at once.
-			this.UnlockLockedArea((int)id, (int)value, boardPos == BoardPos.Zero);
+			this.UnlockLockedArea(id, (int)value, boardPos == BoardPos.Zero);
 		}
 		else if(type == BoardValueType.BVT_OnCellMouseEnter)
 		{
@@ -897,7 +897,7 @@ public class ObstaclesStrategy : IBoardStrategy
 		GameData.ItemType itemType = GameData.GetInventoryItemFromString(itemName);
 		GameObject itemObj = MatchAnimFabrik.InstantiateInventoryItem(itemType, this._boardGameObject);
 		itemObj.GetComponent<SpriteRenderer>().sortingLayerName = Consts.SORTING_LAYER_TOPEFFECTS;
-		itemObj.transform.position = (Vector3)this._board.GetBoardPos() / 100.0f;
+		itemObj.transform.position = this._board.GetBoardPos() / 100.0f;
 		switch(obstacle.Type)
 		{
 			case "lians":
