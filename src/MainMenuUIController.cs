@@ -32,15 +32,15 @@ public class MainMenuUIController : BaseUIController
 
     private void UpdateUserButton()
     {
-        string name = Singleton<GameManager>.Instance.Settings.User.Name;
-        if (name == "default")
+        string userName = Singleton<GameManager>.Instance.Settings.User.Name;
+        if (userName == "default")
         {
             UserButton.SetActive(value: false);
         }
         else
         {
             UserButton.SetActive(value: true);
-            UserButton.transform.Find("Text").GetComponent<Text>().text = string.Format(Localer.GetText("WelcomeUser"), name);
+            UserButton.transform.Find("Text").GetComponent<Text>().text = string.Format(Localer.GetText("WelcomeUser"), userName);
         }
     }
 
@@ -99,9 +99,9 @@ public class MainMenuUIController : BaseUIController
         WWW loader = new WWW(finalPath);
         yield return loader;
         Sprite logoSprite = Sprite.Create(loader.texture, new Rect(0f, 0f, loader.texture.width, loader.texture.height), new Vector2(0f, 0f));
-        Image component = base.transform.Find("MGLogo").GetComponent<Image>();
-        component.sprite = logoSprite;
-        component.SetNativeSize();
+        Image logoImage = base.transform.Find("MGLogo").GetComponent<Image>();
+        logoImage.sprite = logoSprite;
+        logoImage.SetNativeSize();
     }
 
     private void OpenNewUserWindow()
