@@ -133,10 +133,10 @@ public class PowerUpStrategy : IBoardStrategy
 
             bool waitForMouseUp = true;
 
-            EventData data2 = new EventData("OnPowerUpDropedOnFieldEvent");
-            data2.Data["type"] = (int)aPT;
-            data2.Data["waitformouseup"] = waitForMouseUp;
-            GameManager.Instance.EventManager.CallOnPowerUpDropedOnFieldEvent(data2);
+            EventData dropData = new EventData("OnPowerUpDropedOnFieldEvent");
+            dropData.Data["type"] = (int)aPT;
+            dropData.Data["waitformouseup"] = waitForMouseUp;
+            GameManager.Instance.EventManager.CallOnPowerUpDropedOnFieldEvent(dropData);
         }
     }
 
