@@ -87,12 +87,12 @@ public class PowerupBuyWindowUIController : BaseUIController
 		_effectsPoses.Add(GameData.PowerUpType.Morningstar, new Vector3(-477f, -98f));
 		_effectsPoses.Add(GameData.PowerUpType.Tornado, new Vector3(-477f, -174f));
 		_effectsPoses.Add(GameData.PowerUpType.Fire, new Vector3(-477f, -264f));
-		Transform transform = base.transform.Find("PowerupBuyFon");
-		_fon = ((Component)transform).gameObject;
-		_nameText = ((Component)transform.Find("NameText")).GetComponent<Text>();
-		_descriptionText = ((Component)transform.Find("DescriptionText")).GetComponent<Text>();
-		_costText = ((Component)transform.Find("CostText")).GetComponent<Text>();
-		_Icon = ((Component)transform.Find("Icon")).GetComponent<Image>();
+		Transform fonTransform = base.transform.Find("PowerupBuyFon");
+		_fon = ((Component)fonTransform).gameObject;
+		_nameText = ((Component)fonTransform.Find("NameText")).GetComponent<Text>();
+		_descriptionText = ((Component)fonTransform.Find("DescriptionText")).GetComponent<Text>();
+		_costText = ((Component)fonTransform.Find("CostText")).GetComponent<Text>();
+		_Icon = ((Component)fonTransform.Find("Icon")).GetComponent<Image>();
 		_powerupBuyButton = ((Component)base.transform.Find("PowerupBuyButton")).GetComponent<UIButton>();
 		_resurrectPatch = ((Component)base.transform.Find("ResurrectPatch")).gameObject;
 		_resurrectPatch.SetActive(false);
@@ -116,23 +116,23 @@ public class PowerupBuyWindowUIController : BaseUIController
 		if (_popupPrefab == null) {
 			_popupPrefab = Resources.Load("Prefabs/UI/powerup_buy/PowerupBuyPlus1Anim", typeof(GameObject)) as GameObject;
 		}
-		GameObject gameObject = Object.Instantiate(_popupPrefab, base.transform.position, base.transform.rotation) as GameObject;
-		gameObject.transform.SetParent(base.transform.parent, false);
-		Vector3 vector = _effectsPoses[_powerupType];
-		gameObject.transform.localPosition = vector;
-		GameObject gameObject2 = gameObject.transform.Find("Text").gameObject;
+		GameObject effect = Object.Instantiate(_popupPrefab, base.transform.position, base.transform.rotation) as GameObject;
+		effect.transform.SetParent(base.transform.parent, false);
+		Vector3 startPosition = _effectsPoses[_powerupType];
+		effect.transform.localPosition = startPosition;
+		GameObject effectText = effect.transform.Find("Text").gameObject;
 		// The "+1" effect rises 70 units over 1 s, fades in and then out, and is destroyed at 1.1
 		// s, after the tweens end.
-		LeanTween.moveLocal(gameObject, vector + BUY_POWERUP_EFFECT_DISTANCE, 1f).setEase(LeanTweenType.easeOutQuad);
-		LeanTween.textAlpha(gameObject2.GetComponent<RectTransform>(), 1f, 0.2f);
-		LeanTween.textAlpha(gameObject2.GetComponent<RectTransform>(), 0f, 0.2f).setDelay(0.75f);
-		Object.Destroy(gameObject, 1.1f);
+		LeanTween.moveLocal(effect, startPosition + BUY_POWERUP_EFFECT_DISTANCE, 1f).setEase(LeanTweenType.easeOutQuad);
+		LeanTween.textAlpha(effectText.GetComponent<RectTransform>(), 1f, 0.2f);
+		LeanTween.textAlpha(effectText.GetComponent<RectTransform>(), 0f, 0.2f).setDelay(0.75f);
+		Object.Destroy(effect, 1.1f);
 		Singleton<GameManager>.Instance.Settings.User.RemoveGold(_cost);
-		int value = Singleton<GameManager>.Instance.Settings.User.PowerUpCounter[_powerupType];
-		value++;
-		Singleton<GameManager>.Instance.Settings.User.PowerUpCounter[_powerupType] = value;
-		EventData eventData2 = new EventData("OnPowerUpChangedEvent");
-		Singleton<GameManager>.Instance.EventManager.CallOnPowerUpChangedEvent(eventData2);
+		int count = Singleton<GameManager>.Instance.Settings.User.PowerUpCounter[_powerupType];
+		count++;
+		Singleton<GameManager>.Instance.Settings.User.PowerUpCounter[_powerupType] = count;
+		EventData powerUpEvent = new EventData("OnPowerUpChangedEvent");
+		Singleton<GameManager>.Instance.EventManager.CallOnPowerUpChangedEvent(powerUpEvent);
 		// Rechecks gold after spending, so the next press may send the player to the shop instead.
 		UpdateBuyButton();
 		if (_oneBoots) {
