@@ -88,13 +88,13 @@ public class PowerupBuyWindowUIController : BaseUIController
 		_effectsPoses.Add(GameData.PowerUpType.Tornado, new Vector3(-477f, -174f));
 		_effectsPoses.Add(GameData.PowerUpType.Fire, new Vector3(-477f, -264f));
 		Transform fonTransform = base.transform.Find("PowerupBuyFon");
-		_fon = ((Component)fonTransform).gameObject;
-		_nameText = ((Component)fonTransform.Find("NameText")).GetComponent<Text>();
-		_descriptionText = ((Component)fonTransform.Find("DescriptionText")).GetComponent<Text>();
-		_costText = ((Component)fonTransform.Find("CostText")).GetComponent<Text>();
-		_Icon = ((Component)fonTransform.Find("Icon")).GetComponent<Image>();
-		_powerupBuyButton = ((Component)base.transform.Find("PowerupBuyButton")).GetComponent<UIButton>();
-		_resurrectPatch = ((Component)base.transform.Find("ResurrectPatch")).gameObject;
+		_fon = fonTransform.gameObject;
+		_nameText = fonTransform.Find("NameText").GetComponent<Text>();
+		_descriptionText = fonTransform.Find("DescriptionText").GetComponent<Text>();
+		_costText = fonTransform.Find("CostText").GetComponent<Text>();
+		_Icon = fonTransform.Find("Icon").GetComponent<Image>();
+		_powerupBuyButton = base.transform.Find("PowerupBuyButton").GetComponent<UIButton>();
+		_resurrectPatch = base.transform.Find("ResurrectPatch").gameObject;
 		_resurrectPatch.SetActive(false);
 		base.gameObject.SetActive(false);
 	}
