@@ -131,16 +131,16 @@ public class PlayWindowUIController : BaseUIController
 				_pointPos.y = (float)e.Data["y"];
 			}
 			LevelText.text = Localer.GetText("level") + " " + _level;
-			MatchLevelInfo value = null;
+			MatchLevelInfo levelInfo = null;
 			// Cached level info is used when present; otherwise the map is parsed from XML,
 			// indexed by level minus one, so levels are 1-based here.
-			Singleton<GameManager>.Instance.Settings.LevelsInfo.TryGetValue(_level, out value);
-			if (value == null) {
+			Singleton<GameManager>.Instance.Settings.LevelsInfo.TryGetValue(_level, out levelInfo);
+			if (levelInfo == null) {
 				// OnMapLoadComplete must have filled _pointsForStars before UpdateStars and Refill
 				// run below, which index it up to 2.
 				new MatchMapDataLoader(Singleton<GameManager>.Instance.GameData.XMLmapData.Items[_level - 1].Level, OnMapLoadComplete, _level);
 			} else {
-				OnMapLoadComplete(value);
+				OnMapLoadComplete(levelInfo);
 			}
 			CaptionTexts[0].text = Localer.GetText("TreasureChests");
 			CaptionTexts[1].text = Localer.GetText("ResourceVeins");
@@ -191,19 +191,19 @@ public class PlayWindowUIController : BaseUIController
 	{
 		_starsBacks.SetActive(true);
 		int stars = Singleton<GameManager>.Instance.Settings.User.MapPointsData[_level.ToString()].Stars;
-		int num = 0;
-		for (num = 0; num < stars; num++) {
-			_stars[num].SetActive(true);
-			Color color = _stars[num].GetComponent<Image>().color;
+		int starIndex = 0;
+		for (starIndex = 0; starIndex < stars; starIndex++) {
+			_stars[starIndex].SetActive(true);
+			Color color = _stars[starIndex].GetComponent<Image>().color;
 			color.a = 255f;
-			_stars[num].GetComponent<Image>().color = color;
-			_stars[num].GetComponent<PopupTrigger>().SetText(_pointsForStars[num] + " " + Localer.GetText("pts"));
+			_stars[starIndex].GetComponent<Image>().color = color;
+			_stars[starIndex].GetComponent<PopupTrigger>().SetText(_pointsForStars[starIndex] + " " + Localer.GetText("pts"));
 		}
-		for (int i = num; i < 3; i++) {
+		for (int i = starIndex; i < 3; i++) {
 			_stars[i].SetActive(true);
-			Color color2 = _stars[i].GetComponent<Image>().color;
-			color2.a = 0f;
-			_stars[i].GetComponent<Image>().color = color2;
+			Color color = _stars[i].GetComponent<Image>().color;
+			color.a = 0f;
+			_stars[i].GetComponent<Image>().color = color;
 			_stars[i].GetComponent<PopupTrigger>().SetText(_pointsForStars[i] + " " + Localer.GetText("pts"));
 		}
 		if (stars >= 3) {
@@ -226,8 +226,8 @@ public class PlayWindowUIController : BaseUIController
 				Vector3 localPosition = _targetScorePopups[k].transform.localPosition;
 				localPosition.x = _stars[stars].transform.localPosition.x;
 				_targetScorePopups[k].transform.localPosition = localPosition;
-				Text component = _targetScorePopups[k].transform.Find("Score").GetComponent<Text>();
-				component.text = _pointsForStars[stars] + " " + Localer.GetText("pts");
+				Text scoreText = _targetScorePopups[k].transform.Find("Score").GetComponent<Text>();
+				scoreText.text = _pointsForStars[stars] + " " + Localer.GetText("pts");
 			}
 		}
 	}
@@ -266,26 +266,26 @@ public class PlayWindowUIController : BaseUIController
 			_leaders.Add(item);
 			place++;
 		}
-		string name = Singleton<GameManager>.Instance.Settings.User.Name;
-		LeaderboardData item2 = default(LeaderboardData);
+		string playerName = Singleton<GameManager>.Instance.Settings.User.Name;
+		LeaderboardData userItem = default(LeaderboardData);
 		foreach (KeyValuePair<string, UserData> user in Singleton<GameManager>.Instance.Settings.Users) {
-			item2.Name = user.Key;
-			item2.UniqueId = place;
-			item2.Points = 0;
-			item2.Place = 0;
-			item2.AvatarId = Singleton<GameManager>.Instance.Settings.Users[item2.Name].AvatarId;
+			userItem.Name = user.Key;
+			userItem.UniqueId = place;
+			userItem.Points = 0;
+			userItem.Place = 0;
+			userItem.AvatarId = Singleton<GameManager>.Instance.Settings.Users[userItem.Name].AvatarId;
 			string key = _level.ToString();
 			if (user.Value.MapPointsData.ContainsKey(key)) {
-				item2.Points = user.Value.MapPointsData[key].MaxPoints;
+				userItem.Points = user.Value.MapPointsData[key].MaxPoints;
 			}
-			if (item2.Name == name) {
-				_currentUserId = item2.UniqueId;
-				item2.IsPlayer = true;
-				_leaders.Add(item2);
+			if (userItem.Name == playerName) {
+				_currentUserId = userItem.UniqueId;
+				userItem.IsPlayer = true;
+				_leaders.Add(userItem);
 				place++;
-			} else if (item2.Points > 0) {
-				item2.IsPlayer = false;
-				_leaders.Add(item2);
+			} else if (userItem.Points > 0) {
+				userItem.IsPlayer = false;
+				_leaders.Add(userItem);
 				place++;
 			}
 		}
@@ -304,32 +304,32 @@ public class PlayWindowUIController : BaseUIController
 	/// </summary>
 	private void MovePlayerUp()
 	{
-		int num = 0;
+		int playerIndex = 0;
 		for (int i = 0; i < _leaders.Count; i++) {
 			if (_leaders[i].IsPlayer) {
-				num = i;
+				playerIndex = i;
 				break;
 			}
 		}
-		for (int num2 = num - 1; num2 >= 0; num2--) {
-			if (_leaders[num2].Points <= _leaders[num2 + 1].Points) {
-				LeaderboardData value = _leaders[num2];
-				_leaders[num2] = _leaders[num2 + 1];
-				_leaders[num2 + 1] = value;
-				num = num2;
+		for (int i = playerIndex - 1; i >= 0; i--) {
+			if (_leaders[i].Points <= _leaders[i + 1].Points) {
+				LeaderboardData temp = _leaders[i];
+				_leaders[i] = _leaders[i + 1];
+				_leaders[i + 1] = temp;
+				playerIndex = i;
 				continue;
 			}
 			break;
 		}
 		for (int j = 0; j < _leaders.Count; j++) {
-			LeaderboardData value2 = _leaders[j];
-			value2.Place = j + 1;
-			_leaders[j] = value2;
+			LeaderboardData leader = _leaders[j];
+			leader.Place = j + 1;
+			_leaders[j] = leader;
 		}
 		// E.g. player at index 9: removes 4 rows starting at index 4, which puts the player at
 		// index 5, the last visible row.
-		if (num > 5) {
-			_leaders.RemoveRange(4, num - 5);
+		if (playerIndex > 5) {
+			_leaders.RemoveRange(4, playerIndex - 5);
 		}
 		if (_leaders.Count > 6) {
 			_leaders.RemoveRange(6, _leaders.Count - 6);
@@ -362,15 +362,15 @@ public class PlayWindowUIController : BaseUIController
 	/// </summary>
 	private void UpdateScrollList()
 	{
-		int num = NormToItemNumber(Scroll.value);
+		int leaderIndex = NormToItemNumber(Scroll.value);
 		for (int i = 0; i < 6; i++) {
-			if (num >= _leaders.Count) {
+			if (leaderIndex >= _leaders.Count) {
 				((Component)_scrollItems[i]).gameObject.SetActive(false);
 			} else {
 				((Component)_scrollItems[i]).gameObject.SetActive(true);
-				_scrollItems[i].InitItem(_leaders[num], num + 1);
+				_scrollItems[i].InitItem(_leaders[leaderIndex], leaderIndex + 1);
 			}
-			num++;
+			leaderIndex++;
 		}
 		SelectItem();
 	}
@@ -393,16 +393,16 @@ public class PlayWindowUIController : BaseUIController
 		_pointsForStars = new List<int>();
 		_level = -1;
 		_leaders = new List<LeaderboardData>();
-		Transform transform = base.transform.Find("PlayWindowFon");
+		Transform fonTransform = base.transform.Find("PlayWindowFon");
 		CaptionTexts = new List<Text>();
 		for (int i = 0; i < 5; i++) {
-			CaptionTexts.Add(transform.Find("CaptionText_" + i).GetComponent<Text>());
+			CaptionTexts.Add(fonTransform.Find("CaptionText_" + i).GetComponent<Text>());
 		}
 		ValueTexts = new List<Text>();
 		for (int j = 0; j < 5; j++) {
-			ValueTexts.Add(transform.Find("ValueText_" + j).GetComponent<Text>());
+			ValueTexts.Add(fonTransform.Find("ValueText_" + j).GetComponent<Text>());
 		}
-		LevelText = transform.Find("LevelText").GetComponent<Text>();
+		LevelText = fonTransform.Find("LevelText").GetComponent<Text>();
 		Values = new List<int>
 		{
 			0,
@@ -412,9 +412,9 @@ public class PlayWindowUIController : BaseUIController
 		};
 		((Component)base.transform.Find("ButtonSendAll")).gameObject.SetActive(false);
 		((Component)base.transform.Find("HeartIcon")).gameObject.SetActive(false);
-		Transform transform2 = base.transform.Find("PlayWindowPlayButton");
-		_playButtonText = transform2.Find("Text").GetComponent<Text>();
-		_playButton = transform2.GetComponent<UIButton>();
+		Transform playButtonTransform = base.transform.Find("PlayWindowPlayButton");
+		_playButtonText = playButtonTransform.Find("Text").GetComponent<Text>();
+		_playButton = playButtonTransform.GetComponent<UIButton>();
 		_playButton.GetComponent<PopupTrigger>().SetActive(false);
 		_playButton.GetComponent<PopupTrigger>().enabled = false;
 		_stars = new GameObject[3];
@@ -429,39 +429,39 @@ public class PlayWindowUIController : BaseUIController
 		for (int k = 1; k < 4; k++) {
 			_targetScorePopups.Add(((Component)base.transform.Find("PlayWindowBubble_" + k)).gameObject);
 		}
-		GoldKey = transform.Find("GoldKey").GetComponent<Image>();
-		BadgeBack = transform.Find("BadgeBack").gameObject;
+		GoldKey = fonTransform.Find("GoldKey").GetComponent<Image>();
+		BadgeBack = fonTransform.Find("BadgeBack").gameObject;
 		// The badge popup is built only while badge stages remain; otherwise _popupTrigger stays
 		// null, and OpenForm checks for that.
 		if (Singleton<GameManager>.Instance.GameData.XMLbadgesData.Count > Singleton<GameManager>.Instance.Settings.User.BadgesStage) {
-			UnityEngine.Object original = Resources.Load("Prefabs/UI/play_window/PlayWindowBadgePopup");
+			UnityEngine.Object popupPrefab = Resources.Load("Prefabs/UI/play_window/PlayWindowBadgePopup");
 			Transform parent = base.transform;
 			_popupTrigger = BadgeBack.AddComponent<PopupTrigger>();
-			_popupTrigger.SetPopupPrefab(original);
+			_popupTrigger.SetPopupPrefab(popupPrefab);
 			_popupTrigger.SetParentForPopup(parent);
 			_popupTrigger.SetTextId("badge_rules");
 			_popupTrigger.enabled = false;
-			Transform transform3 = _popupTrigger.GetPopupScript().transform;
-			((Component)transform3.Find("CountText")).GetComponent<Text>().text = Singleton<GameManager>.Instance.Settings.User.Badges.ToString();
+			Transform popupTransform = _popupTrigger.GetPopupScript().transform;
+			((Component)popupTransform.Find("CountText")).GetComponent<Text>().text = Singleton<GameManager>.Instance.Settings.User.Badges.ToString();
 			string text = Localer.GetText("BadgesNeeded");
-			Vector2 vector = Singleton<GameManager>.Instance.GameData.XMLbadgesData[Singleton<GameManager>.Instance.Settings.User.BadgesStage];
-			int num = (int)vector.x;
-			int num2 = (int)vector.y;
-			text = text.Replace("{0}", num.ToString());
-			((Component)transform3.Find("NeededText")).GetComponent<Text>().text = text;
-			((Component)transform3.Find("RewardAmount")).GetComponent<Text>().text = num2.ToString();
+			Vector2 stageData = Singleton<GameManager>.Instance.GameData.XMLbadgesData[Singleton<GameManager>.Instance.Settings.User.BadgesStage];
+			int badgesNeeded = (int)stageData.x;
+			int rewardAmount = (int)stageData.y;
+			text = text.Replace("{0}", badgesNeeded.ToString());
+			((Component)popupTransform.Find("NeededText")).GetComponent<Text>().text = text;
+			((Component)popupTransform.Find("RewardAmount")).GetComponent<Text>().text = rewardAmount.ToString();
 		}
-		Scroll = HelperFunctions.GetChildGameObject(((Component)transform).gameObject, "ScrollBar").GetComponent<Scrollbar>();
+		Scroll = HelperFunctions.GetChildGameObject(((Component)fonTransform).gameObject, "ScrollBar").GetComponent<Scrollbar>();
 		Scroll.onValueChanged.AddListener(OnScrollValueChanged);
 		_scrollItems = new List<PlayListItem>();
-		UnityEngine.Object original2 = Resources.Load("Prefabs/UI/play_window/PlayListItem");
+		UnityEngine.Object itemPrefab = Resources.Load("Prefabs/UI/play_window/PlayListItem");
 		for (int l = 0; l < 6; l++) {
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(original2);
-			gameObject.transform.SetParent(base.transform);
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = new Vector3(148f, 60f - 50f * (float)l, 0.1f);
-			gameObject.name = "Item_" + l;
-			_scrollItems.Add(gameObject.GetComponent<PlayListItem>());
+			GameObject itemObject = (GameObject)UnityEngine.Object.Instantiate(itemPrefab);
+			itemObject.transform.SetParent(base.transform);
+			itemObject.transform.localScale = Vector3.one;
+			itemObject.transform.localPosition = new Vector3(148f, 60f - 50f * (float)l, 0.1f);
+			itemObject.name = "Item_" + l;
+			_scrollItems.Add(itemObject.GetComponent<PlayListItem>());
 		}
 		if (!base.Dynamic) {
 			base.gameObject.SetActive(false);
@@ -470,15 +470,15 @@ public class PlayWindowUIController : BaseUIController
 
 	private void OnScrollValueChanged(float value)
 	{
-		int num = NormToItemNumber(Scroll.value);
+		int leaderIndex = NormToItemNumber(Scroll.value);
 		for (int i = 0; i < 6; i++) {
-			if (num >= _leaders.Count) {
+			if (leaderIndex >= _leaders.Count) {
 				((Component)_scrollItems[i]).gameObject.SetActive(false);
 			} else {
 				((Component)_scrollItems[i]).gameObject.SetActive(true);
-				_scrollItems[i].InitItem(_leaders[num], num + 1);
+				_scrollItems[i].InitItem(_leaders[leaderIndex], leaderIndex + 1);
 			}
-			num++;
+			leaderIndex++;
 		}
 		SelectItem();
 	}
@@ -493,8 +493,8 @@ public class PlayWindowUIController : BaseUIController
 			return 0;
 		}
 		int count = _leaders.Count;
-		float num = 1f / ((float)count - 6f + 0.5f);
-		return (int)(norm / num);
+		float step = 1f / ((float)count - 6f + 0.5f);
+		return (int)(norm / step);
 	}
 
 	/// <summary>
@@ -503,23 +503,23 @@ public class PlayWindowUIController : BaseUIController
 	/// </summary>
 	private float ItemNumberToNorm(int itemId)
 	{
-		int num = 0;
+		int index = 0;
 		for (int i = 0; i < _leaders.Count; i++) {
 			if (_leaders[i].UniqueId == itemId) {
-				num = i;
+				index = i;
 				break;
 			}
 		}
 		int count = _leaders.Count;
-		if (num < 6) {
+		if (index < 6) {
 			return 0f;
 		}
-		int num2 = count - num;
-		if (num2 < 6) {
-			num -= 6 - num2;
+		int rowsLeft = count - index;
+		if (rowsLeft < 6) {
+			index -= 6 - rowsLeft;
 		}
-		float num3 = 1f / ((float)count - 6f + 0.5f);
-		return (float)num * num3;
+		float step = 1f / ((float)count - 6f + 0.5f);
+		return (float)index * step;
 	}
 
 	private void Update()
