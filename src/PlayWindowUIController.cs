@@ -178,7 +178,7 @@ public class PlayWindowUIController : BaseUIController
 	private void HideLeaderboards()
 	{
 		for (int i = 0; i < 6; i++) {
-			((Component)_scrollItems[i]).gameObject.SetActive(true);
+			_scrollItems[i].gameObject.SetActive(true);
 			_scrollItems[i].DisableItem(i);
 		}
 	}
@@ -249,7 +249,7 @@ public class PlayWindowUIController : BaseUIController
 			item.Place = 0;
 			// Fake score is a percentage of the three-star target; e.g. 80 and a 5000-point target
 			// give 4000.
-			item.Points = (int)(Singleton<GameManager>.Instance.GameData.XMLfakePointsData[_level - 1].Percentages[i] * (float)_pointsForStars[2] / 100f);
+			item.Points = (int)(Singleton<GameManager>.Instance.GameData.XMLfakePointsData[_level - 1].Percentages[i] * _pointsForStars[2] / 100f);
 			// A fake player whose index equals the user's avatar gets a substitute avatar, so the
 			// same picture does not appear twice.
 			if (place == avatarId) {
@@ -365,9 +365,9 @@ public class PlayWindowUIController : BaseUIController
 		int leaderIndex = NormToItemNumber(Scroll.value);
 		for (int i = 0; i < 6; i++) {
 			if (leaderIndex >= _leaders.Count) {
-				((Component)_scrollItems[i]).gameObject.SetActive(false);
+				_scrollItems[i].gameObject.SetActive(false);
 			} else {
-				((Component)_scrollItems[i]).gameObject.SetActive(true);
+				_scrollItems[i].gameObject.SetActive(true);
 				_scrollItems[i].InitItem(_leaders[leaderIndex], leaderIndex + 1);
 			}
 			leaderIndex++;
@@ -410,24 +410,24 @@ public class PlayWindowUIController : BaseUIController
 			0,
 			0
 		};
-		((Component)base.transform.Find("ButtonSendAll")).gameObject.SetActive(false);
-		((Component)base.transform.Find("HeartIcon")).gameObject.SetActive(false);
+		base.transform.Find("ButtonSendAll").gameObject.SetActive(false);
+		base.transform.Find("HeartIcon").gameObject.SetActive(false);
 		Transform playButtonTransform = base.transform.Find("PlayWindowPlayButton");
 		_playButtonText = playButtonTransform.Find("Text").GetComponent<Text>();
 		_playButton = playButtonTransform.GetComponent<UIButton>();
 		_playButton.GetComponent<PopupTrigger>().SetActive(false);
 		_playButton.GetComponent<PopupTrigger>().enabled = false;
 		_stars = new GameObject[3];
-		_stars[0] = ((Component)base.transform.Find("PlayWindowStar_0")).gameObject;
-		_stars[1] = ((Component)base.transform.Find("PlayWindowStar_1")).gameObject;
-		_stars[2] = ((Component)base.transform.Find("PlayWindowStar_2")).gameObject;
+		_stars[0] = base.transform.Find("PlayWindowStar_0").gameObject;
+		_stars[1] = base.transform.Find("PlayWindowStar_1").gameObject;
+		_stars[2] = base.transform.Find("PlayWindowStar_2").gameObject;
 		_stars[0].SetActive(false);
 		_stars[1].SetActive(false);
 		_stars[2].SetActive(false);
-		_starsBacks = ((Component)base.transform.Find("PlayWindowGreyStars")).gameObject;
+		_starsBacks = base.transform.Find("PlayWindowGreyStars").gameObject;
 		_targetScorePopups = new List<GameObject>();
 		for (int k = 1; k < 4; k++) {
-			_targetScorePopups.Add(((Component)base.transform.Find("PlayWindowBubble_" + k)).gameObject);
+			_targetScorePopups.Add(base.transform.Find("PlayWindowBubble_" + k).gameObject);
 		}
 		GoldKey = fonTransform.Find("GoldKey").GetComponent<Image>();
 		BadgeBack = fonTransform.Find("BadgeBack").gameObject;
@@ -435,23 +435,22 @@ public class PlayWindowUIController : BaseUIController
 		// null, and OpenForm checks for that.
 		if (Singleton<GameManager>.Instance.GameData.XMLbadgesData.Count > Singleton<GameManager>.Instance.Settings.User.BadgesStage) {
 			UnityEngine.Object popupPrefab = Resources.Load("Prefabs/UI/play_window/PlayWindowBadgePopup");
-			Transform parent = base.transform;
 			_popupTrigger = BadgeBack.AddComponent<PopupTrigger>();
 			_popupTrigger.SetPopupPrefab(popupPrefab);
-			_popupTrigger.SetParentForPopup(parent);
+			_popupTrigger.SetParentForPopup(base.transform);
 			_popupTrigger.SetTextId("badge_rules");
 			_popupTrigger.enabled = false;
 			Transform popupTransform = _popupTrigger.GetPopupScript().transform;
-			((Component)popupTransform.Find("CountText")).GetComponent<Text>().text = Singleton<GameManager>.Instance.Settings.User.Badges.ToString();
+			popupTransform.Find("CountText").GetComponent<Text>().text = Singleton<GameManager>.Instance.Settings.User.Badges.ToString();
 			string text = Localer.GetText("BadgesNeeded");
 			Vector2 stageData = Singleton<GameManager>.Instance.GameData.XMLbadgesData[Singleton<GameManager>.Instance.Settings.User.BadgesStage];
 			int badgesNeeded = (int)stageData.x;
 			int rewardAmount = (int)stageData.y;
 			text = text.Replace("{0}", badgesNeeded.ToString());
-			((Component)popupTransform.Find("NeededText")).GetComponent<Text>().text = text;
-			((Component)popupTransform.Find("RewardAmount")).GetComponent<Text>().text = rewardAmount.ToString();
+			popupTransform.Find("NeededText").GetComponent<Text>().text = text;
+			popupTransform.Find("RewardAmount").GetComponent<Text>().text = rewardAmount.ToString();
 		}
-		Scroll = HelperFunctions.GetChildGameObject(((Component)fonTransform).gameObject, "ScrollBar").GetComponent<Scrollbar>();
+		Scroll = HelperFunctions.GetChildGameObject(fonTransform.gameObject, "ScrollBar").GetComponent<Scrollbar>();
 		Scroll.onValueChanged.AddListener(OnScrollValueChanged);
 		_scrollItems = new List<PlayListItem>();
 		UnityEngine.Object itemPrefab = Resources.Load("Prefabs/UI/play_window/PlayListItem");
@@ -459,7 +458,7 @@ public class PlayWindowUIController : BaseUIController
 			GameObject itemObject = (GameObject)UnityEngine.Object.Instantiate(itemPrefab);
 			itemObject.transform.SetParent(base.transform);
 			itemObject.transform.localScale = Vector3.one;
-			itemObject.transform.localPosition = new Vector3(148f, 60f - 50f * (float)l, 0.1f);
+			itemObject.transform.localPosition = new Vector3(148f, 60f - 50f * l, 0.1f);
 			itemObject.name = "Item_" + l;
 			_scrollItems.Add(itemObject.GetComponent<PlayListItem>());
 		}
@@ -473,9 +472,9 @@ public class PlayWindowUIController : BaseUIController
 		int leaderIndex = NormToItemNumber(Scroll.value);
 		for (int i = 0; i < 6; i++) {
 			if (leaderIndex >= _leaders.Count) {
-				((Component)_scrollItems[i]).gameObject.SetActive(false);
+				_scrollItems[i].gameObject.SetActive(false);
 			} else {
-				((Component)_scrollItems[i]).gameObject.SetActive(true);
+				_scrollItems[i].gameObject.SetActive(true);
 				_scrollItems[i].InitItem(_leaders[leaderIndex], leaderIndex + 1);
 			}
 			leaderIndex++;
@@ -493,7 +492,7 @@ public class PlayWindowUIController : BaseUIController
 			return 0;
 		}
 		int count = _leaders.Count;
-		float step = 1f / ((float)count - 6f + 0.5f);
+		float step = 1f / (count - 6f + 0.5f);
 		return (int)(norm / step);
 	}
 
@@ -518,8 +517,8 @@ public class PlayWindowUIController : BaseUIController
 		if (rowsLeft < 6) {
 			index -= 6 - rowsLeft;
 		}
-		float step = 1f / ((float)count - 6f + 0.5f);
-		return (float)index * step;
+		float step = 1f / (count - 6f + 0.5f);
+		return index * step;
 	}
 
 	private void Update()
