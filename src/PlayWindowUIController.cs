@@ -177,7 +177,7 @@ public class PlayWindowUIController : BaseUIController
 
 	private void HideLeaderboards()
 	{
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < LIST_SIZE; i++) {
 			_scrollItems[i].gameObject.SetActive(true);
 			_scrollItems[i].DisableItem(i);
 		}
@@ -331,8 +331,8 @@ public class PlayWindowUIController : BaseUIController
 		if (playerIndex > 5) {
 			_leaders.RemoveRange(4, playerIndex - 5);
 		}
-		if (_leaders.Count > 6) {
-			_leaders.RemoveRange(6, _leaders.Count - 6);
+		if (_leaders.Count > LIST_SIZE) {
+			_leaders.RemoveRange(LIST_SIZE, _leaders.Count - LIST_SIZE);
 		}
 	}
 
@@ -363,7 +363,7 @@ public class PlayWindowUIController : BaseUIController
 	private void UpdateScrollList()
 	{
 		int leaderIndex = NormToItemNumber(Scroll.value);
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < LIST_SIZE; i++) {
 			if (leaderIndex >= _leaders.Count) {
 				_scrollItems[i].gameObject.SetActive(false);
 			} else {
@@ -377,7 +377,7 @@ public class PlayWindowUIController : BaseUIController
 
 	private void SelectItem()
 	{
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < LIST_SIZE; i++) {
 			// Passes the user's lives count to each row's highlight.
 			_scrollItems[i].UpdateHighlight(Singleton<GameManager>.Instance.Settings.User.Lives, false);
 		}
@@ -454,11 +454,11 @@ public class PlayWindowUIController : BaseUIController
 		Scroll.onValueChanged.AddListener(OnScrollValueChanged);
 		_scrollItems = new List<PlayListItem>();
 		UnityEngine.Object itemPrefab = Resources.Load("Prefabs/UI/play_window/PlayListItem");
-		for (int l = 0; l < 6; l++) {
+		for (int l = 0; l < LIST_SIZE; l++) {
 			GameObject itemObject = (GameObject)UnityEngine.Object.Instantiate(itemPrefab);
 			itemObject.transform.SetParent(base.transform);
 			itemObject.transform.localScale = Vector3.one;
-			itemObject.transform.localPosition = new Vector3(148f, 60f - 50f * l, 0.1f);
+			itemObject.transform.localPosition = new Vector3(START_X, START_Y - ITEMS_DY * l, 0.1f);
 			itemObject.name = "Item_" + l;
 			_scrollItems.Add(itemObject.GetComponent<PlayListItem>());
 		}
@@ -470,7 +470,7 @@ public class PlayWindowUIController : BaseUIController
 	private void OnScrollValueChanged(float value)
 	{
 		int leaderIndex = NormToItemNumber(Scroll.value);
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < LIST_SIZE; i++) {
 			if (leaderIndex >= _leaders.Count) {
 				_scrollItems[i].gameObject.SetActive(false);
 			} else {
@@ -492,7 +492,7 @@ public class PlayWindowUIController : BaseUIController
 			return 0;
 		}
 		int count = _leaders.Count;
-		float step = 1f / (count - 6f + 0.5f);
+		float step = 1f / (count - LIST_SIZE + 0.5f);
 		return (int)(norm / step);
 	}
 
@@ -510,14 +510,14 @@ public class PlayWindowUIController : BaseUIController
 			}
 		}
 		int count = _leaders.Count;
-		if (index < 6) {
+		if (index < LIST_SIZE) {
 			return 0f;
 		}
 		int rowsLeft = count - index;
-		if (rowsLeft < 6) {
-			index -= 6 - rowsLeft;
+		if (rowsLeft < LIST_SIZE) {
+			index -= LIST_SIZE - rowsLeft;
 		}
-		float step = 1f / (count - 6f + 0.5f);
+		float step = 1f / (count - LIST_SIZE + 0.5f);
 		return index * step;
 	}
 
