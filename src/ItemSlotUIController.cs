@@ -103,10 +103,10 @@ public class ItemSlotUIController : MonoBehaviour
         if (shopItemData.CostType == "$")
         {
             base.transform.Find("CostText").gameObject.SetActive(value: false);
-            Text component = base.transform.Find("StoneText").GetComponent<Text>();
-            component.text = shopItemData.Stone.ToString();
-            Text component2 = base.transform.Find("WoodText").GetComponent<Text>();
-            component2.text = shopItemData.Wood.ToString();
+            Text stoneText = base.transform.Find("StoneText").GetComponent<Text>();
+            stoneText.text = shopItemData.Stone.ToString();
+            Text woodText = base.transform.Find("WoodText").GetComponent<Text>();
+            woodText.text = shopItemData.Wood.ToString();
             base.transform.Find("GoldBarPrice").gameObject.SetActive(value: false);
         }
         else
@@ -136,11 +136,11 @@ public class ItemSlotUIController : MonoBehaviour
     public void UpdateAmounts()
     {
         ShopItemData shopItemData = Singleton<GameManager>.Instance.GameData.XMLshopItemsData[_shopItemType];
-        Text component = _amountText.GetComponent<Text>();
-        component.text = "x" + shopItemData.Amount;
+        Text amountLabel = _amountText.GetComponent<Text>();
+        amountLabel.text = "x" + shopItemData.Amount;
         if (shopItemData.CostType == "$")
         {
-            bool flag = true;
+            bool canAfford = true;
             // On the map and main menu, resources come from the saved user. In any other scene
             // they come from the current match board's collected resources. ButtonBuyOnClick
             // deducts from the same source.
@@ -148,7 +148,7 @@ public class ItemSlotUIController : MonoBehaviour
             {
                 if (shopItemData.Stone > Singleton<GameManager>.Instance.Settings.User.Resources[ResourceType.Stone])
                 {
-                    flag = false;
+                    canAfford = false;
                     base.transform.Find("StoneText").GetComponent<Text>().color = Color.red;
                 }
                 else
@@ -157,7 +157,7 @@ public class ItemSlotUIController : MonoBehaviour
                 }
                 if (shopItemData.Wood > Singleton<GameManager>.Instance.Settings.User.Resources[ResourceType.Wood])
                 {
-                    flag = false;
+                    canAfford = false;
                     base.transform.Find("WoodText").GetComponent<Text>().color = Color.red;
                 }
                 else
@@ -169,7 +169,7 @@ public class ItemSlotUIController : MonoBehaviour
             {
                 if (shopItemData.Stone > Singleton<GameManager>.Instance.Player.MatchBoardData.CollectedResources[ResourceType.Stone])
                 {
-                    flag = false;
+                    canAfford = false;
                     base.transform.Find("StoneText").GetComponent<Text>().color = Color.red;
                 }
                 else
@@ -178,7 +178,7 @@ public class ItemSlotUIController : MonoBehaviour
                 }
                 if (shopItemData.Wood > Singleton<GameManager>.Instance.Player.MatchBoardData.CollectedResources[ResourceType.Wood])
                 {
-                    flag = false;
+                    canAfford = false;
                     base.transform.Find("WoodText").GetComponent<Text>().color = Color.red;
                 }
                 else
@@ -187,7 +187,7 @@ public class ItemSlotUIController : MonoBehaviour
                 }
             }
             // The button is enabled only when both stone and wood are affordable.
-            if (!flag)
+            if (!canAfford)
             {
                 DisableButton();
             }
@@ -207,19 +207,19 @@ public class ItemSlotUIController : MonoBehaviour
         // The icon is shifted left as the "x" text grows. For example, "x5" is 2 characters and
         // gives -25, and "x1000" is 5 characters and gives -50.
         Vector3 localPosition = _amountImage.localPosition;
-        if (component.text.Length == 1)
+        if (amountLabel.text.Length == 1)
         {
             localPosition.x = -20f;
         }
-        else if (component.text.Length == 2)
+        else if (amountLabel.text.Length == 2)
         {
             localPosition.x = -25f;
         }
-        else if (component.text.Length == 3)
+        else if (amountLabel.text.Length == 3)
         {
             localPosition.x = -35f;
         }
-        else if (component.text.Length == 4)
+        else if (amountLabel.text.Length == 4)
         {
             localPosition.x = -40f;
         }
@@ -237,18 +237,18 @@ public class ItemSlotUIController : MonoBehaviour
     private void DisableButton()
     {
         _button.Disable();
-        CanvasGroup component = _button.GetComponent<CanvasGroup>();
-        component.alpha = 0.5f;
-        component.interactable = false;
+        CanvasGroup canvasGroup = _button.GetComponent<CanvasGroup>();
+        canvasGroup.alpha = 0.5f;
+        canvasGroup.interactable = false;
         base.transform.Find("CostText").GetComponent<Text>().color = Color.red;
     }
 
     private void EnableButton()
     {
         _button.Enable();
-        CanvasGroup component = _button.GetComponent<CanvasGroup>();
-        component.alpha = 1f;
-        component.interactable = true;
+        CanvasGroup canvasGroup = _button.GetComponent<CanvasGroup>();
+        canvasGroup.alpha = 1f;
+        canvasGroup.interactable = true;
         base.transform.Find("CostText").GetComponent<Text>().color = new Color(0.196f, 0.196f, 0.196f, 1f);
     }
 
@@ -295,16 +295,16 @@ public class ItemSlotUIController : MonoBehaviour
             {
                 Singleton<GameManager>.Instance.Settings.User.Resources[ResourceType.Stone] -= _stoneCost;
                 Singleton<GameManager>.Instance.Settings.User.Resources[ResourceType.Wood] -= _woodCost;
-                EventData data = new EventData("OnResourceCollectedEvent");
+                EventData stoneEvent = new EventData("OnResourceCollectedEvent");
                 // Event type 2 carries stone and type 1 carries wood. The amount is the new total,
                 // not the amount spent.
-                data.Data["type"] = 2;
-                data.Data["amount"] = (int)Singleton<GameManager>.Instance.Settings.User.Resources[ResourceType.Stone];
-                Singleton<GameManager>.Instance.EventManager.CallOnResourceCollectedEvent(data);
-                EventData data2 = new EventData("OnResourceCollectedEvent");
-                data2.Data["type"] = 1;
-                data2.Data["amount"] = (int)Singleton<GameManager>.Instance.Settings.User.Resources[ResourceType.Wood];
-                Singleton<GameManager>.Instance.EventManager.CallOnResourceCollectedEvent(data2);
+                stoneEvent.Data["type"] = 2;
+                stoneEvent.Data["amount"] = (int)Singleton<GameManager>.Instance.Settings.User.Resources[ResourceType.Stone];
+                Singleton<GameManager>.Instance.EventManager.CallOnResourceCollectedEvent(stoneEvent);
+                EventData woodEvent = new EventData("OnResourceCollectedEvent");
+                woodEvent.Data["type"] = 1;
+                woodEvent.Data["amount"] = (int)Singleton<GameManager>.Instance.Settings.User.Resources[ResourceType.Wood];
+                Singleton<GameManager>.Instance.EventManager.CallOnResourceCollectedEvent(woodEvent);
                 if (Singleton<GameManager>.Instance.GameFlow.GetCurrentScene() == UIConsts.SCENE_ID.MAP)
                 {
                     Camera.main.transform.GetComponent<MapScript>().SetMapValue(MapValueType.MVT_UpdateQuestStates, 0, 0f, string.Empty, default(Vector2));
@@ -318,14 +318,14 @@ public class ItemSlotUIController : MonoBehaviour
                 // so anything derived from their difference stays unchanged by the purchase.
                 Singleton<GameManager>.Instance.Player.MatchBoardData.StartResources[ResourceType.Stone] -= _stoneCost;
                 Singleton<GameManager>.Instance.Player.MatchBoardData.StartResources[ResourceType.Wood] -= _woodCost;
-                EventData data3 = new EventData("OnResourceCollectedEvent");
-                data3.Data["type"] = 2;
-                data3.Data["amount"] = (int)Singleton<GameManager>.Instance.Player.MatchBoardData.CollectedResources[ResourceType.Stone];
-                Singleton<GameManager>.Instance.EventManager.CallOnResourceCollectedEvent(data3);
-                EventData data4 = new EventData("OnResourceCollectedEvent");
-                data4.Data["type"] = 1;
-                data4.Data["amount"] = (int)Singleton<GameManager>.Instance.Player.MatchBoardData.CollectedResources[ResourceType.Wood];
-                Singleton<GameManager>.Instance.EventManager.CallOnResourceCollectedEvent(data4);
+                EventData stoneEvent = new EventData("OnResourceCollectedEvent");
+                stoneEvent.Data["type"] = 2;
+                stoneEvent.Data["amount"] = (int)Singleton<GameManager>.Instance.Player.MatchBoardData.CollectedResources[ResourceType.Stone];
+                Singleton<GameManager>.Instance.EventManager.CallOnResourceCollectedEvent(stoneEvent);
+                EventData woodEvent = new EventData("OnResourceCollectedEvent");
+                woodEvent.Data["type"] = 1;
+                woodEvent.Data["amount"] = (int)Singleton<GameManager>.Instance.Player.MatchBoardData.CollectedResources[ResourceType.Wood];
+                Singleton<GameManager>.Instance.EventManager.CallOnResourceCollectedEvent(woodEvent);
             }
             CollectRewardAnim(ShopRewardType.Gold);
             // AddGold raises no gold-changed event here, unlike the other reward branches.
@@ -358,8 +358,8 @@ public class ItemSlotUIController : MonoBehaviour
                 Singleton<GameManager>.Instance.Settings.User.RemoveGold((int)_rewardCost);
                 Singleton<GameManager>.Instance.Settings.User.TradeTickets += _rewardAmount;
             }
-            EventData data5 = new EventData("OnGoldCountChangedEvent");
-            Singleton<GameManager>.Instance.EventManager.CallOnGoldCountChangedEvent(data5);
+            EventData goldEvent = new EventData("OnGoldCountChangedEvent");
+            Singleton<GameManager>.Instance.EventManager.CallOnGoldCountChangedEvent(goldEvent);
         }
     }
 
@@ -390,17 +390,17 @@ public class ItemSlotUIController : MonoBehaviour
 
     private GameObject addRewardImage(Vector3 pos, string itemName)
     {
-        GameObject gameObject = new GameObject();
-        gameObject.name = "_iconTreasure";
+        GameObject iconObject = new GameObject();
+        iconObject.name = "_iconTreasure";
         // The icon is parented four levels up so it draws above the shop list. This depends on the
         // current hierarchy depth.
-        gameObject.transform.parent = base.gameObject.transform.parent.parent.parent.parent;
-        Image image = gameObject.AddComponent<Image>();
+        iconObject.transform.parent = base.gameObject.transform.parent.parent.parent.parent;
+        Image image = iconObject.AddComponent<Image>();
         image.sprite = base.transform.Find("DescriptionImage").GetComponent<Image>().sprite;
         image.SetNativeSize();
         image.transform.localScale = new Vector3(1f, 1f, 1f);
-        gameObject.transform.SetAsLastSibling();
-        return gameObject;
+        iconObject.transform.SetAsLastSibling();
+        return iconObject;
     }
 
     public void Show()
