@@ -373,22 +373,22 @@ public class UserData
         MapLastPosY = 23.70441f;
 
         MapPointsData = new Dictionary<string, MapPointData>();
-        MapPointData data1 = new MapPointData();
-        data1.Id = "1";
-        data1.Stars = 0;
+        MapPointData startPoint = new MapPointData();
+        startPoint.Id = "1";
+        startPoint.Stars = 0;
         // State 1 marks an open point and 2 a won point, as OnWinLevel sets them.
         // IsAllLevelsCompleted treats <= 1 as not completed.
-        data1.State = 1;
-        data1.Badge = false;
+        startPoint.State = 1;
+        startPoint.Badge = false;
         // The first point starts with AnimationShowed true. Points unlocked later start false.
-        data1.AnimationShowed = true;
-        data1.MaxPoints = 0;
-        data1.DepletedResourceVeins = new List<int>();
-        data1.OpenedTreasureChests = new List<int>();
-        data1.DestroyedRocks = new List<int>();
+        startPoint.AnimationShowed = true;
+        startPoint.MaxPoints = 0;
+        startPoint.DepletedResourceVeins = new List<int>();
+        startPoint.OpenedTreasureChests = new List<int>();
+        startPoint.DestroyedRocks = new List<int>();
 
         //Add + rewrite
-        MapPointsData[data1.Id] = data1;
+        MapPointsData[startPoint.Id] = startPoint;
     }
 
     public bool IsTutorialShowed(string id)
@@ -540,14 +540,14 @@ public class UserData
                 // stars or state.
                 if (!MapPointsData.ContainsKey(connectedPoints[i]))
                 {
-                    MapPointData data1 = new MapPointData();
-                    data1.Id = connectedPoints[i];
-                    data1.Stars = 0;
-                    data1.State = 1;
-                    data1.AnimationShowed = false;
-                    data1.NormalModeEnded = false;
+                    MapPointData newPoint = new MapPointData();
+                    newPoint.Id = connectedPoints[i];
+                    newPoint.Stars = 0;
+                    newPoint.State = 1;
+                    newPoint.AnimationShowed = false;
+                    newPoint.NormalModeEnded = false;
 
-                    MapPointsData[data1.Id] = data1;
+                    MapPointsData[newPoint.Id] = newPoint;
                 }
             }
 
@@ -630,8 +630,8 @@ public class UserData
     public void AddGold(int amount)
     {
         this.Gold += amount;
-        EventData data1 = new EventData("OnGoldCountChangedEvent");
-        Singleton<GameManager>.Instance.EventManager.CallOnGoldCountChangedEvent(data1);
+        EventData eventData = new EventData("OnGoldCountChangedEvent");
+        Singleton<GameManager>.Instance.EventManager.CallOnGoldCountChangedEvent(eventData);
     }
 
     public void AddGoldWithoutMessage(int amount)
@@ -643,8 +643,8 @@ public class UserData
     {
         // Gold is not clamped, so removing more than the player holds leaves a negative balance.
         this.Gold -= amount;
-        EventData data1 = new EventData("OnGoldCountChangedEvent");
-        Singleton<GameManager>.Instance.EventManager.CallOnGoldCountChangedEvent(data1);        
+        EventData eventData = new EventData("OnGoldCountChangedEvent");
+        Singleton<GameManager>.Instance.EventManager.CallOnGoldCountChangedEvent(eventData);        
     }
     
     public bool IsAllDailyRewardsCollected()
@@ -976,13 +976,13 @@ public class UserData
     {
         // Starts at 1 so that an empty map still reports level 1. Every key must parse as an int.
         int maxLevel = 1;
-        int temp = 0;
+        int level = 0;
         foreach(var item in this.MapPointsData)
         {
-            temp = int.Parse(item.Key);
-            if (temp > maxLevel)
+            level = int.Parse(item.Key);
+            if (level > maxLevel)
             {
-                maxLevel = temp;
+                maxLevel = level;
             }
         }
         return maxLevel;
