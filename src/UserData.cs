@@ -998,7 +998,7 @@ public class UserData
     public bool IsAllBadgesCollected()
     {
         // Checks exactly points "1" to "200". A missing point or a missing badge returns false.
-        for(int i =  1; i <= 200; i++)
+        for(int i =  1; i <= Consts.LEVELS_COUNT; i++)
         {
             MapPointData data = null;
             MapPointsData.TryGetValue(i.ToString(), out data);
