@@ -223,17 +223,17 @@ public class ResourcesDock : MonoBehaviour
     {
         Counters = new Dictionary<ResourceType, ResourceCounter>();
 
-        ResourceCounter counter = new ResourceCounter();
-        counter.AText = transform.Find("FoodCount").GetComponent<Text>();
-        Counters[ResourceType.Food] = counter;
+        ResourceCounter foodCounter = new ResourceCounter();
+        foodCounter.AText = transform.Find("FoodCount").GetComponent<Text>();
+        Counters[ResourceType.Food] = foodCounter;
 
-        ResourceCounter counter2 = new ResourceCounter();
-        counter2.AText = transform.Find("WoodCount").GetComponent<Text>();
-        Counters[ResourceType.Wood] = counter2;
+        ResourceCounter woodCounter = new ResourceCounter();
+        woodCounter.AText = transform.Find("WoodCount").GetComponent<Text>();
+        Counters[ResourceType.Wood] = woodCounter;
 
-        ResourceCounter counter3 = new ResourceCounter();
-        counter3.AText = transform.Find("StoneCount").GetComponent<Text>();
-        Counters[ResourceType.Stone] = counter3;
+        ResourceCounter stoneCounter = new ResourceCounter();
+        stoneCounter.AText = transform.Find("StoneCount").GetComponent<Text>();
+        Counters[ResourceType.Stone] = stoneCounter;
 
         UserData u = Singleton<GameManager>.Instance.Player;
 
