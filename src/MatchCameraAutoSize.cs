@@ -13,7 +13,6 @@ public class MatchCameraAutoSize : MonoBehaviour
 
     private GameObject _uiCanvas;
     private float _presetAspectRatio;
-    private bool _applyingSavedMode;
 
     void Start()
     {
@@ -30,9 +29,8 @@ public class MatchCameraAutoSize : MonoBehaviour
         _screenHeight = Screen.height;
 
         EventData eventData = new EventData("OnScreenResolutionChanged");
-        _applyingSavedMode = true;
+        eventData.Data["fromuser"] = true;
         Singleton<GameManager>.Instance.EventManager.CallOnScreenResolutionChangedEvent(eventData);
-        _applyingSavedMode = false;
     }
 
     private void OnEnable()
@@ -69,9 +67,9 @@ public class MatchCameraAutoSize : MonoBehaviour
         var userData = Singleton<GameManager>.Instance.Player;
 
         _isFullScreen = true;
-        // A request from the user keeps the saved preference; otherwise the current window mode is
-        // adopted and saved.
-        if (eventData.Data.ContainsKey("fromuser") || _applyingSavedMode)
+        // A request from the user, or Start applying the saved mode, keeps the saved preference;
+        // otherwise the current window mode is adopted and saved.
+        if (eventData.Data.ContainsKey("fromuser"))
         {
             _isFullScreen = userData.Fullscreen;
         }
