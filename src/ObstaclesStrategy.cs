@@ -729,15 +729,20 @@ public class ObstaclesStrategy : IBoardStrategy
 	{
 		this._lockedBlinkTimer = 0.0f;
 		ObstacleUnlockingData obstacle = this._board.MatchBoardData.ObstaclesData[id];
+		// Timeline for every unlock: popups allowed at 2 s, active rect set back to 1 at 10 s after
+		// widening to 4 in CreateUnlockingSequence; item unlocks also move the camera at 0.5 s and
+		// refresh at 0.51 s.
+		this._actionWorker.AddParalelAction(new ExecuteAction(() =>
+		{
+			this.EnablePopupShowing();
+		}, 2.0f));
+		this._actionWorker.AddParalelAction(new ExecuteAction(() =>
+		{
+			_board.ActiveRectExtender = 1;
+			_board.RecalcActiveArea();
+		}, 10.0f));
 		if(obstacle.Required == "Item")
 		{
-			// Timeline for item unlocks: camera move at 0.5 s, refresh at 0.51 s, popups allowed
-			// at 2 s, active rect set back to 1 at 10 s after widening to 4 in
-			// CreateUnlockingSequence.
-			this._actionWorker.AddParalelAction(new ExecuteAction(() =>
-			{
-				this.EnablePopupShowing();
-			}, 2.0f));
 			this._actionWorker.AddParalelAction(new ExecuteAction(() =>
 			{
 				this._board.MoveCameraToArea(id, true, 1.0f);
@@ -746,11 +751,6 @@ public class ObstaclesStrategy : IBoardStrategy
 			{
 				this._board.SetMustRefresh(RefreshType.RT_Normal);
 			}, 0.51f));
-			this._actionWorker.AddParalelAction(new ExecuteAction(() =>
-			{
-				_board.ActiveRectExtender = 1;
-				_board.RecalcActiveArea();
-			}, 10.0f));
 		}
 		if(obstacle.Type == "forest")
 		{
