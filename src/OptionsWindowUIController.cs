@@ -116,14 +116,17 @@ public class OptionsWindowUIController : BaseUIController
             if (_refreshTimer > 0.1f)
             {
                 CheckboxFullscreen.isOn = Screen.fullScreen;
-                // The timer is reset only after a resync, so it keeps counting across separate
-                // mismatches; a later mismatch can therefore resync on its first frame.
                 _refreshTimer = 0;
             }
             else
             {
                 _refreshTimer += Time.deltaTime;
             }
+        }
+        else
+        {
+            // Each mismatch gets its own 0.1 seconds.
+            _refreshTimer = 0;
         }
     }
 
